@@ -1,0 +1,38 @@
+using Arbor;
+using UnityEngine;
+using TMPro;
+
+namespace Game.Page
+{
+    public class FriendList : StateBehaviour
+    {
+
+        [SerializeField]
+        private Friend m_Friend = null;
+        [SerializeField]
+        private FriendItem m_Prefab = null;
+
+        /*--------------------------------------------------*/
+        public override void OnStateAwake()
+        {
+        }
+        public override void OnStateBegin()
+        {
+            m_Friend.SetFriendMode("friend/getfriendlist.json", m_Prefab);
+        }
+        public override void OnStateEnd()
+        {
+        }
+        /// <summary>削除</summary>
+        public void OnDeleteClicked(FriendItem friend)
+        {
+            m_Friend.Dialog(Texts.get(Texts.Category.Friend, Texts.Family.Dialog, 0),
+              "friend/delete.json", friend.m_Info.to_user_id,
+              (bool success) =>
+              {
+                  if (success)
+                      m_Friend.RemoveFriend(friend.m_Info);
+              });
+        }
+    }
+}
