@@ -1,0 +1,26 @@
+// Stand-in for UnityEngine.Application: the phone the game runs on (Android), its data folder and its quit.
+using UnityStandIn;
+
+namespace UnityEngine
+{
+	public enum RuntimePlatform
+	{
+		OSXEditor = 0,
+		OSXPlayer = 1,
+		WindowsPlayer = 2,
+		WindowsEditor = 7,
+		IPhonePlayer = 8,
+		Android = 11,
+	}
+
+	public static class Application
+	{
+		public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
+
+		public static string persistentDataPath { get { return Engine.DataFolder; } }
+
+		public static int targetFrameRate { get; set; } = -1;
+
+		public static void Quit() { Engine.Quit(); }
+	}
+}

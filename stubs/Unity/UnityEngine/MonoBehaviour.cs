@@ -1,0 +1,43 @@
+// Stand-in for UnityEngine.MonoBehaviour: a script whose messages (Awake, Start, Update ...) the frame loop calls by reflection.
+using System;
+using System.Collections;
+using UnityStandIn;
+
+namespace UnityEngine
+{
+	public class MonoBehaviour : Behaviour
+	{
+		// where the frame loop stands with this script
+		internal bool m_Awoken;
+		internal bool m_OnEnableCalled;
+		internal bool m_Started;
+
+		public Coroutine StartCoroutine(IEnumerator routine) { return Engine.StartCoroutine(this, routine, null); }
+
+		public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
+
+		public Coroutine StartCoroutine(string methodName, object value)
+		{
+			var routine = Engine.InvokeMethod(this, methodName, value) as IEnumerator;
+			return routine == null ? null : Engine.StartCoroutine(this, routine, methodName);
+		}
+
+		public void StopCoroutine(Coroutine routine) { Engine.StopCoroutines(this, c => c == routine); }
+
+		public void StopCoroutine(IEnumerator routine) { Engine.StopCoroutines(this, c => c.m_Routine == routine); }
+
+		public void StopCoroutine(string methodName) { Engine.StopCoroutines(this, c => c.m_MethodName == methodName); }
+
+		public void StopAllCoroutines() { Engine.StopCoroutines(this, c => true); }
+
+		public void Invoke(string methodName, float time) { Engine.ScheduleInvoke(this, methodName, time); }
+
+		public void CancelInvoke() { Engine.CancelInvokes(this, null); }
+
+		public void CancelInvoke(string methodName) { Engine.CancelInvokes(this, methodName); }
+
+		public bool IsInvoking(string methodName) { return Engine.IsInvoking(this, methodName); }
+
+		public static void print(object message) { Debug.Log(message); }
+	}
+}
