@@ -123,7 +123,7 @@ public class GachaListData : ErrorCode
         /// </summary>
         public int latest_price(int times)
         {
-            bool tutorialDisable = Game.TutorialNavi5.isInstance == true  && (GameSystem.Pattern.Singleton<Game.TutorialNaviManager>.Instance.QFlag & TutorialQuestFlag.Gacha) == TutorialQuestFlag.NONE;
+            bool tutorialDisable = Game.TutorialNavi5.isInstance == true  && (GameSystem.Pattern.Singleton<Game.TutorialNaviManager>.Instance.QFlag & TutorialQuestFlag.Gacha) == TutorialQuestFlag.None;
             int result = price;
             if (tutorialDisable == false)
             {

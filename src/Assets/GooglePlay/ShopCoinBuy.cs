@@ -3,7 +3,6 @@ namespace Game.Page
 	using Game.Network;
 	using GameSystem;
 	using GameSystem.UI;
-	using Stats;
 	using System;
 	using System.Collections;
 	using System.Collections.Generic;
@@ -345,10 +344,10 @@ namespace Game.Page
 			{
 				if (text.name == "Message")
 				{
-					if (text.text.Equals(Texts.get(Game.Stats.Texts.Category.Shop, Texts.Family.Etc, 1)))
+					if (text.text.Equals(Texts.get(Texts.Category.Shop, Texts.Family.Etc, 1)))
 					{
 						returnmsg = false;
-						PopupManager.Instance.OpenOKDialogBox(Texts.get(Game.Stats.Texts.Category.Shop, Texts.Family.Etc, 1), () =>
+						PopupManager.Instance.OpenOKDialogBox(Texts.get(Texts.Category.Shop, Texts.Family.Etc, 1), () =>
 						{
 						});
 					}

@@ -6,11 +6,11 @@ using UnityEngine.UI;
 using GameSystem.Pattern;
 
 using Master.Item;
-using Master.Item.Index;
+using static Master.Item.Index;
 using Master.Avatar;
-using Master.Avatar.AvatarIndex;
+using static Master.Avatar.AvatarIndex;
 using Master.Room;
-using Master.Room.FurnitureShopIndexData;
+using static Master.Room.FurnitureShopIndexData;
 using Master.FurnitureShop;
 using Game;
 using Game.Avatar;

@@ -15,6 +15,27 @@ namespace Game
             Favorite = 66,
             Coin_Small = 75,
             Coin_Large = 76,
+            Stamp = 14,
+        }
+
+        /// <summary>
+        /// 再生できるBGMの種類
+        /// </summary>
+        public enum Bgm
+        {
+            TopPage = 1,
+            Mypage = 3,
+            UserEdit = 6,
+        }
+
+        public enum BgmId
+        {
+            BGM_Menu = 2,
+        }
+
+        public enum Music
+        {
+            オプション_ガチャ景品表示モーダル = 10,
         }
 
         public static void PlaySe(Se se)
@@ -30,6 +51,16 @@ namespace Game
         public static void PlayBgm(int id, bool loop = true)
         {
             GameSystem.Pattern.SingletonMonoBehaviour<GameSystem.Audio.AudioManager>.Instance.PlayBgm(id, loop);
+        }
+
+        public static void PlayBgm(Bgm id, bool loop = true)
+        {
+            PlayBgm((int)id, loop);
+        }
+
+        public static void PlayBgm(Music id, bool loop = true)
+        {
+            PlayBgm((int)id, loop);
         }
 
         /// <summary>

@@ -20,6 +20,8 @@ namespace Game.Avatar
             Motion = 1,
             Blink = 2,
             Talk = 3,
+            StepTalk = Talk,
+            Robot = 4,
             Hair = 10,
         }
 
@@ -240,7 +242,7 @@ namespace Game.Avatar
         /// <param name="animationName"></param>
         /// <param name="loop"></param>
         /// <param name="delay"></param>
-        public Avatar Add(AnimationTrack trackIndex, string animationName, bool loop, float delay)
+        public Avatar Add(AnimationTrack trackIndex, string animationName, bool loop, float delay = 0)
         {
             skeletonAnimation.state.AddAnimation((int)trackIndex, animationName, loop, delay);
 

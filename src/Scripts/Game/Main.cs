@@ -9,7 +9,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using Proto.ItemList;
+using static Proto.ItemList;
 using UnityEngine.SceneManagement;
 using GameSystem.Pattern;
 using DG.Tweening;

@@ -66,6 +66,7 @@ namespace UnityStandIn
 		static readonly List<Tuple<MonoBehaviour, string, float>> s_Invokes = new List<Tuple<MonoBehaviour, string, float>>();
 		static readonly List<Tuple<Object, float>> s_Destroys = new List<Tuple<Object, float>>();
 		static readonly List<Action> s_SceneOperations = new List<Action>();
+		static readonly List<Tuple<int, Action>> s_Answers = new List<Tuple<int, Action>>();
 		static readonly Dictionary<string, MethodInfo> s_Methods = new Dictionary<string, MethodInfo>();
 		static readonly Dictionary<string, Type> s_Types = new Dictionary<string, Type>();
 		static readonly Dictionary<string, object> s_Resources = new Dictionary<string, object>();
@@ -79,6 +80,7 @@ namespace UnityStandIn
 			s_Invokes.Clear();
 			s_Destroys.Clear();
 			s_SceneOperations.Clear();
+			s_Answers.Clear();
 			s_Resources.Clear();
 			Scenes.Clear();
 			AssetScene.roots.Clear();
@@ -139,6 +141,7 @@ namespace UnityStandIn
 			{
 				LogException(e);
 			}
+			RunAnswers();
 			RunCoroutines(false);
 			RunInvokes();
 			foreach (var b in s_Behaviours.ToArray())
@@ -182,6 +185,25 @@ namespace UnityStandIn
 			foreach (var b in s_Behaviours.ToArray())
 			{
 				if (!b.m_Destroyed && b.m_Awoken) { SendMessage(b, message, value); }
+			}
+		}
+
+		/// <summary>Runs what a plug-in answers (a store, an ad network) on the frame clock, in a frame after this one.</summary>
+		internal static void Later(Action answer) { s_Answers.Add(Tuple.Create(Frame, answer)); }
+
+		static void RunAnswers()
+		{
+			foreach (var answer in s_Answers.Where(a => a.Item1 < Frame).ToArray())
+			{
+				s_Answers.Remove(answer);
+				try
+				{
+					answer.Item2();
+				}
+				catch (Exception e)
+				{
+					LogException(e);
+				}
 			}
 		}
 		#endregion

@@ -119,6 +119,7 @@ namespace UnityStandIn
 				if (!json.TryGetValue(f.Name, out token)) { continue; }
 				f.SetValue(target, Convert(token, f.FieldType, f.GetValue(target), resolver, depth));
 			}
+			(target as ISerializationCallbackReceiver)?.OnAfterDeserialize();
 		}
 
 		internal static object Convert(JToken token, Type type, object existing, IReferenceResolver resolver, int depth)
@@ -213,6 +214,7 @@ namespace UnityStandIn
 		{
 			var json = new JObject();
 			if (depth > MaxDepth) { return json; }
+			(value as ISerializationCallbackReceiver)?.OnBeforeSerialize();
 			foreach (var f in SerializedFields(value.GetType())) { json[f.Name] = ToToken(f.GetValue(value), f.FieldType, depth); }
 			return json;
 		}
@@ -234,7 +236,9 @@ namespace UnityStandIn
 		/// <summary>Copies the serialized fields, deeply; references to objects in the map point to their copies.</summary>
 		internal static void CopySerialized(object source, object target, IDictionary<Object, Object> map, int depth = 0)
 		{
+			(source as ISerializationCallbackReceiver)?.OnBeforeSerialize();
 			foreach (var f in SerializedFields(source.GetType())) { f.SetValue(target, Copy(f.GetValue(source), f.FieldType, map, depth)); }
+			(target as ISerializationCallbackReceiver)?.OnAfterDeserialize();
 		}
 
 		static object Copy(object value, Type type, IDictionary<Object, Object> map, int depth)

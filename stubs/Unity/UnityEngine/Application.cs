@@ -22,5 +22,8 @@ namespace UnityEngine
 		public static int targetFrameRate { get; set; } = -1;
 
 		public static void Quit() { Engine.Quit(); }
+
+		/// <summary>There is no browser or store here: the address goes to the log, where the player shows it.</summary>
+		public static void OpenURL(string url) { Debug.Log("OpenURL " + url); }
 	}
 }

@@ -1,3 +1,4 @@
+using GameSystem;
 using GameSystem.Pattern;
 using GameSystem.UI;
 using Game.Asset;

@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Linq;
+using GameSystem;
 using GameSystem.Pattern;
 using Arbor;
 using GameSystem.UI;

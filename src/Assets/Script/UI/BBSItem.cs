@@ -1,4 +1,5 @@
 using Game.Asset;
+using GameSystem;
 using GameSystem.Pattern;
 using GameSystem.UI;
 using UnityEngine;

@@ -3,6 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 namespace GameSystem.UI
 {
+	using Text = UnityEngine.UI.Text;
 	public class ItemSelectionViewItem : MonoBehaviour
 	{
 		#region ViewItem

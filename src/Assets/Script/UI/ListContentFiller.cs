@@ -29,7 +29,7 @@ namespace GameSystem.UI
 		}
 
 
-		protected void Awake()
+		protected virtual void Awake()
 		{
 			m_List = new List<TData>();
 			m_ListScrollRect.gameObject.SetActive(false);

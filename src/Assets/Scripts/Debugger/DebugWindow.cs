@@ -8,6 +8,7 @@ using HedgehogTeam.EasyTouch;
 
 namespace GameSystem.Debugger
 {
+    using Text = UnityEngine.UI.Text;
     /// <summary>
     /// デバックウインドウ
     /// </summary>
@@ -463,7 +464,7 @@ namespace GameSystem.Debugger
                 {
                     //バージョンアッフした場合に非表示にする受信時点。
 
-                    if (m_setting.m_EditVersion != eSettingEditVersion.UserDebug)
+                    if ((int)m_setting.m_EditVersion != (int)eSettingEditVersion.UserDebug)
                     {
                         m_DebugSwipeOn = false;
                         m_DebugTopButton.SetActive( false );

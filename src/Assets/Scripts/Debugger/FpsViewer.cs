@@ -3,6 +3,7 @@ using UnityEngine.UI;
 
 namespace GameSystem.Debugger
 {
+    using Text = UnityEngine.UI.Text;
     public class FpsViewer : MonoBehaviour
     {
         #region SerializeField

@@ -4,6 +4,7 @@ using UnityEngine.Profiling;
 
 namespace GameSystem.Debugger
 {
+    using Text = UnityEngine.UI.Text;
     public class MemoryViewer : MonoBehaviour
     {
         #region SerializeField

@@ -85,7 +85,7 @@ namespace Game
                     {
                         m_Canvas.gameObject.SetActive(true);
                     }
-                });
+                }, false);
 
             m_Canvas.gameObject.SetActive(false);
         }

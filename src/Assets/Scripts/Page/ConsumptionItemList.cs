@@ -1,6 +1,6 @@
 namespace Game.Page
 {
-	using Game.Network.Apis;
+	using static Game.Network.Apis;
 	using GameSystem.Pattern;
 	using GameSystem.UI;
 	using System;
@@ -61,7 +61,7 @@ namespace Game.Page
 		{
 			GameSystem.GameManager.Instance.RequestUserData
 			(
-				onComplete: (userdata) =>
+				callback: (userdata) =>
 				{
 					base.Hide();
 				}
@@ -136,7 +136,7 @@ namespace Game.Page
 							{
 								popupMgr.OpenOKDialogBox(Texts.format(Texts.Category.ItemList, Texts.Family.Dialog, 2, gameMgr.userData.userbase.stamina, data.data.stamina));
 								gameMgr.SetStamina(data.data.stamina, DateTime.Parse(data.data.max_stamina_date));
-								gameMgr.AddItem((int)item.item_id, -1);
+								gameMgr.AddItem(item.item_id, -1);
 								itemListView.RefreshContent();
 								Audios.PlaySe("se_003");
 							}
@@ -206,7 +206,7 @@ namespace Game.Page
 									message,
 									() =>
 									{
-										gameMgr.AddItem((int)item.item_id, -1);
+										gameMgr.AddItem(item.item_id, -1);
 										gameMgr.SetStamina(data.data.stamina, DateTime.Parse(data.data.max_stamina_date));
 
 										itemListView.RefreshContent();

@@ -18,7 +18,7 @@ namespace Game.Page
 		{
 			base.OnStateBegin();
 
-			Audios.PlayBgm(global::Audios.BGM.UserEdit, loop:true);
+			Audios.PlayBgm(Audios.Bgm.UserEdit, loop:true);
 		}
 
 		protected override void Hide()

@@ -10,7 +10,7 @@ using Game.Avatar.Coorde;
 using Game.Network;
 using HedgehogTeam.EasyTouch;
 using Master.Talk;
-using Master.Talk.Main;
+using static Master.Talk.Main;
 
 namespace Game
 {

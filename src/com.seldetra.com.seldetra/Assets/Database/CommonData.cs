@@ -58,7 +58,7 @@ public class ErrorCode
 {
     public int status;
     public string maintenance_text;
-    public enum Status
+    public enum Code
     {
         Success                = 0x00,      // 処理成功
         Error                  = -1,        // エラー

@@ -17,4 +17,12 @@ public static class ComponentsExtensions
 				.Select(c => c.gameObject)
 				.ToArray();
 	}
+
+	/// <summary>
+	/// RectTransformを取得する。
+	/// </summary>
+	public static RectTransform rectTransform(this Component self)
+	{
+		return self.transform as RectTransform;
+	}
 }

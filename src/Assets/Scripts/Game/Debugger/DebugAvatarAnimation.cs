@@ -9,7 +9,6 @@ using UnityEngine.UI;
 using Spine;
 
 using Game.Avatar;
-using Game.Scene.Room;
 using Game.Avatar.Coorde;
 
 namespace Game.Debugger

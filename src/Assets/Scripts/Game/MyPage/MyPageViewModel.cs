@@ -74,7 +74,7 @@ namespace Game
 		GameObject m_BubbleMessage;
 		[SerializeField]
 		BubbleMessageControl m_BubbleMessageScr;
-		[SerializeField]
+		[field: SerializeField]
 		bool CameraMode { get; set; } = false;
 
 		bool isOtherPage { get; set; }

@@ -87,7 +87,7 @@ namespace Game.Page
 
         #region - MonoBehaviour; Event -
 
-        protected void Awake()
+        protected override void Awake()
         {
             base.Awake();
 
@@ -128,7 +128,7 @@ namespace Game.Page
                 if (this.navigationBar)
                 {
                     this.navigationBar.name += "::" + gameObject.name;
-                    this.navigationBar.NewSetTitle(Texts.Get(Texts.Category.SceneTitle, Texts.Family.Scene, m_TitleNumber), m_TitleNumber);
+                    this.navigationBar.NewSetTitle(Texts.get(Texts.Category.SceneTitle, Texts.Family.Scene, m_TitleNumber), m_TitleNumber);
 
                     if (m_MenuType == Main.eInfoMode.INFO_NOCHANGE)
                     {

@@ -63,7 +63,7 @@ namespace Game.Network {
             return false;
         }
 
-        public static Coroutine WebRequest<T>(string api, WWWForm wwwForm, System.Action<T> inEndFunc, bool useSessionKey, bool isLoading) where T : ErrorCode
+        public static Coroutine WebRequest<T>(string api, WWWForm wwwForm, System.Action<T> inEndFunc, bool useSessionKey = true, bool isLoading = true, bool isDisableScreen = false, bool isEnableFacilityCache = false, bool exceptionWhenError = false) where T : ErrorCode
         {
             if (useSessionKey)
 			{

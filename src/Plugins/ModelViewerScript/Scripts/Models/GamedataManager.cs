@@ -796,7 +796,7 @@ namespace GameSystem
 		/// </summary>
 		public static void RestartDiag(string title, string body)
 		{//起動ボタンを押して終わるか再起動するか	
-			Singleton<PopupManager>.Instance.OpenDialogBox(title, body
+			SingletonMonoBehaviour<PopupManager>.Instance.OpenDialogBox(title, body
 				, Texts.get(Texts.Category.Common, Texts.Family.Etc, 13
 				), () =>
 				{
@@ -808,7 +808,7 @@ namespace GameSystem
 		/// </summary>
 		public static void VertionError()
 		{
-			Singleton<PopupManager>.Instance.OpenDialogBox(
+			SingletonMonoBehaviour<PopupManager>.Instance.OpenDialogBox(
 				Texts.get(Texts.Category.Error, Texts.Family.Dialog, 200)
 				,
 				Texts.get(Texts.Category.Error, Texts.Family.UI, 200)
@@ -824,7 +824,7 @@ namespace GameSystem
 		/// </summary>
 		public static void AppliQuitDiag()
 		{//アプリを終了するか
-			Singleton<PopupManager>.Instance.OpenDialogBox(
+			SingletonMonoBehaviour<PopupManager>.Instance.OpenDialogBox(
 				Texts.get(Texts.Category.Common, Texts.Family.Etc, 17)//ゲームを終了する
 				,
 				Texts.get(Texts.Category.Common, Texts.Family.Etc, 18)

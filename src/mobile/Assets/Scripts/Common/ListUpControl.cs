@@ -1,8 +1,8 @@
 using System;
 using System.Collections.Generic;
 using Game.Avatar;
-using Game.Network.Apis;
-using Proto.AvatarBag.List;
+using static Game.Network.Apis;
+using static Proto.AvatarBag.List;
 using UnityEngine;
 using Master.Avatar;
 using Game.FurnitureShop;

@@ -5,7 +5,7 @@ using Proto;
 using GameSystem;
 using GameSystem.UI;
 using Game.Command;
-using Proto.ItemList;
+using static Proto.ItemList;
 using System.Collections.Generic;
 using System;
 using Game.Archive;

@@ -16,7 +16,7 @@ using System;
 using Master.FurnitureShop;
 using Master.Room;
 using Game.Page;
-using Game.Page.ItemDetail;
+using static Game.Page.ItemDetail;
 
 namespace Game.Room
 {

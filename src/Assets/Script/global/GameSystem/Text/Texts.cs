@@ -51,6 +51,17 @@ namespace Game
 
         public enum Family { Dialog = 0, Character = 10, Etc = 20, UI = 30, Format = 40, Scene = 50, Name = 60 }
 
+        // Category.Title, Family.Etc のID
+        public enum Etc
+        {
+            TutorialEntryMail_Comment       = 0,
+            TutorialEntryMail_Regist_Title  = 1,
+            TutorialEntryMail_Regist_Cancel = 2,
+            TutorialEntryMail_Error0        = 3,
+            TutorialEntryMail_Error1        = 4,
+            TutorialEntryMail_Error2        = 5,
+        }
+
         public static bool exists(Category category, Family family, int id)
         {
             return SingletonMonoBehaviour<TextManager>.Instance.ExistsText((int)category, (int)family, id);

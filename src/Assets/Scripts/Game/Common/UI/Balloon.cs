@@ -124,7 +124,12 @@ namespace Game.Common.UI
             m_Avatar = avatar;
         }
 
-        public void Execute(string[] sentences, float waitTime, System.Action End)
+        public void Execute(string sentence, float waitTime, System.Action End)
+        {
+            Execute(new string[] { sentence }, waitTime, End);
+        }
+
+        public void Execute(string[] sentences, float waitTime = 0.1f, System.Action End = null)
         {
             m_SentenceCnt = 0;
             m_Sentences = sentences;

@@ -14,7 +14,7 @@ using Master.FurnitureShop;
 using Master.Common;
 using Proto.Room;
 using Proto.Room.Common;
-using Game.Network.Apis;
+using static Game.Network.Apis;
 using LibResource.Extensions;
 using Inventory = Proto.Room.FurnitureListData.Inventory;
 

@@ -64,7 +64,7 @@ namespace Proto.Room
 					var furnitureInfo = GameSystem.Pattern.Singleton<Master.Room.FurnitureShopIndexMasterData>.Instance[item.furniture_id];
 					if (furnitureInfo != null)
 					{
-						if (furnitureInfo.category_id == ItemCategory.Pet)
+						if (Master.FurnitureShop.FurnitureShopSubCategorysMasterData.ConvertKind(furnitureInfo.category_id) == Game.FurnitureShop.Kind.Pet)
 						{
 							result = true;
 						}	

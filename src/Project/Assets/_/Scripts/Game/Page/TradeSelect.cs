@@ -17,8 +17,8 @@ namespace Game.Page
 	using Game.Common;
     using Master.Avatar;
     using Master.Room;
-    using Proto.AvatarBag.List;
-    using Proto.Room.FurnitureListData;
+    using static Proto.AvatarBag.List;
+    using static Proto.Room.FurnitureListData;
 
     public class TradeSelect : Game.Page.PageBehaviour, GridView.IGridView
 	{

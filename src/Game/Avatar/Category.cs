@@ -1,0 +1,20 @@
+namespace Game.Avatar
+{
+	/// <summary>
+	/// Category of an avatar part: the value is the server category_id; the name without its first character is the asset folder.
+	/// </summary>
+	public enum Category
+	{
+		None			= 0,
+		_14_eyebrow		= 14,
+		_15_hair		= 15,
+		_19_cheek		= 19,
+		_23_ear			= 23,
+		_24_top			= 24,
+		_25_bottom		= 25,
+		_38_skin		= 38,
+		Logo			= 39,
+		SystemWear		= 40,
+		SystemFavorite	= 41,
+	}
+}

@@ -1,0 +1,17 @@
+namespace Game
+{
+	/// <summary>
+	/// Friendship between the player and another user (user/getotherdata.json friend).
+	/// </summary>
+	public enum FriendStatus
+	{
+		None		= 0,
+		Request		= 1,
+		Friend		= 2,
+		Release		= 3,
+		Cancel		= 4,
+		Deny		= 5,
+		Received	= 6,
+		Block		= 7,
+	}
+}

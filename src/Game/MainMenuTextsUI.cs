@@ -1,0 +1,12 @@
+namespace Game
+{
+	/// <summary>
+	/// Text ids of the main menu UI texts (Texts.Category.MainMenu, Texts.Family.UI).
+	/// </summary>
+	public enum MainMenuTextsUI
+	{
+		GachaTicket_Today	= 0,
+		GachaTicket_Normal	= 2,
+		GachaTicket_Expired	= 3,
+	}
+}

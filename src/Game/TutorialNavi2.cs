@@ -1,0 +1,9 @@
+namespace Game
+{
+	/// <summary>
+	/// マイページ (MyPage)のチュートリアルナビ.
+	/// </summary>
+	public class TutorialNavi2 : TutorialNaviScene<TutorialNavi2>
+	{
+	}
+}

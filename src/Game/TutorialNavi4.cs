@@ -1,0 +1,9 @@
+namespace Game
+{
+	/// <summary>
+	/// タウン (Town)のチュートリアルナビ.
+	/// </summary>
+	public class TutorialNavi4 : TutorialNaviScene<TutorialNavi4>
+	{
+	}
+}

@@ -1,0 +1,28 @@
+using GameSystem.Pattern;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+namespace Game
+{
+	/// <summary>
+	/// 他のページが加算ロードするチュートリアルナビのシーン.
+	/// What TutorialNavi3 is for its state, for a navigator scene that a page loads over itself: it shows the navigator
+	/// prefab "Prefab/Tutorial/(its name)", and at the navigator's end (TutorialNaviParam.m_EndEvents) unloads its scene.
+	/// </summary>
+	public class TutorialNaviScene<T> : SingletonMonoBehaviour<T> where T : MonoBehaviour
+	{
+		protected override void Awake()
+		{
+			base.Awake();
+
+			var prefab = Resources.Load(string.Format("Prefab/Tutorial/{0}", typeof(T).Name)) as GameObject;
+			var obj = Instantiate(prefab, transform);
+			obj.GetComponent<TutorialNaviInit>().SetParam(GetComponent<TutorialNaviParam>());
+		}
+
+		public void OnEnd()
+		{
+			SceneManager.UnloadSceneAsync(gameObject.scene);
+		}
+	}
+}

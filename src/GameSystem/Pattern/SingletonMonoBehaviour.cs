@@ -1,0 +1,38 @@
+using UnityEngine;
+
+namespace GameSystem.Pattern
+{
+	/// <summary>
+	/// シングルトンのMonoBehaviour.
+	/// The one live component of its type: the first that wakes, or the one found in the scenes.
+	/// </summary>
+	public class SingletonMonoBehaviour<T> : MonoBehaviour where T : MonoBehaviour
+	{
+		public static T instance { get; protected set; }
+
+		public static T Instance
+		{
+			get
+			{
+				if (instance == null)
+				{
+					instance = FindObjectOfType<T>();
+				}
+				return instance;
+			}
+		}
+
+		public static bool isInstance
+		{
+			get { return instance != null; }
+		}
+
+		protected virtual void Awake()
+		{
+			if (instance == null)
+			{
+				instance = this as T;
+			}
+		}
+	}
+}

@@ -1,0 +1,27 @@
+// Stand-in for UnityEngine.UI.Button: a click invokes onClick.
+using System;
+using UnityEngine.Events;
+using UnityEngine.EventSystems;
+
+namespace UnityEngine.UI
+{
+	public class Button : Selectable, IPointerClickHandler
+	{
+		[Serializable]
+		public class ButtonClickedEvent : UnityEvent { }
+
+		[SerializeField] ButtonClickedEvent m_OnClick = new ButtonClickedEvent();
+
+		public ButtonClickedEvent onClick
+		{
+			get { return m_OnClick; }
+			set { m_OnClick = value; }
+		}
+
+		public virtual void OnPointerClick(PointerEventData eventData)
+		{
+			if (!IsActive() || !IsInteractable()) { return; }
+			m_OnClick.Invoke();
+		}
+	}
+}
