@@ -12,7 +12,7 @@ namespace AssetBundles
 {
 	/// <summary>
 	/// Initialize() makes the "AssetBundleManager" object (kept over scene loads), as the sample does. LoadAssetAsync gives:
-	/// art as a blank placeholder; a ScriptableObject blank, filled from the values file named after its type (an abstract type
+	/// art as a blank placeholder; a ScriptableObject blank, filled from the values file of its path under the bundles' root or else named after its type (an abstract type
 	/// takes its subclass of the same name without "Base", else the first by name); a prefab from the scene table under the
 	/// bundle path (with or without its extension), else null. The same asset comes back on each load, until the next start.
 	/// </summary>
@@ -55,7 +55,7 @@ namespace AssetBundles
 				var concrete = Concrete(type);
 				if (concrete == null) { return null; }
 				var asset = ScriptableObject.CreateInstance(concrete);
-				Engine.FillAsset(asset, null);
+				Engine.FillAsset(asset, ValuesPath(bundlePath));
 				asset.name = name;
 				return asset;
 			}
@@ -65,6 +65,14 @@ namespace AssetBundles
 				return prefab == null ? null : Resources.Load(prefab, type);
 			}
 			return null;
+		}
+
+		/// <summary>The asset's path under the bundles' root, without extension ("assets/assetbundles/audio/audioselist.asset": "audio/audioselist").</summary>
+		static string ValuesPath(string bundlePath)
+		{
+			const string root = "assets/assetbundles/";
+			var path = bundlePath.StartsWith(root, StringComparison.OrdinalIgnoreCase) ? bundlePath.Substring(root.Length) : bundlePath;
+			return Path.ChangeExtension(path, null);
 		}
 
 		/// <summary>The type itself, or for an abstract one the subclass named like it without "Base", else its first subclass by name.</summary>

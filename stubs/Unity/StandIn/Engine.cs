@@ -277,6 +277,7 @@ namespace UnityStandIn
 		{
 			Type type;
 			if (s_Types.TryGetValue(name, out type)) { return type; }
+			LoadReferencedAssemblies();
 			var all = AppDomain.CurrentDomain.GetAssemblies().Where(a => !a.IsDynamic).SelectMany(a =>
 			{
 				try { return a.GetTypes(); } catch (ReflectionTypeLoadException e) { return e.Types.Where(t => t != null).ToArray(); }
@@ -289,6 +290,18 @@ namespace UnityStandIn
 			}
 			s_Types[name] = type;
 			return type;
+		}
+
+		/// <summary>Loads the program's own assemblies beside it (the game's scripts load only when first used, and a scene names them first).</summary>
+		static void LoadReferencedAssemblies()
+		{
+			var loaded = new HashSet<string>(AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetName().Name));
+			foreach (var file in Directory.GetFiles(AppContext.BaseDirectory, "*.dll"))
+			{
+				var name = Path.GetFileNameWithoutExtension(file);
+				if (loaded.Contains(name) || name.StartsWith("System") || name.StartsWith("Microsoft")) { continue; }
+				try { Assembly.LoadFrom(file); } catch (BadImageFormatException) { }
+			}
 		}
 
 		internal static Component AddComponent(GameObject go, Type type)
@@ -798,13 +811,27 @@ namespace UnityStandIn
 			}
 		}
 
-		static string ValuesFile(string name) { return Path.Combine(ResourcesFolder, name + ".json"); }
+		static string ValuesFile(string name) { return FindFile(name + ".json") ?? Path.Combine(ResourcesFolder, name + ".json"); }
 
-		/// <summary>Fills an authored asset from its values file: the file of its Resources path, else the one named after its type.</summary>
+		/// <summary>A file under the Resources folder, its path matched without regard to case, as asset bundle paths come lowercased.</summary>
+		static string FindFile(string relative)
+		{
+			var folder = ResourcesFolder;
+			foreach (var part in relative.Replace('\\', '/').Split('/'))
+			{
+				if (!Directory.Exists(folder)) { return null; }
+				var match = Directory.EnumerateFileSystemEntries(folder).FirstOrDefault(e => string.Equals(Path.GetFileName(e), part, StringComparison.OrdinalIgnoreCase));
+				if (match == null) { return null; }
+				folder = match;
+			}
+			return File.Exists(folder) ? folder : null;
+		}
+
+		/// <summary>Fills an authored asset from its values file: the file of its path (Resources or asset bundle), else the one named after its type.</summary>
 		internal static void FillAsset(ScriptableObject asset, string path)
 		{
-			var file = path != null && File.Exists(ValuesFile(path)) ? ValuesFile(path) : ValuesFile(asset.GetType().Name);
-			if (File.Exists(file)) { JsonUtility.FromJsonOverwrite(File.ReadAllText(file), asset); }
+			var file = (path != null ? FindFile(path + ".json") : null) ?? FindFile(asset.GetType().Name + ".json");
+			if (file != null) { JsonUtility.FromJsonOverwrite(File.ReadAllText(file), asset); }
 		}
 		#endregion
 	}

@@ -12,7 +12,7 @@ namespace UnityStandIn
 {
 	/// <summary>
 	/// The scene table: { "build": [scene names in build order], "scenes": { name: [root nodes] }, "prefabs": { Resources path: node } }.
-	/// A node: { "name", "active" (default true), "components": [ "Type" or { "$type": "Type", field: value ... } ], "children": [nodes] }.
+	/// A node: { "name", "active" (default true), "tag", "components": [ "Type" or { "$type": "Type", field: value ... } ], "children": [nodes] }.
 	/// Field values follow JsonUtility's rules; a Unity object field takes "@Root/Child/..." (optionally ":Type"), or an inline
 	/// { "$type": ..., fields } made on the same object; a UnityEvent takes [ { "target": "@path", "method": "Name", "arg": value } ].
 	/// After the values, each serialized Unity object field still null gets a blank object (a child named after the field).
@@ -80,6 +80,7 @@ namespace UnityStandIn
 					AddComponent(go, spec);
 				}
 				foreach (var child in node["children"] as JArray ?? new JArray()) { Create((JObject)child, go.transform); }
+				if (node["tag"] != null) { go.tag = (string)node["tag"]; }
 				if (node["active"] != null && !(bool)node["active"]) { go.SetActive(false); }
 				return go;
 			}

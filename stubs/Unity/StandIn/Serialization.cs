@@ -55,6 +55,7 @@ namespace UnityStandIn
 		internal static bool IsSerializableClass(Type type)
 		{
 			return !IsPlain(type) && !IsUnityObject(type) && !type.IsAbstract && !type.IsInterface && type.IsDefined(typeof(SerializableAttribute), false)
+				&& type.Assembly != typeof(object).Assembly
 				&& !typeof(Delegate).IsAssignableFrom(type) && !(type.IsGenericType && !typeof(UnityEventBase).IsAssignableFrom(type));
 		}
 
@@ -150,6 +151,7 @@ namespace UnityStandIn
 			}
 			if (IsUnityObject(type))
 			{
+				if (token.Type == JTokenType.String && Placeholder.IsArt(type) && !((string)token).StartsWith("@")) { return Placeholder.Create(type, (string)token); }
 				if (token.Type == JTokenType.String) { return resolver?.Resolve((string)token, type); }
 				if (token.Type == JTokenType.Object && ((JObject)token)["$type"] != null) { return resolver?.CreateInline((JObject)token, type); }
 				return null;

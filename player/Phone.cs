@@ -1,0 +1,181 @@
+// The start: does the phone's part. It starts the game-server stand-in, sends the game's hosts to it, boots the first
+// scene on the Unity stand-in and ticks frames; its commands stand in for the screen and the touches.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using UnityStandIn;
+using HedgehogTeam.EasyTouch;
+
+namespace Player
+{
+	/// <summary>The phone the game runs on: its storage folder, the server it reaches, its screen and the finger.</summary>
+	public sealed class Phone : IDisposable
+	{
+		/// <summary>The hosts that GameManager names for its servers.</summary>
+		static readonly string[] s_Hosts = { "api-release.example", "api-beta.example", "api-alpha.example" };
+
+		readonly GameServer.Server m_Server;
+		readonly TextWriter m_Out;
+		List<string> m_Shown = new List<string>();
+
+		/// <summary>Frames ticked after each touch, before the screen is read again.</summary>
+		public int SettleFrames = 30;
+
+		/// <summary>Boots the first scene of the table, or the scene named (a debug boot, as DebugTitle is).</summary>
+		public Phone(string root, string storage, string serverData, TextWriter output, string scene = null)
+		{
+			m_Out = output;
+			m_Server = new GameServer.Server(serverData);
+			m_Server.Start();
+			Environment.SetEnvironmentVariable("STANDIN_HOSTS", string.Join(";", s_Hosts.Select(h => h + "=" + m_Server.Url)));
+			Engine.LogReceived += OnLog;
+			Engine.Start(Path.Combine(root, "src", "Resources"), storage, scene == null);
+			if (scene != null) { UnityEngine.SceneManagement.SceneManager.LoadScene(scene); }
+		}
+
+		void OnLog(LogEntry entry)
+		{
+			if (entry.type == LogType.Error || entry.type == LogType.Exception)
+			{
+				m_Out.WriteLine("! " + entry.message + (entry.type == LogType.Exception ? "\n" + entry.stackTrace : ""));
+			}
+			else if (entry.message.StartsWith("OpenURL "))
+			{
+				m_Out.WriteLine("! " + entry.message);
+			}
+		}
+
+		public void Dispose()
+		{
+			Engine.LogReceived -= OnLog;
+			m_Server.Dispose();
+		}
+
+		#region Screen
+		/// <summary>What is shown: each active text, button, toggle and input, by path.</summary>
+		public List<string> Screen()
+		{
+			var lines = new List<string>();
+			foreach (var pair in Paths())
+			{
+				var go = pair.Value;
+				foreach (var c in go.GetComponents<Component>())
+				{
+					if (c is Text) { lines.Add(pair.Key + "  \"" + ((Text)c).text.Replace("\n", "\\n") + "\""); }
+					else if (c is Button) { lines.Add(pair.Key + "  [button]"); }
+					else if (c is Toggle) { lines.Add(pair.Key + "  [toggle " + (((Toggle)c).isOn ? "on" : "off") + "]"); }
+					else if (c is InputField) { lines.Add(pair.Key + "  [input \"" + ((InputField)c).text + "\"]"); }
+				}
+			}
+			return lines;
+		}
+
+		/// <summary>The active objects by path; a name that stands twice under one parent takes [n].</summary>
+		Dictionary<string, GameObject> Paths()
+		{
+			var paths = new Dictionary<string, GameObject>();
+			Walk(Engine.LiveRoots().ToList(), "", paths);
+			return paths;
+		}
+
+		static void Walk(List<GameObject> objects, string prefix, Dictionary<string, GameObject> paths)
+		{
+			var seen = new Dictionary<string, int>();
+			foreach (var go in objects.Where(o => o && o.activeInHierarchy))
+			{
+				int n;
+				seen[go.name] = n = seen.TryGetValue(go.name, out n) ? n + 1 : 1;
+				var path = prefix + go.name + (n > 1 ? "[" + n + "]" : "");
+				paths[path] = go;
+				Walk(go.transform.Cast<Transform>().Select(t => t.gameObject).ToList(), path + "/", paths);
+			}
+		}
+
+		/// <summary>The object at a path, or the only one whose path ends with it.</summary>
+		public GameObject Find(string path)
+		{
+			var paths = Paths();
+			GameObject go;
+			if (paths.TryGetValue(path, out go)) { return go; }
+			var matches = paths.Where(p => p.Key.EndsWith("/" + path)).ToArray();
+			return matches.Length == 1 ? matches[0].Value : null;
+		}
+
+		/// <summary>Prints what the screen gained (+) and lost (-) since it was last read.</summary>
+		public void PrintChanges()
+		{
+			var now = Screen();
+			foreach (var line in m_Shown.Except(now)) { m_Out.WriteLine("- " + line); }
+			foreach (var line in now.Except(m_Shown)) { m_Out.WriteLine("+ " + line); }
+			m_Shown = now;
+		}
+
+		public void PrintScreen()
+		{
+			m_Shown = Screen();
+			foreach (var line in m_Shown) { m_Out.WriteLine("  " + line); }
+		}
+		#endregion
+
+		#region Commands
+		/// <summary>Runs one command line; false when it asks to quit.</summary>
+		public bool Run(string line)
+		{
+			var words = line.Trim().Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
+			if (words.Length == 0 || words[0].StartsWith("#")) { return true; }
+			m_Out.WriteLine("> " + line.Trim());
+			switch (words[0])
+			{
+				case "show": PrintScreen(); return true;
+				case "wait": Wait(words.Length > 1 ? words[1] : SettleFrames.ToString()); break;
+				case "tap": Touch(words, go => Pointer.Tap(go)); break;
+				case "hold":
+					Touch(words, go =>
+					{
+						var pressed = Pointer.Press(go);
+						Engine.Tick(words.Length > 2 ? int.Parse(words[2]) : 30);
+						return Pointer.Release(go) && pressed;
+					});
+					break;
+				case "type":
+					Touch(words, go => go.GetComponent<InputField>() != null && Pointer.Type(go.GetComponent<InputField>(), words.Length > 2 ? words[2] : ""));
+					break;
+				case "swipe":
+					Gestures.Swipe((EasyTouch.SwipeDirection)Enum.Parse(typeof(EasyTouch.SwipeDirection), words[1], true));
+					Engine.Tick(SettleFrames);
+					break;
+				case "pause": Engine.Pause(true); Engine.Tick(SettleFrames); break;
+				case "resume": Engine.Pause(false); Engine.Tick(SettleFrames); break;
+				case "quit": Engine.Quit(); return false;
+				default: m_Out.WriteLine("? commands: show, tap PATH, hold PATH [FRAMES], type PATH TEXT, swipe left|right|up|down, wait [FRAMES | SECONDSs], pause, resume, quit"); return true;
+			}
+			PrintChanges();
+			return !Engine.QuitRequested;
+		}
+
+		/// <summary>"wait N": N frames, as fast as they run; "wait Ns": N seconds of the phone's own clock too, a frame each 1/30 s
+		/// (for what the game times by the wall clock, as the town's present timer).</summary>
+		static void Wait(string amount)
+		{
+			if (!amount.EndsWith("s")) { Engine.Tick(int.Parse(amount)); return; }
+			var frames = (int)(double.Parse(amount.TrimEnd('s'), System.Globalization.CultureInfo.InvariantCulture) / Engine.FrameStep);
+			for (int i = 0; i < frames; i++)
+			{
+				Engine.Tick();
+				System.Threading.Thread.Sleep(TimeSpan.FromSeconds(Engine.FrameStep));
+			}
+		}
+
+		void Touch(string[] words, Func<GameObject, bool> touch)
+		{
+			var go = words.Length > 1 ? Find(words[1]) : null;
+			if (go == null) { m_Out.WriteLine("? nothing shown at " + (words.Length > 1 ? words[1] : "")); return; }
+			if (!touch(go)) { m_Out.WriteLine("? " + words[1] + " takes no touch"); }
+			Engine.Tick(SettleFrames);
+		}
+		#endregion
+	}
+}

@@ -1,0 +1,93 @@
+using System.IO;
+using Xunit;
+
+namespace Tests
+{
+	/// <summary>The way from the title to the main screen (#3), each job run from the player's start.</summary>
+	public class BootTests
+	{
+		static readonly string[] ToTitle = { "tap Agree", "wait 150" };
+		static readonly string[] ToMain = { "tap Agree", "wait 150", "tap TapToStart", "wait 400" };
+
+		[Fact]
+		public void TitleTakesConsentThenOpensItsButtonsAndGoesToTheTutorialOnAFirstRun()
+		{
+			var run = new PlayerRun();
+
+			var output = run.Run("tap Agree", "wait 150", "tap Title/Help", "tap Title/Support", "tap TapToStart");
+
+			Assert.Contains("\"Doui\": 1", File.ReadAllText(Path.Combine(run.Storage, "PlayerPrefs.json")));
+			Assert.Contains("+ Title/TapToStart  \"タップしてスタート\"", output);
+			Assert.Contains("/WebView/Url  \"http://api-alpha.example/ikepara_static/help.html\"", output);
+			Assert.Contains("+ Option/ModelChange/Label  \"機種変更\"", output);
+			Assert.Contains("Scene 'TutorialStart'", output);
+		}
+
+		[Fact]
+		public void StartupLogsInLoadsTheUserAndTheMastersThenOpensMainOrTheNavigatorForANewAlien()
+		{
+			var run = new PlayerRun().Registered();
+			var output = run.Run(ToMain);
+			var bodies = File.ReadAllText(Path.Combine(run.ServerData, "user", "getbodylist.json")).Replace("\"init_flag\": true", "\"init_flag\": false");
+			var newAlien = new PlayerRun().Registered().Answer("user/getbodylist.json", bodies).Run(ToMain);
+
+			Assert.Contains("+ Main/Canvas/BottomMenu/MyPage  [button]", output);
+			Assert.DoesNotContain("Exception", output);
+			Assert.Contains("Scene 'TutorialNavi3'", newAlien);
+			Assert.DoesNotContain("+ Main/Canvas/BottomMenu/MyPage", newAlien);
+		}
+
+		[Fact]
+		public void StartupShowsTheRestartDialogWhenTheLoginIsRefused()
+		{
+			var output = new PlayerRun().Registered().Answer("login/login.json", "@errors/login-restart.json").Run(ToMain);
+
+			Assert.Contains("/DialogBox/Title  \"ログインエラー\"", output);
+			Assert.DoesNotContain("+ Main/Canvas/BottomMenu/MyPage", output);
+		}
+
+		[Fact]
+		public void MainShowsTheUsersStatusSwitchesThePageAndMarksTheTownWhenItsPresentsAreBack()
+		{
+			var run = new PlayerRun().Registered();
+			run.Answer("gacha/checktowngacha.json", File.ReadAllText(Path.Combine(run.ServerData, "gacha", "checktowngacha.json")).Replace("\"i\": 5, \"s\": 0", "\"i\": 0, \"s\": 1"));
+			var output = run.Run(ToMain[0], ToMain[1], ToMain[2], ToMain[3], "tap BottomMenu/ItemTop", "wait 2s");
+
+			Assert.Contains("+ Main/Canvas/INFO0::ItemTop/Title  \"アイテム\"", output);
+			Assert.Contains("+ Main/Canvas/INFO0::ItemTop/Coin/Value  \"1200\"", output);
+			Assert.Contains("+ Main/Canvas/INFO0::ItemTop/Ticket/Value  \"3\"", output);
+			Assert.Contains("+ Main/Canvas/INFO0::ItemTop/Stamina/Value  \"30 / 50\"", output);
+			Assert.Contains("+ Main/Canvas/INFO0::ItemTop/Level/Value  \"5\"", output);
+			Assert.Contains("+ Main/Canvas/BottomMenu/Town/New  \"NEW\"", output.Substring(output.IndexOf("> wait 2s")));
+		}
+
+		[Fact]
+		public void ServerErrorsShowTheirDialogsAndARestartGoesBackToTheTitle()
+		{
+			var maintenance = new PlayerRun().Registered().Answer("login/login.json", "@errors/maintenance.json").Run(ToMain);
+			var version = new PlayerRun().Registered().Answer("login/login.json", "@errors/version.json").Run(ToMain);
+			var session = new PlayerRun().Registered().Answer("user/sessioncheck.json", "{\"status\":-2}")
+				.Run(ToMain[0], ToMain[1], ToMain[2], ToMain[3], "pause", "resume", "tap DialogBox/Button", "wait 60");
+
+			Assert.Contains("/DialogBox/Message  \"ただいまメンテナンス中です。\\n終了まで今しばらくお待ちください。\"", maintenance);
+			Assert.Contains("/DialogBox/Title  \"バージョンアップ\"", version);
+			Assert.Contains("/DialogBox/Title  \"セッションエラー\"", session);
+			Assert.Contains("- Main/Canvas/BottomMenu/MyPage  [button]", session);
+			Assert.Contains("+ Caution/Agree  [button]", session.Substring(session.IndexOf("> tap DialogBox/Button")));
+		}
+
+		[Fact]
+		public void DebugTitleLogsInByUserIdWritesANewSaveAndRefusesABadId()
+		{
+			var run = new PlayerRun();
+			var output = run.RunScene("DebugTitle", "type UserId 10001", "tap Login/Login");
+			var bad = new PlayerRun().Answer("login/debuglogin.json", "{\"status\":-1}");
+			var refused = bad.RunScene("DebugTitle", "type UserId 1", "tap Login/Login", "show");
+
+			Assert.Contains("\"user_id\":10001", File.ReadAllText(Path.Combine(run.Storage, "SaveData")));
+			Assert.Contains("+ Caution/Agree  [button]", output);
+			Assert.False(File.Exists(Path.Combine(bad.Storage, "SaveData")));
+			Assert.Contains("  DebugTitle/Login/Login  [button]", refused.Substring(refused.IndexOf("> show")));
+		}
+	}
+}
