@@ -1180,7 +1180,7 @@ namespace Game
 			return retval;
 		}
 
-		public void ReadNewMail(MailType type, List<int> inids)
+		public void ReadNewMail(MailType type, List<int> inids = null)
 		{
 			string ids = string.Empty;
 
