@@ -91,10 +91,10 @@ namespace Game.Room
 
 				// 各値を設定
 				editor.SetEditObject(
-					editTargetDecoItem	: item,
-					skeletonRenderer	: skeletonRenderer,
-					instanceId			: item.id,
-					setModelNo			: edittingDecoItem.decoId,
+					item				: item,
+					skeleton			: skeletonRenderer,
+					fid				: item.id,
+					id					: edittingDecoItem.decoId,
 					x					: item.x,
 					y					: item.y,
 					scale				: item.scale,
@@ -120,10 +120,10 @@ namespace Game.Room
 
 				// 各値を設定
 				editor.SetEditObject(
-					editTargetDecoItem	: item,
-					skeletonRenderer	: skeletonRenderer,
-					instanceId			: item.id,
-					setModelNo			: edittingDecoItem.decoId,
+					item				: item,
+					skeleton			: skeletonRenderer,
+					fid				: item.id,
+					id					: edittingDecoItem.decoId,
 					x					: item.x,
 					y					: item.y,
 					scale				: item.scale,

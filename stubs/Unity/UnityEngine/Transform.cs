@@ -114,6 +114,17 @@ namespace UnityEngine
 			set { localRotation = Quaternion.Euler(value); }
 		}
 
+		public void SetPositionAndRotation(Vector3 position, Quaternion rotation)
+		{
+			this.position = position;
+			this.rotation = rotation;
+		}
+
+		/// <summary>Turns the object by the Euler angles (degrees) about its own axes.</summary>
+		public void Rotate(Vector3 eulers) { localRotation = localRotation * Quaternion.Euler(eulers); }
+
+		public void Rotate(float xAngle, float yAngle, float zAngle) { Rotate(new Vector3(xAngle, yAngle, zAngle)); }
+
 		public Vector3 TransformPoint(Vector3 point)
 		{
 			var s = localScale;

@@ -1268,7 +1268,7 @@ namespace Game.Room
         {
             this.m_nowFavoList.Clear();
             //コーディネートセットの内容を捉える
-            GameSystem.Data.RoomCoordes rcoorde = model.roomServerData.GetRoomData();
+            Proto.Room.RoomListData.Room rcoorde = model.roomServerData.GetRoomData();
             Proto.Room.Slot[] slots = rcoorde.slot;
 
             int data_flag = 0;
@@ -1460,7 +1460,7 @@ namespace Game.Room
             DontDestroyClass.ParamTable
             (
                 this,
-                ItemList.SELECT_MODE_ID,
+                Page.ItemList.SELECT_MODE_ID,
                 ItemType.Room
             );
 

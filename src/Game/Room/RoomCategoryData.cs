@@ -1,0 +1,85 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using Game.FurnitureShop;
+using GameSystem.UI;
+
+namespace Game.Room
+{
+	/// <summary>
+	/// 家具のカテゴリデータ.
+	/// The tabs of the room editor, the shop and the item list: each category tab (a kind of furniture) with its family tabs
+	/// (the furniture categories each shows); the categories that stay in the room, and the order of the categories in lists.
+	/// </summary>
+	[CreateAssetMenu(menuName = "ルームアイテムデータ作成/RoomCategoryData", fileName = "RoomCategoryData")]
+	public class RoomCategoryData : ScriptableObject
+	{
+		[System.Serializable]
+		public class RoomFamily : ItemSelectionTabItem.IItem
+		{
+			public Sprite image;
+			public Sprite background;
+
+			// カテゴリに分けてる場所
+			public Category[] category;
+
+			public Sprite GetImage()
+			{
+				return image;
+			}
+
+			public Sprite GetBackGroundImage()
+			{
+				return background;
+			}
+
+			public GameObject GetTabPrefab()
+			{
+				return null;
+			}
+		}
+
+		[System.Serializable]
+		public class RoomCategory : ItemSelectionTabItem.IItem
+		{
+			public Sprite image;
+			public Sprite background;
+			public Kind kind;
+			public List<RoomFamily> family;
+
+			public Sprite GetImage()
+			{
+				return image;
+			}
+
+			public Sprite GetBackGroundImage()
+			{
+				return background;
+			}
+
+			public GameObject GetTabPrefab()
+			{
+				return null;
+			}
+		}
+
+		public List<RoomCategory> categoryList = new List<RoomCategory>();
+		/// <summary>部屋から外せないカテゴリ</summary>
+		public List<Category> m_BlockCategoryList = new List<Category>();
+		/// <summary>一覧に並べるカテゴリの順</summary>
+		public List<Category> m_FurnitureCategorySort = new List<Category>();
+
+		public Sprite GetCategorySprite(Category category)
+		{
+			foreach (var list in categoryList)
+			{
+				foreach (var family in list.family)
+				{
+					if (family.category.Any((itemcategory) => itemcategory == category))
+						return family.image;
+				}
+			}
+			return null;
+		}
+	}
+}
