@@ -55,7 +55,10 @@ namespace Player
 		}
 
 		#region Screen
-		/// <summary>What is shown: each active text, button, toggle and input, by path.</summary>
+		/// <summary>
+		/// What is shown: each active text, button, toggle, input, image (its sprite or texture) and skeleton (its data and
+		/// where it stands), and what else takes a touch, by path.
+		/// </summary>
 		public List<string> Screen()
 		{
 			var lines = new List<string>();
@@ -68,9 +71,25 @@ namespace Player
 					else if (c is Button) { lines.Add(pair.Key + "  [button]"); }
 					else if (c is Toggle) { lines.Add(pair.Key + "  [toggle " + (((Toggle)c).isOn ? "on" : "off") + "]"); }
 					else if (c is InputField) { lines.Add(pair.Key + "  [input \"" + ((InputField)c).text + "\"]"); }
+					else if (c is Spine.Unity.SkeletonRenderer) { lines.Add(pair.Key + "  " + Skeleton((Spine.Unity.SkeletonRenderer)c)); }
+					else if (c is RawImage && ((RawImage)c).texture != null) { lines.Add(pair.Key + "  [image " + ((RawImage)c).texture.name + "]"); }
+					else if (c is Image && ((Image)c).sprite != null) { lines.Add(pair.Key + "  [image " + ((Image)c).sprite.name + "]"); }
+					else if (c is UnityEngine.EventSystems.IPointerDownHandler && !(c is Selectable)) { lines.Add(pair.Key + "  [touch]"); }
 				}
 			}
 			return lines;
+		}
+
+		/// <summary>"[skeleton DATA at x, y]": the skeleton's data asset, its place in the world, and its size, turn (degrees) and flip when it has them.</summary>
+		static string Skeleton(Spine.Unity.SkeletonRenderer skeleton)
+		{
+			var data = skeleton.skeletonDataAsset != null ? skeleton.skeletonDataAsset.name : "";
+			var t = skeleton.transform;
+			var size = Mathf.Abs(t.lossyScale.x);
+			var angle = Mathf.Round(t.eulerAngles.z) % 360f;
+			return string.Format(System.Globalization.CultureInfo.InvariantCulture, "[skeleton {0} at {1:0}, {2:0}{3}{4}{5}]", data, t.position.x, t.position.y,
+				Mathf.Abs(size - 1f) > 0.001f ? " size " + size.ToString("0.##", System.Globalization.CultureInfo.InvariantCulture) : "",
+				angle != 0f ? " turn " + angle : "", t.lossyScale.x < 0 ? " flipped" : "");
 		}
 
 		/// <summary>The active objects by path; a name that stands twice under one parent takes [n].</summary>
@@ -135,9 +154,23 @@ namespace Player
 				case "hold":
 					Touch(words, go =>
 					{
+						if (!(go.transform is RectTransform))
+						{
+							Gestures.LongTap(go.transform.position, go);
+							return true;
+						}
 						var pressed = Pointer.Press(go);
 						Engine.Tick(words.Length > 2 ? int.Parse(words[2]) : 30);
 						return Pointer.Release(go) && pressed;
+					});
+					break;
+				case "drag":
+					Touch(words, go =>
+					{
+						var delta = (words.Length > 2 ? words[2] : "0 0").Split(' ').Select(d => float.Parse(d, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
+						if (go.GetComponent<QuickDrag>() == null) { return Pointer.Drag(go, new Vector2(delta[0], delta[1])); }
+						Gestures.Drag(go, new Vector2(delta[0], delta[1]));
+						return true;
 					});
 					break;
 				case "type":
@@ -150,7 +183,7 @@ namespace Player
 				case "pause": Engine.Pause(true); Engine.Tick(SettleFrames); break;
 				case "resume": Engine.Pause(false); Engine.Tick(SettleFrames); break;
 				case "quit": Engine.Quit(); return false;
-				default: m_Out.WriteLine("? commands: show, tap PATH, hold PATH [FRAMES], type PATH TEXT, swipe left|right|up|down, wait [FRAMES | SECONDSs], pause, resume, quit"); return true;
+				default: m_Out.WriteLine("? commands: show, tap PATH, hold PATH [FRAMES], drag PATH DX DY, type PATH TEXT, swipe left|right|up|down, wait [FRAMES | SECONDSs], pause, resume, quit"); return true;
 			}
 			PrintChanges();
 			return !Engine.QuitRequested;

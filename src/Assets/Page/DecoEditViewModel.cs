@@ -54,6 +54,7 @@ namespace Game.Room
 			editor.OnClickInverseButton += OnClickInverse;
 			editor.OnClickScaleButton += OnClickScale;
 			editor.OnClickRotateButton += OnClickRotate;
+			editor.DeleteJob += model.DeleteJob;
 			model.OnAddEdittingItem += OnAddeEdittingItem;
 		}
 
@@ -65,6 +66,7 @@ namespace Game.Room
 			editor.OnClickInverseButton			-= OnClickInverse;
 			editor.OnClickScaleButton			-= OnClickScale;
 			editor.OnClickRotateButton			-= OnClickRotate;
+			editor.DeleteJob					-= model.DeleteJob;
 			model.OnAddEdittingItem				-= OnAddeEdittingItem;
 		}
 

@@ -26,5 +26,6 @@ namespace Game.FurnitureShop
 		DecoEffect		= 18,
 		SystemWear		= 19,
 		SystemFavorite	= 20,
+		DecoWall		= 22,
 	}
 }

@@ -14,14 +14,12 @@ namespace Game.Room
 	[CreateAssetMenu(menuName = "ルームアイテムデータ作成/RoomCategoryData", fileName = "RoomCategoryData")]
 	public class RoomCategoryData : ScriptableObject
 	{
+		/// <summary>タブの見た目</summary>
 		[System.Serializable]
-		public class RoomFamily : ItemSelectionTabItem.IItem
+		public class RoomTab : ItemSelectionTabItem.IItem
 		{
 			public Sprite image;
 			public Sprite background;
-
-			// カテゴリに分けてる場所
-			public Category[] category;
 
 			public Sprite GetImage()
 			{
@@ -40,27 +38,17 @@ namespace Game.Room
 		}
 
 		[System.Serializable]
-		public class RoomCategory : ItemSelectionTabItem.IItem
+		public class RoomFamily : RoomTab
 		{
-			public Sprite image;
-			public Sprite background;
+			// カテゴリに分けてる場所
+			public Category[] category;
+		}
+
+		[System.Serializable]
+		public class RoomCategory : RoomTab
+		{
 			public Kind kind;
 			public List<RoomFamily> family;
-
-			public Sprite GetImage()
-			{
-				return image;
-			}
-
-			public Sprite GetBackGroundImage()
-			{
-				return background;
-			}
-
-			public GameObject GetTabPrefab()
-			{
-				return null;
-			}
 		}
 
 		public List<RoomCategory> categoryList = new List<RoomCategory>();

@@ -258,7 +258,7 @@ namespace Game.Room
         void SetStartPos(Vector3 targetPos)
         {
             var folPos = targetPos;
-            folPos = m_UICameraScr.CalcViewtoUIPosition(folPos);
+            folPos = m_UICameraScr.CalcViewtoUIPosition(folPos, true);
             folPos.z = 0;
 
             folPos -= m_ItemPosOffsetPos;

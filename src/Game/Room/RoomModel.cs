@@ -282,7 +282,8 @@ namespace Game.Room
 				editObject = null;
 			}
 
-			var code = oldcode ?? new FurnitureCodeItem { id = id, furniture_id = furniture.id, scale = 1 };
+			// a new decoration takes the middle of its three sizes (Utility.GetDecoScale)
+			var code = oldcode ?? new FurnitureCodeItem { id = id, furniture_id = furniture.id, scale = 2 };
 			CreateItem(code, decoId, (item) =>
 			{
 				if (edit && (item.kind == Kind.Room || item.kind == Kind.Deco))

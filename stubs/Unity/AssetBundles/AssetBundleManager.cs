@@ -13,7 +13,8 @@ namespace AssetBundles
 	/// <summary>
 	/// Initialize() makes the "AssetBundleManager" object (kept over scene loads), as the sample does. LoadAssetAsync gives:
 	/// art as a blank placeholder; a ScriptableObject blank, filled from the values file of its path under the bundles' root or else named after its type (an abstract type
-	/// takes its subclass of the same name without "Base", else the first by name); a prefab from the scene table under the
+	/// takes its subclass of the same name without "Base", else the first by name), its Unity object fields still null
+	/// given blanks named after the asset (see FillFields); a prefab from the scene table under the
 	/// bundle path (with or without its extension), else null. The same asset comes back on each load, until the next start.
 	/// </summary>
 	public class AssetBundleManager : MonoBehaviour
@@ -57,6 +58,7 @@ namespace AssetBundles
 				var asset = ScriptableObject.CreateInstance(concrete);
 				Engine.FillAsset(asset, ValuesPath(bundlePath));
 				asset.name = name;
+				FillFields(asset, name, 0);
 				return asset;
 			}
 			if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
@@ -65,6 +67,34 @@ namespace AssetBundles
 				return prefab == null ? null : Resources.Load(prefab, type);
 			}
 			return null;
+		}
+
+		/// <summary>
+		/// Gives each null Unity object field (not art) a blank named after the asset, as a scene build does: a component on
+		/// an object kept with the assets (its own fields filled so too, one level), or a data asset from its type's values file.
+		/// </summary>
+		static void FillFields(object target, string name, int depth)
+		{
+			foreach (var field in Serialization.SerializedFields(target.GetType()))
+			{
+				var type = field.FieldType;
+				if (!Serialization.IsUnityObject(type) || type.IsAbstract || Placeholder.IsArt(type) || field.GetValue(target) as Object) { continue; }
+				Object blank = null;
+				if (typeof(Component).IsAssignableFrom(type))
+				{
+					blank = new GameObject(name, null, Engine.AssetScene).AddComponent(type);
+				}
+				else if (typeof(ScriptableObject).IsAssignableFrom(type))
+				{
+					var asset = ScriptableObject.CreateInstance(type);
+					Engine.FillAsset(asset, null);
+					asset.name = name;
+					blank = asset;
+				}
+				if (blank == null) { continue; }
+				field.SetValue(target, blank);
+				if (depth == 0) { FillFields(blank, name, depth + 1); }
+			}
 		}
 
 		/// <summary>The asset's path under the bundles' root, without extension ("assets/assetbundles/audio/audioselist.asset": "audio/audioselist").</summary>

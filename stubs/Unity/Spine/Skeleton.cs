@@ -49,6 +49,7 @@ namespace Spine
 		{
 			this.data = data;
 			this.bone = bone;
+			attachment = data.m_SetupAttachment;
 			Skeleton = skeleton;
 			m_Color = new UnityEngine.Color(1f, 1f, 1f, data.A);
 		}

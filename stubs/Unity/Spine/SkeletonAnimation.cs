@@ -3,7 +3,8 @@ using UnityEngine;
 
 namespace Spine.Unity
 {
-	/// <summary>A skeleton built from skeletonDataAsset at Awake (or when first read); nothing is drawn.</summary>
+	/// <summary>A skeleton built from skeletonDataAsset at Awake (or when first read); nothing is drawn, though it has its MeshRenderer, as in Spine.</summary>
+	[RequireComponent(typeof(MeshRenderer))]
 	public class SkeletonRenderer : MonoBehaviour
 	{
 		public SkeletonDataAsset skeletonDataAsset;

@@ -51,6 +51,8 @@ namespace Spine
 	public class SlotData
 	{
 		public string name;
+		/// <summary>The attachment a slot of this data starts with.</summary>
+		internal Attachment m_SetupAttachment;
 
 		internal SlotData(string name) { this.name = name; }
 

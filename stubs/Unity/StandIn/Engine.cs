@@ -242,6 +242,9 @@ namespace UnityStandIn
 
 		internal static void SendMessage(MonoBehaviour target, string name, object value) { InvokeMethod(target, name, value); }
 
+		/// <summary>Whether the script has a message of that name taking one argument.</summary>
+		internal static bool HasMessage(MonoBehaviour target, string name) { return FindMethod(target.GetType(), name, 1) != null; }
+
 		static object DefaultOf(Type type) { return type.IsValueType ? Activator.CreateInstance(type) : null; }
 
 		internal static object Invoke(object target, MethodInfo method, object[] args)

@@ -36,6 +36,7 @@ namespace Game.Room
 			editor.OnClickCancelButton += OnClickCancel;
 			editor.OnClickDecisionButton += OnClickDecision;
 			editor.OnClickInverseButton += OnClickInverse;
+			editor.DeleteJob += model.DeleteJob;
 			model.OnAddEdittingItem += OnAddeEdittingItem;
 		}
 

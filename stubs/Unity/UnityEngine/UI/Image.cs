@@ -3,7 +3,8 @@ namespace UnityEngine.UI
 {
 	public class Image : Graphic
 	{
-		[SerializeField] Sprite m_Sprite;
+		/// <summary>Hidden so that a scene build leaves it null, as a new Image has no sprite.</summary>
+		[SerializeField, HideInInspector] Sprite m_Sprite;
 		[SerializeField] float m_FillAmount = 1f;
 
 		public Sprite sprite

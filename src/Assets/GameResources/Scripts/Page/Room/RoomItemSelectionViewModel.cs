@@ -269,7 +269,6 @@ namespace Game.Room
             if (m_NewFlagList.Count == 0)
             {
                 base.HideComplete();
-                base.GotoBack();
                 return;
             }
 
@@ -286,7 +285,6 @@ namespace Game.Room
                 (status) =>
             {
                 base.HideComplete();
-                base.GotoBack();
             });
         }
 
