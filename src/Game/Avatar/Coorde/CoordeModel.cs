@@ -110,7 +110,7 @@ namespace Game.Avatar.Coorde
         {
             get
             {
-                return initedFirst == initedSecond? true : false;
+                return initedFirst && initedSecond;
             }
         }
 
@@ -184,7 +184,7 @@ namespace Game.Avatar.Coorde
                     {
                         UpdateAvatarInventory(coordeData, BodyId);
                         SendBodySave(bytes,()=> 
-                            SendCoordeImage(BodyId, slotId,coordeimage,()=>
+                            SendCoordeImage(BodyId, SlotId,coordeimage,()=>
                             {
                                 // 最後にbodylistを更新する
                                 UpdateBodyList(action);

@@ -54,6 +54,7 @@ namespace Master.Item {
                 for( int i=0, length=data.data.item_mast.Length ; i<length ; ++i ) {
                     dict.Add( data.data.item_mast[i].item_id ,data.data.item_mast[i]);
                 }
+                AvatarIndexEnd();
             }, true, false);
         }
 
