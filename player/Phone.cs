@@ -131,7 +131,7 @@ namespace Player
 			{
 				case "show": PrintScreen(); return true;
 				case "wait": Wait(words.Length > 1 ? words[1] : SettleFrames.ToString()); break;
-				case "tap": Touch(words, go => Pointer.Tap(go)); break;
+				case "tap": Touch(words, go => Pointer.Tap(go) || TapWorld(go)); break;
 				case "hold":
 					Touch(words, go =>
 					{
@@ -167,6 +167,15 @@ namespace Player
 				Engine.Tick();
 				System.Threading.Thread.Sleep(TimeSpan.FromSeconds(Engine.FrameStep));
 			}
+		}
+
+		/// <summary>A tap on an object of the world (one with a 2D collider, seen by the main camera): the EasyTouch tap at its place.</summary>
+		static bool TapWorld(GameObject go)
+		{
+			var collider = go.GetComponent<Collider2D>();
+			if (collider == null || Camera.main == null) { return false; }
+			Gestures.Tap(Camera.main.WorldToScreenPoint(collider.bounds.center), go);
+			return true;
 		}
 
 		void Touch(string[] words, Func<GameObject, bool> touch)

@@ -13,7 +13,7 @@ namespace AssetBundles
 	/// <summary>
 	/// Initialize() makes the "AssetBundleManager" object (kept over scene loads), as the sample does. LoadAssetAsync gives:
 	/// art as a blank placeholder; a ScriptableObject blank, filled from the values file of its path under the bundles' root or else named after its type (an abstract type
-	/// takes its subclass of the same name without "Base", else the first by name); a prefab from the scene table under the
+	/// takes its subclass of the same name without "Base", else the first by name), its null asset fields given blank assets; a prefab from the scene table under the
 	/// bundle path (with or without its extension), else null. The same asset comes back on each load, until the next start.
 	/// </summary>
 	public class AssetBundleManager : MonoBehaviour
@@ -57,6 +57,7 @@ namespace AssetBundles
 				var asset = ScriptableObject.CreateInstance(concrete);
 				Engine.FillAsset(asset, ValuesPath(bundlePath));
 				asset.name = name;
+				FillBlankAssets(asset);
 				return asset;
 			}
 			if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
@@ -65,6 +66,18 @@ namespace AssetBundles
 				return prefab == null ? null : Resources.Load(prefab, type);
 			}
 			return null;
+		}
+
+		/// <summary>Each serialized field of the asset holding another asset (as a part's SkeletonDataAsset) and still null gets a blank one.</summary>
+		static void FillBlankAssets(ScriptableObject asset)
+		{
+			foreach (var field in Serialization.SerializedFields(asset.GetType()))
+			{
+				if (!typeof(ScriptableObject).IsAssignableFrom(field.FieldType) || field.FieldType.IsAbstract || field.GetValue(asset) as Object) { continue; }
+				var blank = ScriptableObject.CreateInstance(field.FieldType);
+				Engine.FillAsset(blank, null);
+				field.SetValue(asset, blank);
+			}
 		}
 
 		/// <summary>The asset's path under the bundles' root, without extension ("assets/assetbundles/audio/audioselist.asset": "audio/audioselist").</summary>
