@@ -14,7 +14,7 @@ namespace UnityStandIn
 	/// The scene table: { "build": [scene names in build order], "scenes": { name: [root nodes] }, "prefabs": { Resources path: node } }.
 	/// A node: { "name", "active" (default true), "tag", "components": [ "Type" or { "$type": "Type", field: value ... } ], "children": [nodes] }.
 	/// Field values follow JsonUtility's rules; a Unity object field takes "@Root/Child/..." (optionally ":Type"), or an inline
-	/// { "$type": ..., fields } made on the same object; a UnityEvent takes [ { "target": "@path", "method": "Name", "arg": value } ].
+	/// { "$type": ..., fields } made on the same object (a ScriptableObject type: an asset of its own); a UnityEvent takes [ { "target": "@path", "method": "Name", "arg": value } ].
 	/// After the values, each serialized Unity object field still null gets a blank object (a child named after the field).
 	/// </summary>
 	internal sealed class SceneTable
@@ -116,6 +116,13 @@ namespace UnityStandIn
 
 			public Object CreateInline(JObject spec, Type type)
 			{
+				var assetType = Engine.FindType((string)spec["$type"]);
+				if (assetType != null && typeof(ScriptableObject).IsAssignableFrom(assetType))
+				{
+					var asset = ScriptableObject.CreateInstance(assetType);
+					Serialization.Populate(asset, new JObject(spec.Properties().Where(p => p.Name != "$type")), this);
+					return asset;
+				}
 				var go = m_Owner.gameObject;
 				var component = AddComponent(go, spec);
 				var owner = m_Owner;
