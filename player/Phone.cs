@@ -8,6 +8,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityStandIn;
 using HedgehogTeam.EasyTouch;
+using Spine.Unity;
 
 namespace Player
 {
@@ -20,6 +21,12 @@ namespace Player
 		readonly GameServer.Server m_Server;
 		readonly TextWriter m_Out;
 		List<string> m_Shown = new List<string>();
+
+		/// <summary>The name of the blank sprite a scene build gives an Image that the table gives none (named after its field).</summary>
+		const string BlankSprite = "m_Sprite";
+
+		/// <summary>The skeleton tracks that the screen lists.</summary>
+		const int SpineTracks = 16;
 
 		/// <summary>Frames ticked after each touch, before the screen is read again.</summary>
 		public int SettleFrames = 30;
@@ -55,7 +62,7 @@ namespace Player
 		}
 
 		#region Screen
-		/// <summary>What is shown: each active text, button, toggle and input, by path.</summary>
+		/// <summary>What is shown: each active text, button, toggle and input, named image and skeleton's animations, by path.</summary>
 		public List<string> Screen()
 		{
 			var lines = new List<string>();
@@ -68,9 +75,23 @@ namespace Player
 					else if (c is Button) { lines.Add(pair.Key + "  [button]"); }
 					else if (c is Toggle) { lines.Add(pair.Key + "  [toggle " + (((Toggle)c).isOn ? "on" : "off") + "]"); }
 					else if (c is InputField) { lines.Add(pair.Key + "  [input \"" + ((InputField)c).text + "\"]"); }
+					else if (c is Image && ((Image)c).sprite != null && ((Image)c).sprite.name != BlankSprite) { lines.Add(pair.Key + "  [image " + ((Image)c).sprite.name + "]"); }
+					else if (c is SkeletonAnimation && Animations(((SkeletonAnimation)c).state) != "") { lines.Add(pair.Key + "  [spine " + Animations(((SkeletonAnimation)c).state) + "]"); }
 				}
 			}
 			return lines;
+		}
+
+		/// <summary>The animations playing on a skeleton's tracks, by track.</summary>
+		static string Animations(Spine.AnimationState state)
+		{
+			var names = new List<string>();
+			for (int track = 0; state != null && track < SpineTracks; track++)
+			{
+				var entry = state.GetCurrent(track);
+				if (entry != null) { names.Add(entry.animation.name); }
+			}
+			return string.Join(", ", names);
 		}
 
 		/// <summary>The active objects by path; a name that stands twice under one parent takes [n].</summary>
@@ -131,7 +152,7 @@ namespace Player
 			{
 				case "show": PrintScreen(); return true;
 				case "wait": Wait(words.Length > 1 ? words[1] : SettleFrames.ToString()); break;
-				case "tap": Touch(words, go => Pointer.Tap(go)); break;
+				case "tap": Touch(words, go => Pointer.Tap(go) || TapWorld(go)); break;
 				case "hold":
 					Touch(words, go =>
 					{
@@ -167,6 +188,20 @@ namespace Player
 				Engine.Tick();
 				System.Threading.Thread.Sleep(TimeSpan.FromSeconds(Engine.FrameStep));
 			}
+		}
+
+		/// <summary>A tap that no UI takes: an EasyTouch tap where the screen shows the object (a world object through the main camera).</summary>
+		static bool TapWorld(GameObject go)
+		{
+			if (go.transform is RectTransform)
+			{
+				var canvas = go.GetComponentInParent<Canvas>();
+				Gestures.Tap(RectTransformUtility.WorldToScreenPoint(canvas != null ? canvas.worldCamera : null, go.transform.position), go);
+				return true;
+			}
+			if (Camera.main == null) { return false; }
+			Gestures.Tap(Camera.main.WorldToScreenPoint(go.transform.position), go);
+			return true;
 		}
 
 		void Touch(string[] words, Func<GameObject, bool> touch)

@@ -133,11 +133,13 @@ namespace UnityStandIn
 				{
 					var spec = (JObject)call;
 					var target = resolver?.Resolve((string)spec["target"], typeof(Object));
+					var argument = spec["arg"];
 					unityEvent.m_PersistentCalls.Add(new UnityEventBase.PersistentCall
 					{
 						target = target,
 						methodName = (string)spec["method"],
-						argument = spec["arg"],
+						argument = argument,
+						objectArgument = argument != null && argument.Type == JTokenType.String && ((string)argument).StartsWith("@") ? resolver?.Resolve((string)argument, typeof(GameObject)) : null,
 						resolver = resolver,
 					});
 				}
@@ -259,12 +261,13 @@ namespace UnityStandIn
 				var copy = (UnityEventBase)Create(value.GetType());
 				foreach (var call in unityEvent.m_PersistentCalls)
 				{
-					Object target;
+					Object target, objectArgument;
 					copy.m_PersistentCalls.Add(new UnityEventBase.PersistentCall
 					{
 						target = call.target is object && map.TryGetValue(call.target, out target) ? target : call.target,
 						methodName = call.methodName,
 						argument = call.argument,
+						objectArgument = call.objectArgument is object && map.TryGetValue(call.objectArgument, out objectArgument) ? objectArgument : call.objectArgument,
 						resolver = call.resolver,
 					});
 				}

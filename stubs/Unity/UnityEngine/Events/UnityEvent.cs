@@ -22,6 +22,8 @@ namespace UnityEngine.Events
 			public Object target;
 			public string methodName;
 			public JToken argument;
+			/// <summary>The object an "@path" argument names, taken when the scene is built (a copy's points into the copy).</summary>
+			public Object objectArgument;
 			internal IReferenceResolver resolver;
 
 			public void Invoke(object[] eventArgs)
@@ -30,7 +32,12 @@ namespace UnityEngine.Events
 				var methods = target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).Where(m => m.Name == methodName).ToArray();
 				MethodInfo method;
 				object[] args;
-				if (argument != null)
+				if (objectArgument is object)
+				{
+					method = methods.FirstOrDefault(m => m.GetParameters().Length == 1);
+					args = method == null ? null : new[] { ObjectArgument(method.GetParameters()[0].ParameterType) };
+				}
+				else if (argument != null)
 				{
 					method = methods.FirstOrDefault(m => m.GetParameters().Length == 1);
 					args = method == null ? null : new[] { Serialization.Convert(argument, method.GetParameters()[0].ParameterType, null, resolver, 0) };
@@ -46,6 +53,14 @@ namespace UnityEngine.Events
 					return;
 				}
 				Engine.Invoke(target, method, args);
+			}
+
+			/// <summary>The object argument as the parameter takes it: itself, its GameObject or a component of that.</summary>
+			object ObjectArgument(Type type)
+			{
+				if (type.IsInstanceOfType(objectArgument)) { return objectArgument; }
+				var go = objectArgument as GameObject ?? ((Component)objectArgument).gameObject;
+				return type == typeof(GameObject) ? go : (object)go.GetComponent(type);
 			}
 		}
 
