@@ -31,7 +31,8 @@ namespace Player
 		/// <summary>Frames ticked after each touch, before the screen is read again.</summary>
 		public int SettleFrames = 30;
 
-		/// <summary>Boots the first scene of the table, or the scene named (a debug boot, as DebugTitle is).</summary>
+		/// <summary>Boots the first scene of the table, or the scene named (a debug boot, as DebugTitle is); names after a comma
+		/// are loaded over it, additively (as the game loads the DebugWindow).</summary>
 		public Phone(string root, string storage, string serverData, TextWriter output, string scene = null)
 		{
 			m_Out = output;
@@ -40,7 +41,10 @@ namespace Player
 			Environment.SetEnvironmentVariable("STANDIN_HOSTS", string.Join(";", s_Hosts.Select(h => h + "=" + m_Server.Url)));
 			Engine.LogReceived += OnLog;
 			Engine.Start(Path.Combine(root, "src", "Resources"), storage, scene == null);
-			if (scene != null) { UnityEngine.SceneManagement.SceneManager.LoadScene(scene); }
+			if (scene == null) { return; }
+			var names = scene.Split(',');
+			UnityEngine.SceneManagement.SceneManager.LoadScene(names[0]);
+			foreach (var name in names.Skip(1)) { UnityEngine.SceneManagement.SceneManager.LoadScene(name, UnityEngine.SceneManagement.LoadSceneMode.Additive); }
 		}
 
 		void OnLog(LogEntry entry)

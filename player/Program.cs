@@ -8,7 +8,7 @@ namespace Player
 	{
 		const string Usage = "options: --data DIR (the phone's storage; default: a kept folder, made from player/phone the first time), "
 			+ "--new (an empty storage: a first run), --server-data DIR (default stubs/GameServer/data), --commands FILE (else the console), "
-			+ "--scene NAME (boot that scene instead of the first, e.g. DebugTitle)";
+			+ "--scene NAME[,NAME...] (boot that scene instead of the first, e.g. DebugTitle; the names after it are loaded over it, e.g. DebugTitle,DebugWindow)";
 
 		public static int Main(string[] args)
 		{

@@ -12,6 +12,7 @@ namespace GameSystem.NetWork
 	/// 通信管理.
 	/// Sends the game's requests (a POST of the form) and hands the answer on; busy while any is under way.
 	/// A request that cannot reach the server opens the retry dialog; the requests wait until it is answered, then go again.
+	/// Each answer is logged with its request, for the debug window.
 	/// </summary>
 	public class HttpManager : SingletonMonoBehaviour<HttpManager>
 	{
@@ -52,6 +53,8 @@ namespace GameSystem.NetWork
 					}
 
 					s_RequestCount--;
+					// 通信ログ (the debug window's log list shows it)
+					UnityEngine.Debug.Log(url + " " + System.Text.Encoding.UTF8.GetString(form.data) + "\n" + (request.isHttpError ? request.error : request.downloadHandler.text));
 					callback(request.isHttpError ? null : request.downloadHandler);
 					yield break;
 				}

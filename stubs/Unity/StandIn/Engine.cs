@@ -34,7 +34,8 @@ namespace UnityStandIn
 
 	/// <summary>
 	/// The frame loop. Start() points it at the game's Resources folder (the scene table and asset values) and at a
-	/// folder for PlayerPrefs and persistentDataPath; Tick() runs frames. Each frame: Start, Update, coroutines, Invoke,
+	/// folder for PlayerPrefs and persistentDataPath; Tick() runs frames. Each frame: Start, FixedUpdate (once: the physics
+	/// step is the frame's), Update, coroutines, Invoke,
 	/// LateUpdate, end-of-frame coroutines, Destroy, then the scene loads asked for in it. Time advances a fixed step a frame.
 	/// </summary>
 	public static class Engine
@@ -72,9 +73,16 @@ namespace UnityStandIn
 		static readonly Dictionary<string, object> s_Resources = new Dictionary<string, object>();
 
 		#region Start
-		/// <summary>Clears every object and starts again at frame 0 with the given folders; loads the first scene of the table when asked.</summary>
+		/// <summary>Clears every object (what is still held of them reads as destroyed) and starts again at frame 0 with the given
+		/// folders; loads the first scene of the table when asked.</summary>
 		public static void Start(string resourcesFolder, string dataFolder, bool loadFirstScene = false)
 		{
+			var held = DontDestroyScene == null ? new GameObject[0] : LiveRoots().Concat(AssetScene.roots).SelectMany(r => r.SelfAndDescendants(true)).ToArray();
+			foreach (var go in held)
+			{
+				foreach (var component in go.m_Components) { component.m_Destroyed = true; }
+				go.m_Destroyed = true;
+			}
 			s_Behaviours.Clear();
 			s_Coroutines.Clear();
 			s_Invokes.Clear();
@@ -129,6 +137,10 @@ namespace UnityStandIn
 		static void RunFrame()
 		{
 			RunStarts();
+			foreach (var b in s_Behaviours.ToArray())
+			{
+				if (b.m_Started && b.m_OnEnableCalled && !b.m_Destroyed) { Call(b, "FixedUpdate"); }
+			}
 			foreach (var b in s_Behaviours.ToArray())
 			{
 				if (b.m_Started && b.m_OnEnableCalled && !b.m_Destroyed) { Call(b, "Update"); }
@@ -268,6 +280,7 @@ namespace UnityStandIn
 			Logs.Add(entry);
 			if (Logs.Count > 5000) { Logs.RemoveRange(0, 1000); }
 			LogReceived?.Invoke(entry);
+			Application.RaiseLogMessage(entry);
 		}
 		#endregion
 

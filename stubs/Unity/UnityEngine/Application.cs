@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Application: the phone the game runs on (Android), its data folder and its quit.
+// Stand-in for UnityEngine.Application: the phone the game runs on (Android), its data folder, its log and its quit.
 using UnityStandIn;
 
 namespace UnityEngine
@@ -15,6 +15,15 @@ namespace UnityEngine
 
 	public static class Application
 	{
+		public delegate void LogCallback(string condition, string stackTrace, LogType type);
+
+		/// <summary>Each message written through UnityEngine.Debug (and each exception the engine logs), as it is written.</summary>
+		public static event LogCallback logMessageReceived;
+
+		static Application() { Engine.Resetting += () => logMessageReceived = null; }
+
+		internal static void RaiseLogMessage(LogEntry entry) { logMessageReceived?.Invoke(entry.message, entry.stackTrace, entry.type); }
+
 		public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
 
 		public static string persistentDataPath { get { return Engine.DataFolder; } }

@@ -158,6 +158,7 @@ namespace GameSystem.Debugger
             m_DebugTopButton.SetActive(false);
             EasyTouch.On_SwipeStart += OnSwipeStart;
             EasyTouch.On_SwipeEnd += OnSwipeEnd;
+            Application.logMessageReceived += (log, stackTrace, logType) => OnLogAdded(logType, log);
         }
 
         void OnDestroy()

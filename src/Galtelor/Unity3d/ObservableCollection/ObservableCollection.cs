@@ -1,0 +1,46 @@
+using System;
+using System.Collections.ObjectModel;
+
+namespace Galtelor.Unity3d.ObservableCollection
+{
+    /// <summary>
+    /// A list that raises CollectionChanged on each add, insert, remove, replace and clear (a data source for InfiniteScroll).
+    /// </summary>
+    public class ObservableCollection<T> : Collection<T>, INotifyCollectionChanged
+    {
+        public event EventHandler<NotifyCollectionChangedEventArgs> CollectionChanged;
+
+        protected override void InsertItem(int index, T item)
+        {
+            base.InsertItem(index, item);
+            OnCollectionChanged();
+        }
+
+        protected override void RemoveItem(int index)
+        {
+            base.RemoveItem(index);
+            OnCollectionChanged();
+        }
+
+        protected override void SetItem(int index, T item)
+        {
+            base.SetItem(index, item);
+            OnCollectionChanged();
+        }
+
+        protected override void ClearItems()
+        {
+            base.ClearItems();
+            OnCollectionChanged();
+        }
+
+        protected virtual void OnCollectionChanged()
+        {
+            var handler = CollectionChanged;
+            if (handler != null)
+            {
+                handler(this, new NotifyCollectionChangedEventArgs());
+            }
+        }
+    }
+}
