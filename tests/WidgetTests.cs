@@ -271,6 +271,7 @@ namespace Tests
 			popup.SetActive(false);
 			var control = popup.AddComponent<inputControl>();
 			var panel = new GameObject("Panel");
+			panel.SetActive(false);
 			var field = new GameObject("Name", typeof(InputField), typeof(ValidateInputText)).GetComponent<InputField>();
 			Set(control, "m_InputGameObject", panel);
 			Set(control, "m_MessageText", new GameObject("Message").AddComponent<Text>());

@@ -35,8 +35,8 @@ namespace UnityStandIn
 	/// <summary>
 	/// The frame loop. Start() points it at the game's Resources folder (the scene table and asset values) and at a
 	/// folder for PlayerPrefs and persistentDataPath; Tick() runs frames. Each frame: Start, FixedUpdate (once: the physics
-	/// step is the frame's), Update, coroutines, Invoke,
-	/// LateUpdate, end-of-frame coroutines, Destroy, then the scene loads asked for in it. Time advances a fixed step a frame.
+	/// step is the frame's), Update, coroutines, Invoke, LateUpdate, end-of-frame coroutines, Destroy, then the scene loads
+	/// asked for in it. Time advances a fixed step a frame.
 	/// </summary>
 	public static class Engine
 	{

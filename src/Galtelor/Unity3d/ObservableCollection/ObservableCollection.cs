@@ -34,7 +34,7 @@ namespace Galtelor.Unity3d.ObservableCollection
             OnCollectionChanged();
         }
 
-        protected virtual void OnCollectionChanged()
+        void OnCollectionChanged()
         {
             var handler = CollectionChanged;
             if (handler != null)
