@@ -2,6 +2,7 @@
 // scene on the Unity stand-in and ticks frames; its commands stand in for the screen and the touches.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -66,7 +67,7 @@ namespace Player
 		}
 
 		#region Screen
-		/// <summary>What is shown: each active text, button, toggle and input, named image and skeleton's animations, by path.</summary>
+		/// <summary>What is shown: each active text, button, toggle, input and slider, named image and skeleton's animations, by path.</summary>
 		public List<string> Screen()
 		{
 			var lines = new List<string>();
@@ -81,6 +82,7 @@ namespace Player
 					else if (c is InputField) { lines.Add(pair.Key + "  [input \"" + ((InputField)c).text + "\"]"); }
 					else if (c is Image && ((Image)c).sprite != null && ((Image)c).sprite.name != BlankSprite) { lines.Add(pair.Key + "  [image " + ((Image)c).sprite.name + "]"); }
 					else if (c is SkeletonAnimation && Animations(((SkeletonAnimation)c).state) != "") { lines.Add(pair.Key + "  [spine " + Animations(((SkeletonAnimation)c).state) + "]"); }
+					else if (c is Slider) { lines.Add(pair.Key + "  [slider " + ((Slider)c).value.ToString("0.##", CultureInfo.InvariantCulture) + "]"); }
 				}
 			}
 			return lines;
@@ -168,6 +170,9 @@ namespace Player
 				case "type":
 					Touch(words, go => go.GetComponent<InputField>() != null && Pointer.Type(go.GetComponent<InputField>(), words.Length > 2 ? words[2] : ""));
 					break;
+				case "slide":
+					Touch(words, go => Pointer.Slide(go.GetComponent<Slider>(), words.Length > 2 ? float.Parse(words[2], CultureInfo.InvariantCulture) : 0f));
+					break;
 				case "swipe":
 					Gestures.Swipe((EasyTouch.SwipeDirection)Enum.Parse(typeof(EasyTouch.SwipeDirection), words[1], true));
 					Engine.Tick(SettleFrames);
@@ -175,7 +180,7 @@ namespace Player
 				case "pause": Engine.Pause(true); Engine.Tick(SettleFrames); break;
 				case "resume": Engine.Pause(false); Engine.Tick(SettleFrames); break;
 				case "quit": Engine.Quit(); return false;
-				default: m_Out.WriteLine("? commands: show, tap PATH, hold PATH [FRAMES], type PATH TEXT, swipe left|right|up|down, wait [FRAMES | SECONDSs], pause, resume, quit"); return true;
+				default: m_Out.WriteLine("? commands: show, tap PATH, hold PATH [FRAMES], type PATH TEXT, slide PATH VALUE, swipe left|right|up|down, wait [FRAMES | SECONDSs], pause, resume, quit"); return true;
 			}
 			PrintChanges();
 			return !Engine.QuitRequested;

@@ -89,6 +89,14 @@ namespace UnityStandIn
 			return true;
 		}
 
+		/// <summary>Moves a slider's handle to a value (kept in its range): onValueChanged tells the change.</summary>
+		public static bool Slide(Slider slider, float value)
+		{
+			if (slider == null || !Touchable(slider.gameObject) || !slider.IsActive() || !slider.IsInteractable()) { return false; }
+			slider.value = value;
+			return true;
+		}
+
 		/// <summary>Alive, shown, and under no CanvasGroup that lets touches through or refuses them.</summary>
 		static bool Touchable(GameObject target)
 		{

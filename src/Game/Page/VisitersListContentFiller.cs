@@ -1,0 +1,11 @@
+using GameSystem.UI;
+
+namespace Game.Page
+{
+	/// <summary>
+	/// 足跡リストのコンテンツフィラー.
+	/// </summary>
+	public class VisitersListContentFiller : ListContentFiller<VisitersListItem, FootstampData.Footstamp>
+	{
+	}
+}
