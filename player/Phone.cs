@@ -170,6 +170,9 @@ namespace Player
 				case "type":
 					Touch(words, go => go.GetComponent<InputField>() != null && Pointer.Type(go.GetComponent<InputField>(), words.Length > 2 ? words[2] : ""));
 					break;
+				case "drag":
+					Touch(words, go => words.Length > 2 && Pointer.Drag(go, Vector(words[2])));
+					break;
 				case "slide":
 					Touch(words, go => Pointer.Slide(go.GetComponent<Slider>(), words.Length > 2 ? float.Parse(words[2], CultureInfo.InvariantCulture) : 0f));
 					break;
@@ -180,7 +183,7 @@ namespace Player
 				case "pause": Engine.Pause(true); Engine.Tick(SettleFrames); break;
 				case "resume": Engine.Pause(false); Engine.Tick(SettleFrames); break;
 				case "quit": Engine.Quit(); return false;
-				default: m_Out.WriteLine("? commands: show, tap PATH, hold PATH [FRAMES], type PATH TEXT, slide PATH VALUE, swipe left|right|up|down, wait [FRAMES | SECONDSs], pause, resume, quit"); return true;
+				default: m_Out.WriteLine("? commands: show, tap PATH, hold PATH [FRAMES], type PATH TEXT, slide PATH VALUE, drag PATH DX,DY, swipe left|right|up|down, wait [FRAMES | SECONDSs], pause, resume, quit"); return true;
 			}
 			PrintChanges();
 			return !Engine.QuitRequested;
@@ -211,6 +214,13 @@ namespace Player
 			if (Camera.main == null) { return false; }
 			Gestures.Tap(Camera.main.WorldToScreenPoint(go.transform.position), go);
 			return true;
+		}
+
+		/// <summary>"DX,DY": a move on the screen, in pixels, y up.</summary>
+		static Vector2 Vector(string text)
+		{
+			var parts = text.Split(',');
+			return new Vector2(float.Parse(parts[0], CultureInfo.InvariantCulture), parts.Length > 1 ? float.Parse(parts[1], CultureInfo.InvariantCulture) : 0f);
 		}
 
 		void Touch(string[] words, Func<GameObject, bool> touch)

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 /// <summary>
@@ -80,6 +81,15 @@ public class ListScrollRect : ScrollRect
 		m_Items.Clear();
 		m_ItemTypes.Clear();
 
+		FillContent();
+	}
+
+	/// <summary>
+	/// The content has been dragged: the rows that scrolled into view are asked for again (the filler loads its next page at the last one)
+	/// </summary>
+	public override void OnEndDrag(PointerEventData eventData)
+	{
+		base.OnEndDrag(eventData);
 		FillContent();
 	}
 

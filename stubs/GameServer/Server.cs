@@ -9,7 +9,7 @@ namespace GameServer
 {
 	/// <summary>
 	/// A plain HTTP server on 127.0.0.1 that answers any GET or POST with the JSON file found under the
-	/// data folder for the request path, or 404. It keeps no game rules and no state.
+	/// data folder for the request path (or for the path and one of its form fields), or 404. It keeps no game rules and no state.
 	/// </summary>
 	public sealed class Server : IDisposable
 	{
@@ -95,8 +95,8 @@ namespace GameServer
 			HttpListenerResponse response = context.Response;
 			try
 			{
-				context.Request.InputStream.CopyTo(Stream.Null);
-				string file = FindFile(context.Request.RawUrl);
+				string form = new StreamReader(context.Request.InputStream).ReadToEnd();
+				string file = FindFile(context.Request.RawUrl, form);
 				if (file == null)
 				{
 					response.StatusCode = 404;
@@ -118,8 +118,12 @@ namespace GameServer
 			try { response.Close(); } catch (Exception) { }
 		}
 
-		/// <summary>The file for a request path: the path under the data folder, then without its first segment, and so on.</summary>
-		private string FindFile(string rawUrl)
+		/// <summary>
+		/// The file for a request path: the path under the data folder, then without its first segment, and so on. A file
+		/// named after the path and one of the request's form fields ("friend/getfriendlist.page=2.json" for page=2) answers
+		/// before the path's own file, so that one API can answer each page or each id with its own file.
+		/// </summary>
+		private string FindFile(string rawUrl, string form)
 		{
 			string path = rawUrl ?? "";
 			int query = path.IndexOfAny(new[] { '?', '#' });
@@ -135,6 +139,15 @@ namespace GameServer
 			for (int first = 0; first < segments.Length; first++)
 			{
 				string file = Path.Combine(m_dataFolder, string.Join(Path.DirectorySeparatorChar, segments, first, segments.Length - first));
+				foreach (string field in form.Split('&', StringSplitOptions.RemoveEmptyEntries))
+				{
+					string pair = Uri.UnescapeDataString(field.Replace('+', ' '));
+					string variant = Path.ChangeExtension(file, null) + "." + pair + Path.GetExtension(file);
+					if (pair.IndexOfAny(new[] { '/', '\\' }) < 0 && File.Exists(variant))
+					{
+						return variant;
+					}
+				}
 				if (File.Exists(file))
 				{
 					return file;

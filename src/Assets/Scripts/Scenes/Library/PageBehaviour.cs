@@ -169,7 +169,7 @@ namespace Game.Page
             {
                 if (m_PageType == PageType.Screen)
                 {
-                    if (scene.oldScene)
+                    if (scene.oldScene && scene.oldScene.sceneBehaviour)
                     {
                         scene.oldScene.sceneBehaviour.SetActive(true);
                     }
