@@ -2,6 +2,7 @@
 // scene on the Unity stand-in and ticks frames; its commands stand in for the screen and the touches.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -31,7 +32,8 @@ namespace Player
 		/// <summary>Frames ticked after each touch, before the screen is read again.</summary>
 		public int SettleFrames = 30;
 
-		/// <summary>Boots the first scene of the table, or the scene named (a debug boot, as DebugTitle is).</summary>
+		/// <summary>Boots the first scene of the table, or the scene named (a debug boot, as DebugTitle is); names after a comma
+		/// are loaded over it, additively (as the game loads the DebugWindow).</summary>
 		public Phone(string root, string storage, string serverData, TextWriter output, string scene = null)
 		{
 			m_Out = output;
@@ -40,7 +42,10 @@ namespace Player
 			Environment.SetEnvironmentVariable("STANDIN_HOSTS", string.Join(";", s_Hosts.Select(h => h + "=" + m_Server.Url)));
 			Engine.LogReceived += OnLog;
 			Engine.Start(Path.Combine(root, "src", "Resources"), storage, scene == null);
-			if (scene != null) { UnityEngine.SceneManagement.SceneManager.LoadScene(scene); }
+			if (scene == null) { return; }
+			var names = scene.Split(',');
+			UnityEngine.SceneManagement.SceneManager.LoadScene(names[0]);
+			foreach (var name in names.Skip(1)) { UnityEngine.SceneManagement.SceneManager.LoadScene(name, UnityEngine.SceneManagement.LoadSceneMode.Additive); }
 		}
 
 		void OnLog(LogEntry entry)
@@ -62,7 +67,7 @@ namespace Player
 		}
 
 		#region Screen
-		/// <summary>What is shown: each active text, button, toggle and input, named image and skeleton's animations, by path.</summary>
+		/// <summary>What is shown: each active text, button, toggle, input and slider, named image and skeleton's animations, by path.</summary>
 		public List<string> Screen()
 		{
 			var lines = new List<string>();
@@ -77,6 +82,7 @@ namespace Player
 					else if (c is InputField) { lines.Add(pair.Key + "  [input \"" + ((InputField)c).text + "\"]"); }
 					else if (c is Image && ((Image)c).sprite != null && ((Image)c).sprite.name != BlankSprite) { lines.Add(pair.Key + "  [image " + ((Image)c).sprite.name + "]"); }
 					else if (c is SkeletonAnimation && Animations(((SkeletonAnimation)c).state) != "") { lines.Add(pair.Key + "  [spine " + Animations(((SkeletonAnimation)c).state) + "]"); }
+					else if (c is Slider) { lines.Add(pair.Key + "  [slider " + ((Slider)c).value.ToString("0.##", CultureInfo.InvariantCulture) + "]"); }
 				}
 			}
 			return lines;
@@ -164,6 +170,12 @@ namespace Player
 				case "type":
 					Touch(words, go => go.GetComponent<InputField>() != null && Pointer.Type(go.GetComponent<InputField>(), words.Length > 2 ? words[2] : ""));
 					break;
+				case "drag":
+					Touch(words, go => words.Length > 2 && Pointer.Drag(go, Vector(words[2])));
+					break;
+				case "slide":
+					Touch(words, go => Pointer.Slide(go.GetComponent<Slider>(), words.Length > 2 ? float.Parse(words[2], CultureInfo.InvariantCulture) : 0f));
+					break;
 				case "swipe":
 					Gestures.Swipe((EasyTouch.SwipeDirection)Enum.Parse(typeof(EasyTouch.SwipeDirection), words[1], true));
 					Engine.Tick(SettleFrames);
@@ -171,7 +183,7 @@ namespace Player
 				case "pause": Engine.Pause(true); Engine.Tick(SettleFrames); break;
 				case "resume": Engine.Pause(false); Engine.Tick(SettleFrames); break;
 				case "quit": Engine.Quit(); return false;
-				default: m_Out.WriteLine("? commands: show, tap PATH, hold PATH [FRAMES], type PATH TEXT, swipe left|right|up|down, wait [FRAMES | SECONDSs], pause, resume, quit"); return true;
+				default: m_Out.WriteLine("? commands: show, tap PATH, hold PATH [FRAMES], type PATH TEXT, slide PATH VALUE, drag PATH DX,DY, swipe left|right|up|down, wait [FRAMES | SECONDSs], pause, resume, quit"); return true;
 			}
 			PrintChanges();
 			return !Engine.QuitRequested;
@@ -203,6 +215,13 @@ namespace Player
 			var collider = go.GetComponent<Collider2D>();
 			Gestures.Tap(Camera.main.WorldToScreenPoint(collider != null ? collider.bounds.center : go.transform.position), go);
 			return true;
+		}
+
+		/// <summary>"DX,DY": a move on the screen, in pixels, y up.</summary>
+		static Vector2 Vector(string text)
+		{
+			var parts = text.Split(',');
+			return new Vector2(float.Parse(parts[0], CultureInfo.InvariantCulture), parts.Length > 1 ? float.Parse(parts[1], CultureInfo.InvariantCulture) : 0f);
 		}
 
 		void Touch(string[] words, Func<GameObject, bool> touch)

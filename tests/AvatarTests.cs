@@ -63,9 +63,9 @@ namespace Tests
 				"type ModelChange/Email2 pico@example.jp", "tap ModelChange/Send", "tap DialogBox/OK", "tap Option/Close",
 				"tap Title/ModelChange", "tap ModelChangeStart/Send", "tap DialogBox/OK", "type ModelChangeStart/Code 482913", "tap ModelChangeStart/Send", "tap DialogBox/OK"));
 
-			Assert.Contains("/DialogBox/Message  \"確認用のメールアドレスを入力してください。\"", output);
+			Assert.Contains("/DialogBox/Message  \"確認のため、もう一度メールアドレスを入力してください。\"", output);
 			Assert.Contains("/DialogBox/Message  \"メールアドレスが一致しません。\"", output);
-			Assert.Contains("/DialogBox/Message  \"機種変更コードをメールで送りました。\\n新しい端末のタイトル画面で入力してください。\"", output);
+			Assert.Contains("/DialogBox/Message  \"機種変更コードをメールで送りました。\\n届いたコードをタイトル画面の「機種変更」で入力してください。\"", output);
 			Assert.Contains("/DialogBox/Message  \"正しい番号を入力してください\"", output);
 			Assert.Contains("/DialogBox/Message  \"機種変成功しました。\"", output);
 			Assert.Contains("- ModelChangeStart/Send  [button]", After(output, "type ModelChangeStart/Code 482913"));

@@ -1,34 +1,41 @@
-// Stand-in for Spine.Unity.SkeletonDataAsset: the asset a skeleton component is built from; it gives blank skeleton data, with the animations described.
+// Stand-in for Spine.Unity.SkeletonDataAsset: the asset a skeleton component is built from; it gives blank skeleton data, with the events the asset's values name.
 using System;
-using System.Collections.Generic;
 using UnityEngine;
 
 namespace Spine.Unity
 {
 	/// <summary>
-	/// The exported skeleton files are not here, so the data is blank (see SkeletonData); made once per asset. The animations
-	/// a job lists are described in the scene table under "m_Animations": [ { "name": "stay", "duration": 2 } ].
+	/// The exported skeleton files are not here, so the data is blank (see SkeletonData); made once per asset. What the
+	/// game hears of an export, the events keyed on its animations, the asset's values give (m_Animations, JsonUtility's rules).
 	/// </summary>
 	public class SkeletonDataAsset : ScriptableObject
 	{
 		[Serializable]
-		internal sealed class AnimationDescription
+		class AnimationEvents
 		{
 			public string name;
-			/// <summary>Seconds.</summary>
-			public float duration;
+			public EventKey[] events;
 		}
 
-		[SerializeField] List<AnimationDescription> m_Animations = new List<AnimationDescription>();
+		[Serializable]
+		class EventKey
+		{
+			public float time;
+			public string name;
+		}
+
+		[SerializeField] AnimationEvents[] m_Animations;
 		SkeletonData m_SkeletonData;
 		AnimationStateData m_StateData;
 
 		public SkeletonData GetSkeletonData(bool quiet)
 		{
-			if (m_SkeletonData == null)
+			if (m_SkeletonData != null) { return m_SkeletonData; }
+			m_SkeletonData = new SkeletonData();
+			foreach (var keyed in m_Animations ?? new AnimationEvents[0])
 			{
-				m_SkeletonData = new SkeletonData();
-				foreach (var animation in m_Animations) { m_SkeletonData.Animations.Add(new Animation(animation.name, animation.duration)); }
+				var animation = m_SkeletonData.FindAnimation(keyed.name);
+				foreach (var key in keyed.events ?? new EventKey[0]) { animation.m_Events.Add(new Event(key.time, new EventData(key.name))); }
 			}
 			return m_SkeletonData;
 		}
