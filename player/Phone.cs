@@ -202,7 +202,8 @@ namespace Player
 			}
 		}
 
-		/// <summary>A tap that no UI takes: an EasyTouch tap where the screen shows the object (a world object through the main camera, at its 2D collider's shape when it has one).</summary>
+		/// <summary>A tap that no UI takes: an EasyTouch tap where the screen shows the object (a world object through the main camera,
+		/// at its 2D collider's shape when it has one).</summary>
 		static bool TapWorld(GameObject go)
 		{
 			if (go.transform is RectTransform)

@@ -5,7 +5,7 @@ namespace Spine
 {
 	/// <summary>
 	/// A skeleton's setup. The stand-in has no exported skeleton files, so a data asset gives blank data: the default
-	/// skin and the animations its asset describes. An animation asked for by a name it does not know is made then, 1 second long.
+	/// skin and nothing else. An animation asked for by a name it does not know is made then, 1 second long.
 	/// </summary>
 	public class SkeletonData
 	{

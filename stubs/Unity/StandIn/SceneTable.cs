@@ -14,7 +14,8 @@ namespace UnityStandIn
 	/// The scene table: { "build": [scene names in build order], "scenes": { name: [root nodes] }, "prefabs": { Resources path: node } }.
 	/// A node: { "name", "active" (default true), "tag", "components": [ "Type" or { "$type": "Type", field: value ... } ], "children": [nodes] }.
 	/// Field values follow JsonUtility's rules; a Unity object field takes "@Root/Child/..." (optionally ":Type"), or an inline
-	/// { "$type": ..., fields } made on the same object (a ScriptableObject type: an asset of its own); a UnityEvent takes [ { "target": "@path", "method": "Name", "arg": value } ].
+	/// { "$type": ..., fields } made on the same object (of a ScriptableObject type: an asset of its own); a UnityEvent takes
+	/// [ { "target": "@path", "method": "Name", "arg": value } ].
 	/// After the values, each serialized Unity object field still null gets a blank object (a child named after the field).
 	/// </summary>
 	internal sealed class SceneTable
