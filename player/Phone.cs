@@ -2,12 +2,14 @@
 // scene on the Unity stand-in and ticks frames; its commands stand in for the screen and the touches.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityStandIn;
 using HedgehogTeam.EasyTouch;
+using Spine.Unity;
 
 namespace Player
 {
@@ -21,10 +23,17 @@ namespace Player
 		readonly TextWriter m_Out;
 		List<string> m_Shown = new List<string>();
 
+		/// <summary>The name of the blank sprite a scene build gives an Image that the table gives none (named after its field).</summary>
+		const string BlankSprite = "m_Sprite";
+
+		/// <summary>The skeleton tracks that the screen lists.</summary>
+		const int SpineTracks = 16;
+
 		/// <summary>Frames ticked after each touch, before the screen is read again.</summary>
 		public int SettleFrames = 30;
 
-		/// <summary>Boots the first scene of the table, or the scene named (a debug boot, as DebugTitle is).</summary>
+		/// <summary>Boots the first scene of the table, or the scene named (a debug boot, as DebugTitle is); names after a comma
+		/// are loaded over it, additively (as the game loads the DebugWindow).</summary>
 		public Phone(string root, string storage, string serverData, TextWriter output, string scene = null)
 		{
 			m_Out = output;
@@ -33,7 +42,10 @@ namespace Player
 			Environment.SetEnvironmentVariable("STANDIN_HOSTS", string.Join(";", s_Hosts.Select(h => h + "=" + m_Server.Url)));
 			Engine.LogReceived += OnLog;
 			Engine.Start(Path.Combine(root, "src", "Resources"), storage, scene == null);
-			if (scene != null) { UnityEngine.SceneManagement.SceneManager.LoadScene(scene); }
+			if (scene == null) { return; }
+			var names = scene.Split(',');
+			UnityEngine.SceneManagement.SceneManager.LoadScene(names[0]);
+			foreach (var name in names.Skip(1)) { UnityEngine.SceneManagement.SceneManager.LoadScene(name, UnityEngine.SceneManagement.LoadSceneMode.Additive); }
 		}
 
 		void OnLog(LogEntry entry)
@@ -56,8 +68,8 @@ namespace Player
 
 		#region Screen
 		/// <summary>
-		/// What is shown: each active text, button, toggle, input, image (its sprite or texture) and skeleton (its data and
-		/// where it stands), and what else takes a touch, by path.
+		/// What is shown: each active text, button, toggle, input and slider, named image (sprite or texture), skeleton's
+		/// animations or, for a still skeleton, its data and place, and what else takes a touch, by path.
 		/// </summary>
 		public List<string> Screen()
 		{
@@ -71,24 +83,38 @@ namespace Player
 					else if (c is Button) { lines.Add(pair.Key + "  [button]"); }
 					else if (c is Toggle) { lines.Add(pair.Key + "  [toggle " + (((Toggle)c).isOn ? "on" : "off") + "]"); }
 					else if (c is InputField) { lines.Add(pair.Key + "  [input \"" + ((InputField)c).text + "\"]"); }
-					else if (c is Spine.Unity.SkeletonRenderer) { lines.Add(pair.Key + "  " + Skeleton((Spine.Unity.SkeletonRenderer)c)); }
+					else if (c is Image && ((Image)c).sprite != null && ((Image)c).sprite.name != BlankSprite) { lines.Add(pair.Key + "  [image " + ((Image)c).sprite.name + "]"); }
+					else if (c is SkeletonAnimation && Animations(((SkeletonAnimation)c).state) != "") { lines.Add(pair.Key + "  [spine " + Animations(((SkeletonAnimation)c).state) + "]"); }
+					else if (c is Slider) { lines.Add(pair.Key + "  [slider " + ((Slider)c).value.ToString("0.##", CultureInfo.InvariantCulture) + "]"); }
 					else if (c is RawImage && ((RawImage)c).texture != null) { lines.Add(pair.Key + "  [image " + ((RawImage)c).texture.name + "]"); }
-					else if (c is Image && ((Image)c).sprite != null) { lines.Add(pair.Key + "  [image " + ((Image)c).sprite.name + "]"); }
+					else if (c is SkeletonRenderer && !(c is SkeletonAnimation)) { lines.Add(pair.Key + "  " + Skeleton((SkeletonRenderer)c)); }
 					else if (c is UnityEngine.EventSystems.IPointerDownHandler && !(c is Selectable)) { lines.Add(pair.Key + "  [touch]"); }
 				}
 			}
 			return lines;
 		}
 
+		/// <summary>The animations playing on a skeleton's tracks, by track.</summary>
+		static string Animations(Spine.AnimationState state)
+		{
+			var names = new List<string>();
+			for (int track = 0; state != null && track < SpineTracks; track++)
+			{
+				var entry = state.GetCurrent(track);
+				if (entry != null) { names.Add(entry.animation.name); }
+			}
+			return string.Join(", ", names);
+		}
+
 		/// <summary>"[skeleton DATA at x, y]": the skeleton's data asset, its place in the world, and its size, turn (degrees) and flip when it has them.</summary>
-		static string Skeleton(Spine.Unity.SkeletonRenderer skeleton)
+		static string Skeleton(SkeletonRenderer skeleton)
 		{
 			var data = skeleton.skeletonDataAsset != null ? skeleton.skeletonDataAsset.name : "";
 			var t = skeleton.transform;
 			var size = Mathf.Abs(t.lossyScale.x);
 			var angle = Mathf.Round(t.eulerAngles.z) % 360f;
-			return string.Format(System.Globalization.CultureInfo.InvariantCulture, "[skeleton {0} at {1:0}, {2:0}{3}{4}{5}]", data, t.position.x, t.position.y,
-				Mathf.Abs(size - 1f) > 0.001f ? " size " + size.ToString("0.##", System.Globalization.CultureInfo.InvariantCulture) : "",
+			return string.Format(CultureInfo.InvariantCulture, "[skeleton {0} at {1:0}, {2:0}{3}{4}{5}]", data, t.position.x, t.position.y,
+				Mathf.Abs(size - 1f) > 0.001f ? " size " + size.ToString("0.##", CultureInfo.InvariantCulture) : "",
 				angle != 0f ? " turn " + angle : "", t.lossyScale.x < 0 ? " flipped" : "");
 		}
 
@@ -150,31 +176,30 @@ namespace Player
 			{
 				case "show": PrintScreen(); return true;
 				case "wait": Wait(words.Length > 1 ? words[1] : SettleFrames.ToString()); break;
-				case "tap": Touch(words, go => Pointer.Tap(go)); break;
+				case "tap": Touch(words, go => Pointer.Tap(go) || TouchWorld(go, Gestures.Tap)); break;
 				case "hold":
 					Touch(words, go =>
 					{
-						if (!(go.transform is RectTransform))
-						{
-							Gestures.LongTap(go.transform.position, go);
-							return true;
-						}
+						if (!(go.transform is RectTransform)) { return TouchWorld(go, Gestures.LongTap); }
 						var pressed = Pointer.Press(go);
 						Engine.Tick(words.Length > 2 ? int.Parse(words[2]) : 30);
 						return Pointer.Release(go) && pressed;
 					});
 					break;
+				case "type":
+					Touch(words, go => go.GetComponent<InputField>() != null && Pointer.Type(go.GetComponent<InputField>(), words.Length > 2 ? words[2] : ""));
+					break;
 				case "drag":
 					Touch(words, go =>
 					{
-						var delta = (words.Length > 2 ? words[2] : "0 0").Split(' ').Select(d => float.Parse(d, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
-						if (go.GetComponent<QuickDrag>() == null) { return Pointer.Drag(go, new Vector2(delta[0], delta[1])); }
-						Gestures.Drag(go, new Vector2(delta[0], delta[1]));
+						if (words.Length < 3) { return false; }
+						if (go.GetComponent<QuickDrag>() == null) { return Pointer.Drag(go, Vector(words[2])); }
+						Gestures.Drag(go, Vector(words[2]));
 						return true;
 					});
 					break;
-				case "type":
-					Touch(words, go => go.GetComponent<InputField>() != null && Pointer.Type(go.GetComponent<InputField>(), words.Length > 2 ? words[2] : ""));
+				case "slide":
+					Touch(words, go => Pointer.Slide(go.GetComponent<Slider>(), words.Length > 2 ? float.Parse(words[2], CultureInfo.InvariantCulture) : 0f));
 					break;
 				case "swipe":
 					Gestures.Swipe((EasyTouch.SwipeDirection)Enum.Parse(typeof(EasyTouch.SwipeDirection), words[1], true));
@@ -183,7 +208,7 @@ namespace Player
 				case "pause": Engine.Pause(true); Engine.Tick(SettleFrames); break;
 				case "resume": Engine.Pause(false); Engine.Tick(SettleFrames); break;
 				case "quit": Engine.Quit(); return false;
-				default: m_Out.WriteLine("? commands: show, tap PATH, hold PATH [FRAMES], drag PATH DX DY, type PATH TEXT, swipe left|right|up|down, wait [FRAMES | SECONDSs], pause, resume, quit"); return true;
+				default: m_Out.WriteLine("? commands: show, tap PATH, hold PATH [FRAMES], type PATH TEXT, slide PATH VALUE, drag PATH DX,DY, swipe left|right|up|down, wait [FRAMES | SECONDSs], pause, resume, quit"); return true;
 			}
 			PrintChanges();
 			return !Engine.QuitRequested;
@@ -200,6 +225,29 @@ namespace Player
 				Engine.Tick();
 				System.Threading.Thread.Sleep(TimeSpan.FromSeconds(Engine.FrameStep));
 			}
+		}
+
+		/// <summary>A tap (or long tap) that no UI takes: an EasyTouch gesture where the screen shows the object (a world object through
+		/// the main camera, at its 2D collider's shape when it has one).</summary>
+		static bool TouchWorld(GameObject go, Action<Vector2, GameObject> gesture)
+		{
+			if (go.transform is RectTransform)
+			{
+				var canvas = go.GetComponentInParent<Canvas>();
+				gesture(RectTransformUtility.WorldToScreenPoint(canvas != null ? canvas.worldCamera : null, go.transform.position), go);
+				return true;
+			}
+			if (Camera.main == null) { return false; }
+			var collider = go.GetComponent<Collider2D>();
+			gesture(Camera.main.WorldToScreenPoint(collider != null ? collider.bounds.center : go.transform.position), go);
+			return true;
+		}
+
+		/// <summary>"DX,DY": a move on the screen, in pixels, y up.</summary>
+		static Vector2 Vector(string text)
+		{
+			var parts = text.Split(',');
+			return new Vector2(float.Parse(parts[0], CultureInfo.InvariantCulture), parts.Length > 1 ? float.Parse(parts[1], CultureInfo.InvariantCulture) : 0f);
 		}
 
 		void Touch(string[] words, Func<GameObject, bool> touch)

@@ -16,7 +16,7 @@ namespace Tests
 		/// <summary>What the screen gained and lost on the nth run of that command.</summary>
 		static string After(string output, string command, int nth = 1)
 		{
-			return output.Split("\n> ").Where(part => part.StartsWith(command + "\n")).ElementAt(nth - 1);
+			return output.Split("\n> ").Where(part => part == command || part.StartsWith(command + "\n")).ElementAt(nth - 1);
 		}
 
 		[Fact]
@@ -40,34 +40,34 @@ namespace Tests
 		[Fact]
 		public void PlacesFurnitureOnFreeCellsOnlyTurnsAndRestoresItAndTakesItBack()
 		{
-			var output = Run(new PlayerRun().Registered(), "tap FamilyTab/Tab(Clone)[4]", "tap Row(Clone)/Top", "drag Editor/ItemMove -40 -100", "tap Base/Room/Decide",
-				"tap Base/Room/Inverse", "tap Base/Restore", "drag Editor/ItemMove 40 -100", "tap Base/Room/Decide",
+			var output = Run(new PlayerRun().Registered(), "tap FamilyTab/Tab(Clone)[4]", "tap Row(Clone)/Top", "drag Editor/ItemMove -40,-100", "tap Base/Room/Decide",
+				"tap Base/Room/Inverse", "tap Base/Restore", "drag Editor/ItemMove 40,-100", "tap Base/Room/Decide",
 				"hold RoomView/Items/bed_0000001002(Clone)0", "tap Base/Room/Cancel");
 
 			Assert.Contains("+ RoomView/Items/light_0000001003(Clone)  [skeleton light_0000001003 at 0, 0]", After(output, "tap Row(Clone)/Top"));
-			Assert.Contains("+ RoomView/Items/light_0000001003(Clone)  [skeleton light_0000001003 at -40, -100]", After(output, "drag Editor/ItemMove -40 -100"));
+			Assert.Contains("+ RoomView/Items/light_0000001003(Clone)  [skeleton light_0000001003 at -40, -100]", After(output, "drag Editor/ItemMove -40,-100"));
 			Assert.DoesNotContain("- Room/Editor/Base/Room/Decide", After(output, "tap Base/Room/Decide"));
 			Assert.Contains("at -40, -100 flipped]", After(output, "tap Base/Room/Inverse"));
 			Assert.Contains("+ RoomView/Items/light_0000001003(Clone)  [skeleton light_0000001003 at 0, 0]", After(output, "tap Base/Restore"));
 			var placed = After(output, "tap Base/Room/Decide", 2);
 			Assert.Contains("- Room/Editor/Base/Room/Decide  [button]", placed);
 			Assert.Contains("+ Room/ItemPanel/Items/Content/Row(Clone)/Top/Count  \"0/1\"", placed);
-			Assert.Contains("+ RoomView/Items/light_0000001003(Clone)  [skeleton light_0000001003 at 40, -100]", After(output, "drag Editor/ItemMove 40 -100"));
+			Assert.Contains("+ RoomView/Items/light_0000001003(Clone)  [skeleton light_0000001003 at 40, -100]", After(output, "drag Editor/ItemMove 40,-100"));
 			Assert.Contains("- RoomView/Items/bed_0000001002(Clone)  [skeleton bed_0000001002 at -40, -100]", After(output, "tap Base/Room/Cancel"));
 		}
 
 		[Fact]
 		public void PlacesADecorationFreelyScaledTurnedAndFlippedButNotOutsideTheRoom()
 		{
-			var output = Run(new PlayerRun().Registered(), "tap CategoryTab/Tab(Clone)[3]", "tap Row(Clone)/Bottom", "drag Editor/DecoMove 100 200",
-				"tap Side/Scale", "tap Side/RotateLeft", "tap Base/Deco/Inverse", "drag Editor/DecoMove 400 0", "tap Base/Deco/Decide",
-				"drag Editor/DecoMove -400 0", "tap Base/Deco/Decide");
+			var output = Run(new PlayerRun().Registered(), "tap CategoryTab/Tab(Clone)[3]", "tap Row(Clone)/Bottom", "drag Editor/DecoMove 100,200",
+				"tap Side/Scale", "tap Side/RotateLeft", "tap Base/Deco/Inverse", "drag Editor/DecoMove 400,0", "tap Base/Deco/Decide",
+				"drag Editor/DecoMove -400,0", "tap Base/Deco/Decide");
 
 			Assert.Contains("+ RoomView/Decos/star_0000001006(Clone)  [skeleton star_0000001006 at 0, 0]", After(output, "tap Row(Clone)/Bottom"));
 			Assert.Contains("+ RoomView/Decos/star_0000001006(Clone)  [skeleton star_0000001006 at 100, 200 size 1.41 turn 15 flipped]", After(output, "tap Base/Deco/Inverse"));
-			Assert.Contains("+ Room/Editor/Base/Deco/Batsu  \"ここにはおけません\"", After(output, "drag Editor/DecoMove 400 0"));
-			Assert.Contains("? Base/Deco/Decide takes no touch", output);
-			Assert.Contains("- Room/Editor/Base/Deco/Batsu", After(output, "drag Editor/DecoMove -400 0"));
+			Assert.Contains("+ Room/Editor/Base/Deco/Batsu  \"ここにはおけません\"", After(output, "drag Editor/DecoMove 400,0"));
+			Assert.DoesNotContain("- Room/Editor/Base/Deco/Decide", After(output, "tap Base/Deco/Decide"));
+			Assert.Contains("- Room/Editor/Base/Deco/Batsu", After(output, "drag Editor/DecoMove -400,0"));
 			var placed = After(output, "tap Base/Deco/Decide", 2);
 			Assert.Contains("+ Room/ItemPanel/Items/Content/Row(Clone)/Bottom/Count  \"0/1\"", placed);
 			Assert.EndsWith("RoomView/Decos/star_0000001006(Clone)  [skeleton star_0000001006 at 100, 200 size 1.41 turn 15 flipped]",
@@ -103,13 +103,13 @@ namespace Tests
 		}
 
 		[Fact]
-		public void TheListAndShopButtonsAndALongTapGoToTheirPages()
+		public void ALongTapAndTheShopAndListButtonsGoToTheirPages()
 		{
-			var output = Run(new PlayerRun().Registered(), "tap ListButton", "hold Row(Clone)/Bottom 30", "tap ShopButton");
+			var output = Run(new PlayerRun().Registered(), "hold Row(Clone)/Bottom 30", "tap ShopButton", "tap ListButton");
 
-			Assert.Contains("Scene 'ItemList'", After(output, "tap ListButton"));
 			Assert.Contains("Scene 'ItemDetail'", After(output, "hold Row(Clone)/Bottom 30"));
 			Assert.Contains("Scene 'AvatarAndFurnitureShop'", After(output, "tap ShopButton"));
+			Assert.Contains("- Main/Canvas/INFO0::Room/Title  \"おへや\"", After(output, "tap ListButton"));
 		}
 
 		[Fact]

@@ -13,8 +13,7 @@ namespace AssetBundles
 	/// <summary>
 	/// Initialize() makes the "AssetBundleManager" object (kept over scene loads), as the sample does. LoadAssetAsync gives:
 	/// art as a blank placeholder; a ScriptableObject blank, filled from the values file of its path under the bundles' root or else named after its type (an abstract type
-	/// takes its subclass of the same name without "Base", else the first by name), its Unity object fields still null
-	/// given blanks named after the asset (see FillFields); a prefab from the scene table under the
+	/// takes its subclass of the same name without "Base", else the first by name), its null asset and component fields given blanks named after it; a prefab from the scene table under the
 	/// bundle path (with or without its extension), else null. The same asset comes back on each load, until the next start.
 	/// </summary>
 	public class AssetBundleManager : MonoBehaviour
@@ -70,8 +69,9 @@ namespace AssetBundles
 		}
 
 		/// <summary>
-		/// Gives each null Unity object field (not art) a blank named after the asset, as a scene build does: a component on
-		/// an object kept with the assets (its own fields filled so too, one level), or a data asset from its type's values file.
+		/// Gives each null Unity object field (not art) a blank named after the asset, as a scene build does: a data asset from
+		/// its type's values file (as a part's SkeletonDataAsset), or a component on an object kept with the assets (as a room
+		/// item's skeleton); a blank's own fields are filled so too, one level.
 		/// </summary>
 		static void FillFields(object target, string name, int depth)
 		{
@@ -80,16 +80,16 @@ namespace AssetBundles
 				var type = field.FieldType;
 				if (!Serialization.IsUnityObject(type) || type.IsAbstract || Placeholder.IsArt(type) || field.GetValue(target) as Object) { continue; }
 				Object blank = null;
-				if (typeof(Component).IsAssignableFrom(type))
-				{
-					blank = new GameObject(name, null, Engine.AssetScene).AddComponent(type);
-				}
-				else if (typeof(ScriptableObject).IsAssignableFrom(type))
+				if (typeof(ScriptableObject).IsAssignableFrom(type))
 				{
 					var asset = ScriptableObject.CreateInstance(type);
 					Engine.FillAsset(asset, null);
 					asset.name = name;
 					blank = asset;
+				}
+				else if (typeof(Component).IsAssignableFrom(type))
+				{
+					blank = new GameObject(name, null, Engine.AssetScene).AddComponent(type);
 				}
 				if (blank == null) { continue; }
 				field.SetValue(target, blank);

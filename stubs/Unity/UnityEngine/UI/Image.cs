@@ -3,8 +3,7 @@ namespace UnityEngine.UI
 {
 	public class Image : Graphic
 	{
-		/// <summary>Hidden so that a scene build leaves it null, as a new Image has no sprite.</summary>
-		[SerializeField, HideInInspector] Sprite m_Sprite;
+		[SerializeField] Sprite m_Sprite;
 		[SerializeField] float m_FillAmount = 1f;
 
 		public Sprite sprite
