@@ -55,7 +55,7 @@ namespace Player
 		}
 
 		#region Screen
-		/// <summary>What is shown: each active text, button, toggle and input, by path.</summary>
+		/// <summary>What is shown: each active text, button, toggle and input, and each world object in view, by path.</summary>
 		public List<string> Screen()
 		{
 			var lines = new List<string>();
@@ -68,9 +68,18 @@ namespace Player
 					else if (c is Button) { lines.Add(pair.Key + "  [button]"); }
 					else if (c is Toggle) { lines.Add(pair.Key + "  [toggle " + (((Toggle)c).isOn ? "on" : "off") + "]"); }
 					else if (c is InputField) { lines.Add(pair.Key + "  [input \"" + ((InputField)c).text + "\"]"); }
+					else if (c is Collider2D && OnScreen((Collider2D)c)) { lines.Add(pair.Key + "  [object]"); }
 				}
 			}
 			return lines;
+		}
+
+		/// <summary>Whether the main camera shows the middle of a world object (one a tap can reach).</summary>
+		static bool OnScreen(Collider2D collider)
+		{
+			if (!collider.enabled || Camera.main == null) { return false; }
+			var point = Camera.main.WorldToScreenPoint(collider.bounds.center);
+			return point.x >= 0 && point.x <= UnityEngine.Screen.width && point.y >= 0 && point.y <= UnityEngine.Screen.height;
 		}
 
 		/// <summary>The active objects by path; a name that stands twice under one parent takes [n].</summary>
@@ -131,7 +140,7 @@ namespace Player
 			{
 				case "show": PrintScreen(); return true;
 				case "wait": Wait(words.Length > 1 ? words[1] : SettleFrames.ToString()); break;
-				case "tap": Touch(words, go => Pointer.Tap(go)); break;
+				case "tap": Touch(words, go => Pointer.Tap(go) || TapWorld(go)); break;
 				case "hold":
 					Touch(words, go =>
 					{
@@ -167,6 +176,15 @@ namespace Player
 				Engine.Tick();
 				System.Threading.Thread.Sleep(TimeSpan.FromSeconds(Engine.FrameStep));
 			}
+		}
+
+		/// <summary>A tap on an object of the world (one with a 2D collider, seen by the main camera): the EasyTouch tap at its place.</summary>
+		static bool TapWorld(GameObject go)
+		{
+			var collider = go.GetComponent<Collider2D>();
+			if (collider == null || Camera.main == null) { return false; }
+			Gestures.Tap(Camera.main.WorldToScreenPoint(collider.bounds.center), go);
+			return true;
 		}
 
 		void Touch(string[] words, Func<GameObject, bool> touch)

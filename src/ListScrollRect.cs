@@ -58,6 +58,18 @@ public class ListScrollRect : ScrollRect
 
 	#endregion
 
+	#region MonoBehaviour
+
+	/// <summary>
+	/// Fills the items when the list is first shown
+	/// </summary>
+	private void Start()
+	{
+		RebuildContent();
+	}
+
+	#endregion
+
 	#region Public methods
 
 	/// <summary>

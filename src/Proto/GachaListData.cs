@@ -138,6 +138,10 @@ public class GachaListData : ErrorCode
                 }
 
             }
+            else
+            {
+                result *= times;
+            }
             return result;
         }
     }

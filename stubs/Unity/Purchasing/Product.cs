@@ -13,10 +13,14 @@ namespace UnityEngine.Purchasing
 
 	public class ProductDefinition
 	{
-		public ProductDefinition(string id, ProductType type)
+		public ProductDefinition(string id, ProductType type) : this(id, id, type)
+		{
+		}
+
+		public ProductDefinition(string id, string storeSpecificId, ProductType type)
 		{
 			this.id = id;
-			storeSpecificId = id;
+			this.storeSpecificId = storeSpecificId;
 			this.type = type;
 		}
 

@@ -64,6 +64,32 @@ namespace UnityEngine.Purchasing
 			if (products.All(p => p.id != id)) { products.Add(new ProductDefinition(id, type)); }
 			return this;
 		}
+
+		/// <summary>A product under the id this store (GooglePlay) knows it by, when the IDs name one.</summary>
+		public ConfigurationBuilder AddProduct(string id, ProductType type, IDs storeIDs)
+		{
+			string storeSpecificId;
+			if (storeIDs == null || !storeIDs.TryGet(StoreController.StoreName, out storeSpecificId)) { return AddProduct(id, type); }
+			if (products.All(p => p.id != id)) { products.Add(new ProductDefinition(id, storeSpecificId, type)); }
+			return this;
+		}
+	}
+
+	/// <summary>A product's ids by store name: { { "id", "GooglePlay", "AppleAppStore" } }.</summary>
+	public class IDs : IEnumerable<KeyValuePair<string, string>>
+	{
+		readonly Dictionary<string, string> m_Ids = new Dictionary<string, string>();
+
+		public void Add(string id, params string[] stores)
+		{
+			foreach (var store in stores) { m_Ids[store] = id; }
+		}
+
+		internal bool TryGet(string store, out string id) { return m_Ids.TryGetValue(store, out id); }
+
+		public IEnumerator<KeyValuePair<string, string>> GetEnumerator() { return m_Ids.GetEnumerator(); }
+
+		System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() { return GetEnumerator(); }
 	}
 
 	public abstract class UnityPurchasing
@@ -89,7 +115,7 @@ namespace UnityEngine.Purchasing
 	/// <summary>The store as the listener sees it. Each purchase is answered in a later frame: declined (PaymentDeclined), unless a test allowed it.</summary>
 	sealed class StoreController : IStoreController, IExtensionProvider
 	{
-		const string StoreName = "GooglePlay";
+		internal const string StoreName = "GooglePlay";
 
 		readonly IStoreListener m_Listener;
 		Product m_Purchasing;

@@ -12,10 +12,12 @@ namespace UnityStandIn
 {
 	/// <summary>
 	/// The scene table: { "build": [scene names in build order], "scenes": { name: [root nodes] }, "prefabs": { Resources path: node } }.
-	/// A node: { "name", "active" (default true), "tag", "components": [ "Type" or { "$type": "Type", field: value ... } ], "children": [nodes] }.
+	/// A node: { "name", "active" (default true), "tag", "position": [x, y, z] (local), "components": [ "Type" or { "$type": "Type", field: value ... } ],
+	/// "children": [nodes] }.
 	/// Field values follow JsonUtility's rules; a Unity object field takes "@Root/Child/..." (optionally ":Type"), or an inline
 	/// { "$type": ..., fields } made on the same object; a UnityEvent takes [ { "target": "@path", "method": "Name", "arg": value } ].
-	/// After the values, each serialized Unity object field still null gets a blank object (a child named after the field).
+	/// After the values, each serialized Unity object field still null gets a blank object (a child named after the field),
+	/// unless the node sets it to null.
 	/// </summary>
 	internal sealed class SceneTable
 	{
@@ -66,7 +68,7 @@ namespace UnityStandIn
 					m_Owner = entry.Item1;
 					Serialization.Populate(entry.Item1, entry.Item2, this);
 				}
-				foreach (var entry in m_Values.ToArray()) { Fill(entry.Item1, entry.Item1, 0, 0); }
+				foreach (var entry in m_Values.ToArray()) { Fill(entry.Item1, entry.Item1, 0, 0, entry.Item2); }
 				return m_Roots;
 			}
 
@@ -74,6 +76,8 @@ namespace UnityStandIn
 			{
 				var go = new GameObject((string)node["name"] ?? "GameObject", null, parent == null ? m_Scene : null);
 				if (parent != null) { Engine.Reparent(go, parent); }
+				var position = node["position"] as JArray;
+				if (position != null) { go.transform.localPosition = new Vector3((float)position[0], (float)position[1], position.Count > 2 ? (float)position[2] : 0f); }
 				foreach (var entry in node["components"] as JArray ?? new JArray())
 				{
 					var spec = entry as JObject ?? new JObject { ["$type"] = entry };
@@ -125,13 +129,14 @@ namespace UnityStandIn
 				return component;
 			}
 
-			/// <summary>Gives each null serialized Unity object field a blank object, as DESIGN.md says; bounded depth.</summary>
-			void Fill(object target, Component owner, int depth, int nesting)
+			/// <summary>Gives each null serialized Unity object field a blank object, as DESIGN.md says, but those the node sets to null; bounded depth.</summary>
+			void Fill(object target, Component owner, int depth, int nesting, JObject values = null)
 			{
 				if (depth >= FillDepth || nesting > 3) { return; }
 				foreach (var f in Serialization.SerializedFields(target.GetType()))
 				{
 					if (f.IsDefined(typeof(HideInInspector), true)) { continue; }
+					if (values != null && values[f.Name] != null && values[f.Name].Type == JTokenType.Null) { continue; }
 					var type = f.FieldType;
 					var value = f.GetValue(target);
 					if (Serialization.IsSerializableClass(type) && value != null && !type.IsValueType && !(value is UnityEngine.Events.UnityEventBase))

@@ -266,6 +266,7 @@ namespace UnityStandIn
 						methodName = call.methodName,
 						argument = call.argument,
 						resolver = call.resolver,
+						clones = (call.clones ?? new List<IDictionary<Object, Object>>()).Concat(new[] { map }).ToList(),
 					});
 				}
 				return copy;

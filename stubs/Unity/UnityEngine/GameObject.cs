@@ -88,19 +88,19 @@ namespace UnityEngine
 
 		public Component GetComponentInChildren(Type type, bool includeInactive)
 		{
-			return SelfAndDescendants(includeInactive).Select(g => g.GetComponent(type)).FirstOrDefault(c => c != null);
+			return SelfAndChildren(includeInactive).Select(g => g.GetComponent(type)).FirstOrDefault(c => c != null);
 		}
 
 		public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
 
 		public T[] GetComponentsInChildren<T>(bool includeInactive)
 		{
-			return SelfAndDescendants(includeInactive).SelectMany(g => g.GetComponents<T>()).ToArray();
+			return SelfAndChildren(includeInactive).SelectMany(g => g.GetComponents<T>()).ToArray();
 		}
 
 		public Component[] GetComponentsInChildren(Type type, bool includeInactive = false)
 		{
-			return SelfAndDescendants(includeInactive).SelectMany(g => g.GetComponents(type)).ToArray();
+			return SelfAndChildren(includeInactive).SelectMany(g => g.GetComponents(type)).ToArray();
 		}
 
 		public T GetComponentInParent<T>()
@@ -122,6 +122,12 @@ namespace UnityEngine
 				if (includeInactive || t.gameObject.activeInHierarchy) { list.AddRange(t.gameObject.GetComponents<T>()); }
 			}
 			return list.ToArray();
+		}
+
+		/// <summary>What GetComponent(s)InChildren search: the object itself even when inactive, as Unity does, then its children, the inactive ones only when asked.</summary>
+		IEnumerable<GameObject> SelfAndChildren(bool includeInactive)
+		{
+			return includeInactive || activeInHierarchy ? SelfAndDescendants(includeInactive) : new[] { this };
 		}
 
 		internal IEnumerable<GameObject> SelfAndDescendants(bool includeInactive)

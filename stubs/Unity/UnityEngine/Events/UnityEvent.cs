@@ -23,6 +23,8 @@ namespace UnityEngine.Events
 			public string methodName;
 			public JToken argument;
 			internal IReferenceResolver resolver;
+			/// <summary>The clone maps of the Instantiates this call was copied through: an argument object inside the copied objects is taken as its copy, as Unity remaps it.</summary>
+			internal List<IDictionary<Object, Object>> clones;
 
 			public void Invoke(object[] eventArgs)
 			{
@@ -33,7 +35,7 @@ namespace UnityEngine.Events
 				if (argument != null)
 				{
 					method = methods.FirstOrDefault(m => m.GetParameters().Length == 1);
-					args = method == null ? null : new[] { Serialization.Convert(argument, method.GetParameters()[0].ParameterType, null, resolver, 0) };
+					args = method == null ? null : new[] { Remap(Serialization.Convert(argument, method.GetParameters()[0].ParameterType, null, resolver, 0)) };
 				}
 				else
 				{
@@ -46,6 +48,16 @@ namespace UnityEngine.Events
 					return;
 				}
 				Engine.Invoke(target, method, args);
+			}
+
+			object Remap(object value)
+			{
+				foreach (var map in clones ?? Enumerable.Empty<IDictionary<Object, Object>>())
+				{
+					Object copy;
+					if (value is Object && map.TryGetValue((Object)value, out copy)) { value = copy; }
+				}
+				return value;
 			}
 		}
 

@@ -1,0 +1,42 @@
+namespace Game.Page
+{
+	using GameSystem;
+
+	/// <summary>
+	/// 「ショップ」の先頭ページ.
+	/// The shop's top, a page of the bottom menu: it opens the gacha and the coin and gacha ticket purchase.
+	/// </summary>
+	public class ShopList : PageBehaviour
+	{
+		/// <summary>
+		/// きせかえ・おへやから呼ばれた (the avatar and furniture shop reads it).
+		/// </summary>
+		public static string KEY_COORDEROOMCALL = "CoordeRoomCall";
+
+		private void Awake()
+		{
+			base.Awake();
+			GameManager.Instance.TouchMask(false);
+		}
+
+		// ガチャボタン
+		public void OnClickGachaButton()
+		{
+			GotoNext("Gacha");
+		}
+
+		// アポロコイン購入ボタン
+		public void OnClickCoinButton()
+		{
+			DontDestroyClass.ParamTable(this, ShopCoin.SHOP_COIN_TYPE, ShopCoin.eShopCoinType.eShopCoinApplo);
+			GotoNext("ShopCoin");
+		}
+
+		// ガチャチケット購入ボタン
+		public void OnClickGachaTicketButton()
+		{
+			DontDestroyClass.ParamTable(this, ShopCoin.SHOP_COIN_TYPE, ShopCoin.eShopCoinType.eShopGachaTicket);
+			GotoNext("ShopCoin");
+		}
+	}
+}
