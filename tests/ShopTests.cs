@@ -1,0 +1,175 @@
+using System;
+using System.Linq;
+using Xunit;
+
+namespace Tests
+{
+	/// <summary>Gacha, shops, coin purchase, quests and the town (#8), each job run from the player's start.</summary>
+	public class ShopTests
+	{
+		static readonly string[] ToMain = { "tap Agree", "wait 150", "tap TapToStart", "wait 400" };
+		static readonly string[] ToCoinShop = { "tap BottomMenu/ShopList", "tap ShopList/Coin", "wait 30", "tap Age(Clone)[3]/3", "wait 60" };
+		static readonly string[] ToTown = { "tap BottomMenu/Town", "wait 60" };
+		static readonly string[] ToClaim = { "tap Town/Street/QuestBoard", "wait 60", "tap m_Content/Quest(Clone)", "wait 30", "tap QuestInfo/Reward", "wait 30" };
+
+		static string[] FromMain(params string[][] steps) { return ToMain.Concat(steps.SelectMany(s => s)).ToArray(); }
+
+		static string After(string output, string command) { return output.Substring(output.IndexOf("> " + command)); }
+
+		static string Date(DateTime date) { return date.ToString("yyyy-MM-dd HH:mm:ss"); }
+
+		[Fact]
+		public void GachaListShowsTheThemesAsBannersWithTheirEndDatesAndABannerOpensGachaInfo()
+		{
+			var soon = DateTime.Now.AddDays(1);
+			var themes = "{\"status\":0,\"data\":{\"thema\":["
+				+ "{\"id\":1,\"name\":\"おはなばたけ\",\"sort_num\":1,\"avatar_gacha_id\":11,\"furniture_gacha_id\":12,\"banner_url\":\"\",\"status\":1,\"description\":\"\",\"end_date\":\"9999-12-31 23:59:59\"},"
+				+ "{\"id\":2,\"name\":\"ほしぞらナイト\",\"sort_num\":2,\"avatar_gacha_id\":21,\"furniture_gacha_id\":22,\"banner_url\":\"\",\"status\":1,\"description\":\"\",\"end_date\":\"" + Date(soon) + "\"}]}}";
+			var output = new PlayerRun().Registered().Answer("gacha/getthemalist.json", themes)
+				.Run(FromMain(new[] { "tap BottomMenu/ShopList", "tap ShopList/Gacha", "wait 30", "tap Content/2" }));
+
+			Assert.True(output.IndexOf("+ GachaList/Content/2/Title  \"ほしぞらナイト\"") < output.IndexOf("+ GachaList/Content/1/Title  \"おはなばたけ\""));
+			Assert.Contains("+ GachaList/Content/1/EndTime  \"\"", output);
+			Assert.Contains("+ GachaList/Content/2/EndTime  \"" + soon.ToString("yyyy/MM/dd HH:mm") + "まで\"", output);
+			Assert.Contains("+ GachaList/Content/2/Expiring/Label  \"まもなく終了\"", output);
+			Assert.DoesNotContain("Content/1/Expiring", output);
+			Assert.Contains("+ GachaList/Content/1/First/Label", output);
+			Assert.DoesNotContain("Content/2/First", output);
+			Assert.Contains("Scene 'GachaInfo'", After(output, "tap Content/2"));
+		}
+
+		[Fact]
+		public void GachaTicketListsTheOwnedTicketsByExpiryWithTheExpiredLast()
+		{
+			var today = DateTime.Now.Date.AddDays(1).AddHours(12);
+			var later = DateTime.Now.Date.AddDays(10).AddHours(12);
+			var items = "{\"status\":0,\"data\":{\"item_inventory\":["
+				+ "{\"item_id\":16,\"category\":2,\"name\":\"ガチャチケット\",\"status\":1,\"id\":511,\"count\":4,\"use_limit_datetime\":\"" + Date(DateTime.Now.AddDays(-3)) + "\"},"
+				+ "{\"item_id\":15,\"category\":2,\"name\":\"ガチャチケット\",\"status\":1,\"id\":512,\"count\":2,\"use_limit_datetime\":\"" + Date(later) + "\"},"
+				+ "{\"item_id\":15,\"category\":2,\"name\":\"ガチャチケット\",\"status\":1,\"id\":513,\"count\":1,\"use_limit_datetime\":\"" + Date(today) + "\"}]}}";
+			var output = new PlayerRun().Registered().Answer("item/list.json", items)
+				.Run(FromMain(new[] { "tap BottomMenu/ShopList", "tap INFO0::ShopList/GachaTicket", "wait 30" }));
+
+			Assert.Contains("+ GachaTicket/List/m_Content/Ticket(Clone)/Count  \"1枚\"", output);
+			Assert.Contains("+ GachaTicket/List/m_Content/Ticket(Clone)/Limit  \"まもなく期限切れ\"", output);
+			Assert.Contains("+ GachaTicket/List/m_Content/Ticket(Clone)[2]/Count  \"2枚\"", output);
+			Assert.Contains("+ GachaTicket/List/m_Content/Ticket(Clone)[2]/Limit  \"" + later.AddDays(-1).ToString("M月d日 H:mmまで") + "\"", output);
+			Assert.Contains("+ GachaTicket/List/m_Content/Ticket(Clone)[3]/Count  \"4枚\"", output);
+			Assert.Contains("+ GachaTicket/List/m_Content/Ticket(Clone)[3]/Limit  \"期限切れ\"", output);
+		}
+
+		[Fact]
+		public void CoinPurchaseAsksTheAgeListsTheProductsAndTheStoreDeclinesWithoutAddingCoins()
+		{
+			var output = new PlayerRun().Registered().Run(FromMain(ToCoinShop, new[] { "tap Content/apollo_coin_100", "wait 60" }));
+
+			Assert.Contains("+ ShopCoinAge/Layout/Age(Clone)[3]/3/Range  \"20歳以上\"", output);
+			Assert.Contains("+ ShopCoinBuy/Content/apollo_coin_1100/Bonus  \"（1000+100）\"", output);
+			Assert.Contains("+ ShopCoinBuy/Content/apollo_coin_1100/Price  \"￥1,200\"", output);
+			Assert.Contains("+ ShopCoinBuy/Content/apollo_coin_1100/FirstTimeLimited/Label", output);
+			Assert.DoesNotContain("apollo_coin_100/FirstTimeLimited", output);
+			Assert.DoesNotContain("apollo_coin_3000", output);
+			Assert.DoesNotContain("gacha_ticket_1", output);
+			var bought = After(output, "tap Content/apollo_coin_100");
+			Assert.Contains("/DialogBox/Message  \"購入できませんでした。\"", bought);
+			Assert.DoesNotContain("Coin/Value", bought);
+		}
+
+		[Fact]
+		public void CoinPurchaseShowsTheServersRefusalsAndTheStoresUnreachability()
+		{
+			var buy = FromMain(ToCoinShop, new[] { "tap Content/apollo_coin_100", "wait 60" });
+			var limit = new PlayerRun().Registered().Answer("coinshop/buystart.json", "{\"status\":-301,\"data\":{\"month_buycoin\":5000,\"message\":\"\"}}").Run(buy);
+			var message = new PlayerRun().Registered().Answer("coinshop/buystart.json", "{\"status\":-302,\"data\":{\"month_buycoin\":0,\"message\":\"ただいま購入できません。\"}}").Run(buy);
+			var closed = new PlayerRun().Registered().Answer("coinshop/index.json", "{\"status\":-1}").Run(FromMain(ToCoinShop, new[] { "tap DialogBox/OK", "wait 30" }));
+
+			Assert.Contains("/DialogBox/Message  \"今月の購入上限に達しています。\\n（今月のご購入：5000円）\"", limit);
+			Assert.Contains("/DialogBox/Message  \"ただいま購入できません。\"", message);
+			Assert.Contains("/DialogBox/Message  \"ストアに接続できませんでした。\"", closed);
+			Assert.Contains("- ShopCoinBuy/Close  [button]", After(closed, "tap DialogBox/OK"));
+		}
+
+		[Fact]
+		public void PurchaseHistoryListsTheCoinsGainedThenThoseUsed()
+		{
+			var output = new PlayerRun().Registered().Run(FromMain(ToCoinShop, new[] { "tap ShopCoinBuy/History", "wait 30", "tap PurchaseHistory/CoinUse", "wait 30" }));
+
+			Assert.Contains("+ PurchaseHistory/History/List/m_Content/Item(Clone)/Memo  \"クエスト報酬\\nタイムラインを見よう\"", output);
+			Assert.Contains("+ PurchaseHistory/History/List/m_Content/Item(Clone)[2]/Value  \"200\"", output);
+			var used = After(output, "tap PurchaseHistory/CoinUse");
+			Assert.Contains("+ PurchaseHistory/History/List/m_Content/Item(Clone)/Memo  \"ガチャ\\nおはなばたけほか2件\"", used);
+			Assert.Contains("+ PurchaseHistory/History/List/m_Content/Item(Clone)/Value  \"-300\"", used);
+			Assert.DoesNotContain("+ PurchaseHistory/History/List/m_Content/Item(Clone)[2]", used);
+		}
+
+		[Fact]
+		public void QuestListPutsTheClearedFirstLeavesOutTheVideoQuestAndAClaimShowsTheQuestClearPopup()
+		{
+			var output = new PlayerRun().Registered().Run(FromMain(ToTown, ToClaim, new[] { "tap QuestClear(Clone)/Close", "wait 30" }));
+
+			Assert.Contains("+ QuestList/List/m_Content/Quest(Clone)/Title  \"タイムラインを3回見よう\"", output);
+			Assert.Contains("+ QuestList/List/m_Content/Quest(Clone)/Clear/Label  \"達成\"", output);
+			Assert.Contains("+ QuestList/List/m_Content/Quest(Clone)[2]/Title  \"タイムラインを見よう\"", output);
+			Assert.DoesNotContain("動画を見よう", output);
+			Assert.Contains("+ QuestInfo/Rewards/m_Content/Reward(Clone)[2]/Name  \"ガチャチケット\"", output);
+			var claimed = After(output, "tap QuestInfo/Reward");
+			Assert.Contains("+ QuestClear(Clone)/Title  \"タイムラインを3回見よう\"", claimed);
+			Assert.Contains("+ QuestClear(Clone)/Rewards/Reward(Clone)/Count  \"x 100\"", claimed);
+			Assert.Contains("+ Main/Canvas/INFO0::QuestInfo/Coin/Value  \"1300\"", claimed);
+			Assert.Contains("+ QuestList/List/m_Content/Quest(Clone)/Title  \"タイムラインを見よう\"", After(output, "tap QuestClear(Clone)/Close"));
+		}
+
+		[Fact]
+		public void QuestClaimRefusedShowsADialogAndKeepsTheQuest()
+		{
+			var output = new PlayerRun().Registered().Answer("quest/clear.json", "{\"status\":-1}").Run(FromMain(ToTown, ToClaim, new[] { "tap DialogBox/OK", "wait 30", "show" }));
+
+			Assert.Contains("/DialogBox/Message  \"ほうしゅうをうけとれませんでした。\"", output);
+			var shown = After(output, "show");
+			Assert.Contains("  QuestInfo/Reward  [button]", shown);
+			Assert.DoesNotContain("QuestClear(Clone)", shown);
+			Assert.Contains("  Main/Canvas/INFO0::QuestInfo/Coin/Value  \"1200\"", shown);
+		}
+
+		[Fact]
+		public void TownShowsTheRandomUsersOpensAPresentScrollsAndATapOnAUserOpensTheirProfile()
+		{
+			var output = new PlayerRun().Registered().Run(FromMain(ToTown, new[] { "tap Square/3", "wait 10", "wait 60", "swipe left", "tap Square/10003" }));
+
+			Assert.Contains("+ Town/Street/Square/10004  [object]", output);
+			Assert.Contains("+ Town/Canvas/Timer/Time  \"04:59\"", output);
+			var opened = After(output, "tap Square/3");
+			Assert.Contains("+ Main/Canvas/INFO0::Town/Coin/Value  \"1250\"", opened);
+			Assert.Contains("+ Town/Canvas/Timer/Time  \"58:59\"", opened);
+			Assert.Contains("+ Town/Canvas/NumPlate(Clone)/Count  \"+50\"", opened);
+			Assert.Contains("- Town/Street/Square/3  [object]", opened);
+			Assert.Contains("- Town/Street/Square/1  [object]", After(output, "swipe left"));
+			Assert.Contains("Scene 'OtherProfile'", After(output, "tap Square/10003"));
+		}
+
+		[Fact]
+		public void TownPresentRefusedShowsTheDialogAndKeepsTheCoins()
+		{
+			var output = new PlayerRun().Registered().Answer("gacha/towngachaexecute.json", "{\"status\":-1}").Run(FromMain(ToTown, new[] { "tap Square/3", "wait 30" }));
+
+			var opened = After(output, "tap Square/3");
+			Assert.Contains("/DialogBox/Message  \"プレゼントをあけられませんでした。\\nしばらくしてからもう一度おためしください。\"", opened);
+			Assert.DoesNotContain("Coin/Value", opened);
+			Assert.DoesNotContain("NumPlate", opened);
+		}
+
+		[Fact]
+		public void RocketVisitsARandomUsersRoomOrOpensTheFriendsList()
+		{
+			var toRocket = new[] { "tap Town/Street/RocketPort", "wait 30" };
+			var random = new PlayerRun().Registered().Run(FromMain(ToTown, toRocket, new[] { "tap Rocket/Random", "wait 60" }));
+			var refused = new PlayerRun().Registered().Answer("user/getotherdata.json", "{\"status\":-1}")
+				.Run(FromMain(ToTown, toRocket, new[] { "tap Rocket/Random", "wait 60", "show", "tap Rocket/Friend" }));
+
+			Assert.Contains("+ Rocket/Random/Label  \"だれかのおへや\"", random);
+			Assert.Contains("- Rocket/Random  [button]", After(random, "tap Rocket/Random"));
+			Assert.Contains("  Rocket/Random  [button]", After(refused, "show"));
+			Assert.Contains("Scene 'VisitList'", After(refused, "tap Rocket/Friend"));
+		}
+	}
+}
