@@ -2,12 +2,14 @@
 // scene on the Unity stand-in and ticks frames; its commands stand in for the screen and the touches.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityStandIn;
 using HedgehogTeam.EasyTouch;
+using Spine.Unity;
 
 namespace Player
 {
@@ -21,10 +23,17 @@ namespace Player
 		readonly TextWriter m_Out;
 		List<string> m_Shown = new List<string>();
 
+		/// <summary>The name of the blank sprite a scene build gives an Image that the table gives none (named after its field).</summary>
+		const string BlankSprite = "m_Sprite";
+
+		/// <summary>The skeleton tracks that the screen lists.</summary>
+		const int SpineTracks = 16;
+
 		/// <summary>Frames ticked after each touch, before the screen is read again.</summary>
 		public int SettleFrames = 30;
 
-		/// <summary>Boots the first scene of the table, or the scene named (a debug boot, as DebugTitle is).</summary>
+		/// <summary>Boots the first scene of the table, or the scene named (a debug boot, as DebugTitle is); names after a comma
+		/// are loaded over it, additively (as the game loads the DebugWindow).</summary>
 		public Phone(string root, string storage, string serverData, TextWriter output, string scene = null)
 		{
 			m_Out = output;
@@ -33,7 +42,10 @@ namespace Player
 			Environment.SetEnvironmentVariable("STANDIN_HOSTS", string.Join(";", s_Hosts.Select(h => h + "=" + m_Server.Url)));
 			Engine.LogReceived += OnLog;
 			Engine.Start(Path.Combine(root, "src", "Resources"), storage, scene == null);
-			if (scene != null) { UnityEngine.SceneManagement.SceneManager.LoadScene(scene); }
+			if (scene == null) { return; }
+			var names = scene.Split(',');
+			UnityEngine.SceneManagement.SceneManager.LoadScene(names[0]);
+			foreach (var name in names.Skip(1)) { UnityEngine.SceneManagement.SceneManager.LoadScene(name, UnityEngine.SceneManagement.LoadSceneMode.Additive); }
 		}
 
 		void OnLog(LogEntry entry)
@@ -55,7 +67,8 @@ namespace Player
 		}
 
 		#region Screen
-		/// <summary>What is shown: each active text, button, toggle and input, and each world object in view, by path.</summary>
+		/// <summary>What is shown: each active text, button, toggle, input and slider, named image, skeleton's animations and world
+		/// object in view, by path.</summary>
 		public List<string> Screen()
 		{
 			var lines = new List<string>();
@@ -68,10 +81,25 @@ namespace Player
 					else if (c is Button) { lines.Add(pair.Key + "  [button]"); }
 					else if (c is Toggle) { lines.Add(pair.Key + "  [toggle " + (((Toggle)c).isOn ? "on" : "off") + "]"); }
 					else if (c is InputField) { lines.Add(pair.Key + "  [input \"" + ((InputField)c).text + "\"]"); }
+					else if (c is Image && ((Image)c).sprite != null && ((Image)c).sprite.name != BlankSprite) { lines.Add(pair.Key + "  [image " + ((Image)c).sprite.name + "]"); }
+					else if (c is SkeletonAnimation && Animations(((SkeletonAnimation)c).state) != "") { lines.Add(pair.Key + "  [spine " + Animations(((SkeletonAnimation)c).state) + "]"); }
+					else if (c is Slider) { lines.Add(pair.Key + "  [slider " + ((Slider)c).value.ToString("0.##", CultureInfo.InvariantCulture) + "]"); }
 					else if (c is Collider2D && OnScreen((Collider2D)c)) { lines.Add(pair.Key + "  [object]"); }
 				}
 			}
 			return lines;
+		}
+
+		/// <summary>The animations playing on a skeleton's tracks, by track.</summary>
+		static string Animations(Spine.AnimationState state)
+		{
+			var names = new List<string>();
+			for (int track = 0; state != null && track < SpineTracks; track++)
+			{
+				var entry = state.GetCurrent(track);
+				if (entry != null) { names.Add(entry.animation.name); }
+			}
+			return string.Join(", ", names);
 		}
 
 		/// <summary>Whether the main camera shows the middle of a world object (one a tap can reach).</summary>
@@ -152,6 +180,12 @@ namespace Player
 				case "type":
 					Touch(words, go => go.GetComponent<InputField>() != null && Pointer.Type(go.GetComponent<InputField>(), words.Length > 2 ? words[2] : ""));
 					break;
+				case "drag":
+					Touch(words, go => words.Length > 2 && Pointer.Drag(go, Vector(words[2])));
+					break;
+				case "slide":
+					Touch(words, go => Pointer.Slide(go.GetComponent<Slider>(), words.Length > 2 ? float.Parse(words[2], CultureInfo.InvariantCulture) : 0f));
+					break;
 				case "swipe":
 					Gestures.Swipe((EasyTouch.SwipeDirection)Enum.Parse(typeof(EasyTouch.SwipeDirection), words[1], true));
 					Engine.Tick(SettleFrames);
@@ -159,7 +193,7 @@ namespace Player
 				case "pause": Engine.Pause(true); Engine.Tick(SettleFrames); break;
 				case "resume": Engine.Pause(false); Engine.Tick(SettleFrames); break;
 				case "quit": Engine.Quit(); return false;
-				default: m_Out.WriteLine("? commands: show, tap PATH, hold PATH [FRAMES], type PATH TEXT, swipe left|right|up|down, wait [FRAMES | SECONDSs], pause, resume, quit"); return true;
+				default: m_Out.WriteLine("? commands: show, tap PATH, hold PATH [FRAMES], type PATH TEXT, slide PATH VALUE, drag PATH DX,DY, swipe left|right|up|down, wait [FRAMES | SECONDSs], pause, resume, quit"); return true;
 			}
 			PrintChanges();
 			return !Engine.QuitRequested;
@@ -178,13 +212,25 @@ namespace Player
 			}
 		}
 
-		/// <summary>A tap on an object of the world (one with a 2D collider, seen by the main camera): the EasyTouch tap at its place.</summary>
+		/// <summary>A tap that no UI takes: an EasyTouch tap where the screen shows the object (a world object through the main camera).</summary>
 		static bool TapWorld(GameObject go)
 		{
-			var collider = go.GetComponent<Collider2D>();
-			if (collider == null || Camera.main == null) { return false; }
-			Gestures.Tap(Camera.main.WorldToScreenPoint(collider.bounds.center), go);
+			if (go.transform is RectTransform)
+			{
+				var canvas = go.GetComponentInParent<Canvas>();
+				Gestures.Tap(RectTransformUtility.WorldToScreenPoint(canvas != null ? canvas.worldCamera : null, go.transform.position), go);
+				return true;
+			}
+			if (Camera.main == null) { return false; }
+			Gestures.Tap(Camera.main.WorldToScreenPoint(go.transform.position), go);
 			return true;
+		}
+
+		/// <summary>"DX,DY": a move on the screen, in pixels, y up.</summary>
+		static Vector2 Vector(string text)
+		{
+			var parts = text.Split(',');
+			return new Vector2(float.Parse(parts[0], CultureInfo.InvariantCulture), parts.Length > 1 ? float.Parse(parts[1], CultureInfo.InvariantCulture) : 0f);
 		}
 
 		void Touch(string[] words, Func<GameObject, bool> touch)

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 /// <summary>
@@ -61,11 +62,14 @@ public class ListScrollRect : ScrollRect
 	#region MonoBehaviour
 
 	/// <summary>
-	/// Fills the items when the list is first shown
+	/// Fills the items when the list is first shown, if the filler has not filled it yet
 	/// </summary>
 	private void Start()
 	{
-		RebuildContent();
+		if (m_Items.Count == 0)
+		{
+			RebuildContent();
+		}
 	}
 
 	#endregion
@@ -92,6 +96,15 @@ public class ListScrollRect : ScrollRect
 		m_Items.Clear();
 		m_ItemTypes.Clear();
 
+		FillContent();
+	}
+
+	/// <summary>
+	/// The content has been dragged: the rows that scrolled into view are asked for again (the filler loads its next page at the last one)
+	/// </summary>
+	public override void OnEndDrag(PointerEventData eventData)
+	{
+		base.OnEndDrag(eventData);
 		FillContent();
 	}
 

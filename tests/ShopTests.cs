@@ -90,12 +90,15 @@ namespace Tests
 		}
 
 		[Fact]
-		public void PurchaseHistoryListsTheCoinsGainedThenThoseUsed()
+		public void PurchaseHistoryListsTheCoinsGainedPageByPageThenThoseUsed()
 		{
-			var output = new PlayerRun().Registered().Run(FromMain(ToCoinShop, new[] { "tap ShopCoinBuy/History", "wait 30", "tap PurchaseHistory/CoinUse", "wait 30" }));
+			var output = new PlayerRun().Registered().Run(FromMain(ToCoinShop, new[] { "tap ShopCoinBuy/History", "wait 30", "drag History/List 0,300",
+				"tap PurchaseHistory/CoinUse", "wait 30" }));
 
 			Assert.Contains("+ PurchaseHistory/History/List/m_Content/Item(Clone)/Memo  \"クエスト報酬\\nタイムラインを見よう\"", output);
 			Assert.Contains("+ PurchaseHistory/History/List/m_Content/Item(Clone)[2]/Value  \"200\"", output);
+			Assert.DoesNotContain("ログインボーナス", output.Substring(0, output.IndexOf("> drag")));
+			Assert.Contains("+ PurchaseHistory/History/List/m_Content/Item(Clone)[3]/Memo  \"ログインボーナス\\n3日目\"", After(output, "drag History/List 0,300"));
 			var used = After(output, "tap PurchaseHistory/CoinUse");
 			Assert.Contains("+ PurchaseHistory/History/List/m_Content/Item(Clone)/Memo  \"ガチャ\\nおはなばたけほか2件\"", used);
 			Assert.Contains("+ PurchaseHistory/History/List/m_Content/Item(Clone)/Value  \"-300\"", used);
@@ -169,7 +172,7 @@ namespace Tests
 			Assert.Contains("+ Rocket/Random/Label  \"だれかのおへや\"", random);
 			Assert.Contains("- Rocket/Random  [button]", After(random, "tap Rocket/Random"));
 			Assert.Contains("  Rocket/Random  [button]", After(refused, "show"));
-			Assert.Contains("Scene 'VisitList'", After(refused, "tap Rocket/Friend"));
+			Assert.Contains("+ Main/Canvas/INFO2::VisitList/Title  \"フレンド\"", After(refused, "tap Rocket/Friend"));
 		}
 	}
 }

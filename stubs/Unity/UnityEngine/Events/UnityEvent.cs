@@ -22,9 +22,9 @@ namespace UnityEngine.Events
 			public Object target;
 			public string methodName;
 			public JToken argument;
+			/// <summary>The object an "@path" argument names, taken when the scene is built (a copy's points into the copy).</summary>
+			public Object objectArgument;
 			internal IReferenceResolver resolver;
-			/// <summary>The clone maps of the Instantiates this call was copied through: an argument object inside the copied objects is taken as its copy, as Unity remaps it.</summary>
-			internal List<IDictionary<Object, Object>> clones;
 
 			public void Invoke(object[] eventArgs)
 			{
@@ -32,10 +32,15 @@ namespace UnityEngine.Events
 				var methods = target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).Where(m => m.Name == methodName).ToArray();
 				MethodInfo method;
 				object[] args;
-				if (argument != null)
+				if (objectArgument is object)
 				{
 					method = methods.FirstOrDefault(m => m.GetParameters().Length == 1);
-					args = method == null ? null : new[] { Remap(Serialization.Convert(argument, method.GetParameters()[0].ParameterType, null, resolver, 0)) };
+					args = method == null ? null : new[] { ObjectArgument(method.GetParameters()[0].ParameterType) };
+				}
+				else if (argument != null)
+				{
+					method = methods.FirstOrDefault(m => m.GetParameters().Length == 1);
+					args = method == null ? null : new[] { Serialization.Convert(argument, method.GetParameters()[0].ParameterType, null, resolver, 0) };
 				}
 				else
 				{
@@ -50,14 +55,12 @@ namespace UnityEngine.Events
 				Engine.Invoke(target, method, args);
 			}
 
-			object Remap(object value)
+			/// <summary>The object argument as the parameter takes it: itself, its GameObject or a component of that.</summary>
+			object ObjectArgument(Type type)
 			{
-				foreach (var map in clones ?? Enumerable.Empty<IDictionary<Object, Object>>())
-				{
-					Object copy;
-					if (value is Object && map.TryGetValue((Object)value, out copy)) { value = copy; }
-				}
-				return value;
+				if (type.IsInstanceOfType(objectArgument)) { return objectArgument; }
+				var go = objectArgument as GameObject ?? ((Component)objectArgument).gameObject;
+				return type == typeof(GameObject) ? go : (object)go.GetComponent(type);
 			}
 		}
 
