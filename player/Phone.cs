@@ -67,7 +67,8 @@ namespace Player
 		}
 
 		#region Screen
-		/// <summary>What is shown: each active text, button, toggle, input and slider, named image and skeleton's animations, by path.</summary>
+		/// <summary>What is shown: each active text, button, toggle, input and slider, named image, skeleton's animations and world
+		/// object in view, by path.</summary>
 		public List<string> Screen()
 		{
 			var lines = new List<string>();
@@ -83,6 +84,7 @@ namespace Player
 					else if (c is Image && ((Image)c).sprite != null && ((Image)c).sprite.name != BlankSprite) { lines.Add(pair.Key + "  [image " + ((Image)c).sprite.name + "]"); }
 					else if (c is SkeletonAnimation && Animations(((SkeletonAnimation)c).state) != "") { lines.Add(pair.Key + "  [spine " + Animations(((SkeletonAnimation)c).state) + "]"); }
 					else if (c is Slider) { lines.Add(pair.Key + "  [slider " + ((Slider)c).value.ToString("0.##", CultureInfo.InvariantCulture) + "]"); }
+					else if (c is Collider2D && OnScreen((Collider2D)c)) { lines.Add(pair.Key + "  [object]"); }
 				}
 			}
 			return lines;
@@ -98,6 +100,14 @@ namespace Player
 				if (entry != null) { names.Add(entry.animation.name); }
 			}
 			return string.Join(", ", names);
+		}
+
+		/// <summary>Whether the main camera shows the middle of a world object (one a tap can reach).</summary>
+		static bool OnScreen(Collider2D collider)
+		{
+			if (!collider.enabled || Camera.main == null) { return false; }
+			var point = Camera.main.WorldToScreenPoint(collider.bounds.center);
+			return point.x >= 0 && point.x <= UnityEngine.Screen.width && point.y >= 0 && point.y <= UnityEngine.Screen.height;
 		}
 
 		/// <summary>The active objects by path; a name that stands twice under one parent takes [n].</summary>

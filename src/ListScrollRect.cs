@@ -59,6 +59,21 @@ public class ListScrollRect : ScrollRect
 
 	#endregion
 
+	#region MonoBehaviour
+
+	/// <summary>
+	/// Fills the items when the list is first shown, if the filler has not filled it yet
+	/// </summary>
+	private void Start()
+	{
+		if (m_Items.Count == 0)
+		{
+			RebuildContent();
+		}
+	}
+
+	#endregion
+
 	#region Public methods
 
 	/// <summary>
