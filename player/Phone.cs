@@ -69,7 +69,7 @@ namespace Player
 		#region Screen
 		/// <summary>
 		/// What is shown: each active text, button, toggle, input and slider, named image (sprite or texture), skeleton's
-		/// animations or, for a still skeleton, its data and place, and what else takes a touch, by path.
+		/// animations or, for a still skeleton, its data and place, world object in view, and what else takes a touch, by path.
 		/// </summary>
 		public List<string> Screen()
 		{
@@ -86,6 +86,7 @@ namespace Player
 					else if (c is Image && ((Image)c).sprite != null && ((Image)c).sprite.name != BlankSprite) { lines.Add(pair.Key + "  [image " + ((Image)c).sprite.name + "]"); }
 					else if (c is SkeletonAnimation && Animations(((SkeletonAnimation)c).state) != "") { lines.Add(pair.Key + "  [spine " + Animations(((SkeletonAnimation)c).state) + "]"); }
 					else if (c is Slider) { lines.Add(pair.Key + "  [slider " + ((Slider)c).value.ToString("0.##", CultureInfo.InvariantCulture) + "]"); }
+					else if (c is Collider2D && OnScreen((Collider2D)c)) { lines.Add(pair.Key + "  [object]"); }
 					else if (c is RawImage && ((RawImage)c).texture != null) { lines.Add(pair.Key + "  [image " + ((RawImage)c).texture.name + "]"); }
 					else if (c is SkeletonRenderer && !(c is SkeletonAnimation)) { lines.Add(pair.Key + "  " + Skeleton((SkeletonRenderer)c)); }
 					else if (c is UnityEngine.EventSystems.IPointerDownHandler && !(c is Selectable)) { lines.Add(pair.Key + "  [touch]"); }
@@ -116,6 +117,14 @@ namespace Player
 			return string.Format(CultureInfo.InvariantCulture, "[skeleton {0} at {1:0}, {2:0}{3}{4}{5}]", data, t.position.x, t.position.y,
 				Mathf.Abs(size - 1f) > 0.001f ? " size " + size.ToString("0.##", CultureInfo.InvariantCulture) : "",
 				angle != 0f ? " turn " + angle : "", t.lossyScale.x < 0 ? " flipped" : "");
+		}
+
+		/// <summary>Whether the main camera shows the middle of a world object (one a tap can reach).</summary>
+		static bool OnScreen(Collider2D collider)
+		{
+			if (!collider.enabled || Camera.main == null) { return false; }
+			var point = Camera.main.WorldToScreenPoint(collider.bounds.center);
+			return point.x >= 0 && point.x <= UnityEngine.Screen.width && point.y >= 0 && point.y <= UnityEngine.Screen.height;
 		}
 
 		/// <summary>The active objects by path; a name that stands twice under one parent takes [n].</summary>

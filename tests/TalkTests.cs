@@ -70,7 +70,7 @@ namespace Tests
 
 			Assert.DoesNotContain("CategoryList/Message", output);
 			Assert.Contains("/DialogBox/Message  \"ことばチケットがありません。\\nショップで買いますか？\"", output);
-			Assert.Contains("Scene 'ShopItem'", From(output, "tap DialogBox/Yes"));
+			Assert.Contains("+ ShopList/Coin  [button]", From(output, "tap DialogBox/Yes"));
 		}
 
 		[Fact]
