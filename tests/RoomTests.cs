@@ -4,8 +4,8 @@ using Xunit;
 namespace Tests
 {
 	/// <summary>
-	/// The room editor (#5), each job run from the player's start, on the server stand-in's room: the house, a bed at the
-	/// grid cell (2, 3) and the pet placed; a second bed, a light, a star decoration (two designs) and a background owned.
+	/// The room editor (#5), each job run from the player's start, on the server stand-in's room: the house, its diary, a bed
+	/// at the grid cell (2, 3) and the pet placed; a second bed, a light, a star decoration (two designs) and a background owned.
 	/// </summary>
 	public class RoomTests
 	{
@@ -27,8 +27,8 @@ namespace Tests
 			var room = After(output, "tap ItemTop/Room");
 			Assert.Contains("+ RoomView/House/house_0000001001  [skeleton house_0000001001 at 0, 0]", room);
 			Assert.Contains("+ RoomView/Items/bed_0000001002(Clone)0  [skeleton bed_0000001002 at -40, -100]", room);
-			Assert.Contains("+ Room/ItemPanel/Items/Content/Row(Clone)/Bottom/Icon  [image bed_0000001002_m]", room);
-			Assert.Contains("+ Room/ItemPanel/Items/Content/Row(Clone)[2]/Top/Icon  [image pet_0000001005_m]", room);
+			Assert.Contains("+ Room/ItemPanel/Items/Content/Row(Clone)[2]/Top/Icon  [image bed_0000001002_m]", room);
+			Assert.Contains("+ Room/ItemPanel/Items/Content/Row(Clone)[2]/Bottom/Icon  [image pet_0000001005_m]", room);
 			Assert.Contains("+ Room/ItemPanel/Items/Content/Row(Clone)/Top/Count  \"1/2\"", After(output, "tap FamilyTab/Tab(Clone)[3]"));
 			Assert.Contains("+ Room/ItemPanel/Items/Content/Row(Clone)/Top/New  \"NEW\"", After(output, "tap FamilyTab/Tab(Clone)[4]"));
 			var decorations = After(output, "tap CategoryTab/Tab(Clone)[3]");

@@ -13,7 +13,7 @@ namespace AssetBundles
 	/// <summary>
 	/// Initialize() makes the "AssetBundleManager" object (kept over scene loads), as the sample does. LoadAssetAsync gives:
 	/// art as a blank placeholder; a ScriptableObject blank, filled from the values file of its path under the bundles' root or else named after its type (an abstract type
-	/// takes its subclass of the same name without "Base", else the first by name), its null asset and component fields given blanks named after it; a prefab from the scene table under the
+	/// takes its subclass of the same name without "Base", else the first by name), its null asset and component fields given blanks named after it (and the null fields of those its values make inline); a prefab from the scene table under the
 	/// bundle path (with or without its extension), else null. The same asset comes back on each load, until the next start.
 	/// </summary>
 	public class AssetBundleManager : MonoBehaviour
@@ -78,16 +78,16 @@ namespace AssetBundles
 			foreach (var field in Serialization.SerializedFields(target.GetType()))
 			{
 				var type = field.FieldType;
-				if (!Serialization.IsUnityObject(type) || type.IsAbstract || Placeholder.IsArt(type) || field.GetValue(target) as Object) { continue; }
-				Object blank = null;
-				if (typeof(ScriptableObject).IsAssignableFrom(type))
+				if (!Serialization.IsUnityObject(type) || type.IsAbstract || Placeholder.IsArt(type)) { continue; }
+				var blank = field.GetValue(target) as Object;
+				if (blank == null && typeof(ScriptableObject).IsAssignableFrom(type))
 				{
 					var asset = ScriptableObject.CreateInstance(type);
 					Engine.FillAsset(asset, null);
 					asset.name = name;
 					blank = asset;
 				}
-				else if (typeof(Component).IsAssignableFrom(type))
+				else if (blank == null && typeof(Component).IsAssignableFrom(type))
 				{
 					blank = new GameObject(name, null, Engine.AssetScene).AddComponent(type);
 				}

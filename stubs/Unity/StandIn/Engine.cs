@@ -843,11 +843,35 @@ namespace UnityStandIn
 			return File.Exists(folder) ? folder : null;
 		}
 
-		/// <summary>Fills an authored asset from its values file: the file of its path (Resources or asset bundle), else the one named after its type.</summary>
+		/// <summary>Fills an authored asset from its values file: the file of its path (Resources or asset bundle), else the one named after its type.
+		/// A component field may take an inline { "$type": ... } (as a room item's skeleton of another kind than the field's).</summary>
 		internal static void FillAsset(ScriptableObject asset, string path)
 		{
 			var file = (path != null ? FindFile(path + ".json") : null) ?? FindFile(asset.GetType().Name + ".json");
-			if (file != null) { JsonUtility.FromJsonOverwrite(File.ReadAllText(file), asset); }
+			if (file == null) { return; }
+			using (var reader = new Newtonsoft.Json.JsonTextReader(new StringReader(File.ReadAllText(file))) { DateParseHandling = Newtonsoft.Json.DateParseHandling.None })
+			{
+				Serialization.Populate(asset, Newtonsoft.Json.Linq.JObject.Load(reader), new AssetObjects(Path.GetFileNameWithoutExtension(file)));
+			}
+		}
+
+		/// <summary>What an asset's values make inline: a component on a blank object kept with the assets, named after the values file.</summary>
+		sealed class AssetObjects : IReferenceResolver
+		{
+			readonly string m_Name;
+
+			public AssetObjects(string name) { m_Name = name; }
+
+			public Object Resolve(string reference, Type type) { return null; }
+
+			public Object CreateInline(Newtonsoft.Json.Linq.JObject spec, Type type)
+			{
+				var componentType = FindType((string)spec["$type"]);
+				if (componentType == null || !type.IsAssignableFrom(componentType) || !typeof(Component).IsAssignableFrom(componentType)) { return null; }
+				var component = new GameObject(m_Name, null, AssetScene).AddComponent(componentType);
+				Serialization.Populate(component, new Newtonsoft.Json.Linq.JObject(spec.Properties().Where(p => p.Name != "$type")), this);
+				return component;
+			}
 		}
 		#endregion
 	}

@@ -14,6 +14,7 @@ using Game.FurnitureShop;
 using Game.Page;
 using Game.Network;
 using Game.Network.Values;
+using Game.UI;
 using static Game.Network.Apis;
 
 namespace Game
