@@ -54,7 +54,7 @@ namespace Game
             if (m_BubblePlate != null)
             {
                 // テキスト探す
-                m_MessageText = m_BubblePlate.GetComponentInChildren<Text>();
+                m_MessageText = m_BubblePlate.GetComponentInChildren<Text>(true);
                 m_TextScr = m_MessageText.GetComponent<HyphenationJpn>();
 
                 // 台座

@@ -6,8 +6,9 @@ namespace Spine.Unity
 {
 	/// <summary>
 	/// The exported skeleton files are not here, so the data is blank (see SkeletonData); made once per asset. What the
-	/// game hears of an export, the events keyed on its animations and its bounding boxes (a slot each, the box its setup
-	/// attachment: the hit areas the game reads), the asset's values give (m_Animations, m_BoundingBoxes, JsonUtility's rules).
+	/// game hears of an export, the events keyed on its animations, its bounding boxes (a slot each, the box its setup
+	/// attachment: the hit areas the game reads) and the other slots it looks up by name (empty at setup), the asset's
+	/// values give (m_Animations, m_BoundingBoxes, m_Slots, JsonUtility's rules).
 	/// </summary>
 	public class SkeletonDataAsset : ScriptableObject
 	{
@@ -35,6 +36,7 @@ namespace Spine.Unity
 
 		[SerializeField] AnimationEvents[] m_Animations;
 		[SerializeField] BoundingBox[] m_BoundingBoxes;
+		[SerializeField] string[] m_Slots;
 		SkeletonData m_SkeletonData;
 		AnimationStateData m_StateData;
 
@@ -53,6 +55,7 @@ namespace Spine.Unity
 				m_SkeletonData.Slots.Add(new SlotData(box.slot) { m_SetupAttachment = attachment });
 				m_SkeletonData.defaultSkin.AddAttachment(m_SkeletonData.Slots.Count - 1, box.slot, attachment);
 			}
+			foreach (var slot in m_Slots ?? new string[0]) { m_SkeletonData.Slots.Add(new SlotData(slot)); }
 			return m_SkeletonData;
 		}
 

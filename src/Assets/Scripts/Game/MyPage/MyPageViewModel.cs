@@ -271,6 +271,7 @@ namespace Game
 			{
 				
 			isOtherPage = true;
+			DontDestroyClass.ParamTable<object>( this, TARGET_OTHER_KEY );
 			Main.Instance.m_MyPageFlag = false;
 
 			otherUserData = DontDestroyClass.ParamTable<OtherUserData>( this, TARGET_OTHER_USER_DATA_KEY );
@@ -1278,7 +1279,7 @@ namespace Game
 						}
 					}
 				}
-				else if ( result.data.status == -13 ) //エラー
+				else if ( result.status == -13 ) //エラー
 				{
 					GameSystem.Pattern.SingletonMonoBehaviour<GameSystem.Audio.AudioManager>.Instance.PlaySe( 21 );
 					GameSystem.Pattern.SingletonMonoBehaviour<GameSystem.UI.PopupManager>.Instance.OpenYesNoDialogBox( Texts.get(Texts.Category.MyPage, Texts.Family.Dialog, 2 ), () =>
@@ -1289,7 +1290,7 @@ namespace Game
 						GotoNext("ConsumptionItemList", false);
 					}, null );
 				}
-				else if ( result.data.status == -1001 )
+				else if ( result.status == -1001 )
 				{
 					GameSystem.Pattern.SingletonMonoBehaviour<GameSystem.Audio.AudioManager>.Instance.PlaySe( 21 );
 					GameSystem.Pattern.SingletonMonoBehaviour<GameSystem.UI.PopupManager>.Instance.OpenOKDialogBox( Texts.get(Texts.Category.MyPage, Texts.Family.Dialog, 0 ), () =>

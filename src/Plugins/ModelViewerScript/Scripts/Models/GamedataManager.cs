@@ -238,7 +238,7 @@ namespace GameSystem
 					var cell = m_GetBonusData.bonus_info[i];
 					if (cell.bonus_limit_count < 0)
 					{
-						cell.latestTime = DateTime.Now.Add(new TimeSpan((long)cell.bonus_limit_time));
+						cell.latestTime = DateTime.Now.Add(TimeSpan.FromSeconds(cell.bonus_limit_time));
 					}
 				}
 				if (bonusInfoEvent != null)
