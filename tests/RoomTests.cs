@@ -103,12 +103,11 @@ namespace Tests
 		}
 
 		[Fact]
-		public void ALongTapAndTheShopAndListButtonsGoToTheirPages()
+		public void ALongTapAndTheListButtonGoToTheirPages()
 		{
-			var output = Run(new PlayerRun().Registered(), "hold Row(Clone)/Bottom 30", "tap ShopButton", "tap ListButton");
+			var output = Run(new PlayerRun().Registered(), "hold Row(Clone)/Bottom 30", "tap ListButton");
 
 			Assert.Contains("Scene 'ItemDetail'", After(output, "hold Row(Clone)/Bottom 30"));
-			Assert.Contains("Scene 'AvatarAndFurnitureShop'", After(output, "tap ShopButton"));
 			Assert.Contains("- Main/Canvas/INFO0::Room/Title  \"おへや\"", After(output, "tap ListButton"));
 		}
 

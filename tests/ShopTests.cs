@@ -10,6 +10,8 @@ namespace Tests
 		static readonly string[] ToMain = { "tap Agree", "wait 150", "tap TapToStart", "wait 400" };
 		static readonly string[] ToCoinShop = { "tap BottomMenu/ShopList", "tap ShopList/Coin", "wait 30", "tap Age(Clone)[3]/3", "wait 60" };
 		static readonly string[] ToTown = { "tap BottomMenu/Town", "wait 60" };
+		static readonly string[] ToFrames = { "tap BottomMenu/ShopList", "tap ShopList/FurnitureShop", "wait 60", "tap CategoryTab/Tab(Clone)[4]" };
+		static readonly string[] ToFramesFromRoom = { "tap BottomMenu/ItemTop", "tap ItemTop/Room", "wait 60", "tap Room/ShopButton", "wait 60", "tap CategoryTab/Tab(Clone)[4]" };
 		static readonly string[] ToClaim = { "tap Town/Street/QuestBoard", "wait 60", "tap m_Content/Quest(Clone)", "wait 30", "tap QuestInfo/Reward", "wait 30" };
 
 		static string[] FromMain(params string[][] steps) { return ToMain.Concat(steps.SelectMany(s => s)).ToArray(); }
@@ -87,6 +89,81 @@ namespace Tests
 			Assert.Contains("/DialogBox/Message  \"ただいま購入できません。\"", message);
 			Assert.Contains("/DialogBox/Message  \"ストアに接続できませんでした。\"", closed);
 			Assert.Contains("- ShopCoinBuy/Close  [button]", After(closed, "tap DialogBox/OK"));
+		}
+
+		/// <summary>The furniture master with these frames (id, price, shop flag, publish window) before the stand-in's items.</summary>
+		static string FramesBefore(params string[] frames)
+		{
+			var master = System.IO.File.ReadAllText(System.IO.Path.Combine(PlayerRun.Root, "stubs", "GameServer", "data", "furnitureshop", "index.json"));
+			return master.Replace("\"furniture\": [", "\"furniture\": [" + string.Join(",", frames) + ",");
+		}
+
+		static string Frame(int id, int price, int shopFlag = 1, string start = "2024-01-01 00:00:00", string end = "2099-12-31 23:59:59")
+		{
+			return "{\"id\":" + id + ",\"category_id\":16,\"name\":\"はいけい" + id + "\",\"status\":1,\"publish_start_date\":\"" + start + "\",\"publish_end_date\":\"" + end
+				+ "\",\"price\":" + price + ",\"shop_flag\":" + shopFlag + ",\"num\":1,\"prefab_name\":\"back_0000001004\",\"rare\":1,\"decoimage\":[],\"description\":\"\"}";
+		}
+
+		[Fact]
+		public void FurnitureShopTriesOnTheItemAndBuysTheCartThroughThePurchaseList()
+		{
+			var notOwned = "{\"status\":0,\"data\":{\"furniture_inventory\":["
+				+ "{\"id\":201,\"status\":1,\"furniture_id\":1001,\"use_flag\":true,\"room_id\":101,\"rare\":1,\"deco_use_flag\":[]},"
+				+ "{\"id\":202,\"status\":1,\"furniture_id\":1002,\"use_flag\":true,\"room_id\":101,\"rare\":1,\"deco_use_flag\":[]}],\"next_page\":0}}";
+			var output = new PlayerRun().Registered().Answer("room/list.json", notOwned).Run(FromMain(ToFrames, new[] { "tap Row(Clone)/Top", "wait 30",
+				"tap ItemPanel/Buy", "tap ShopPurchaseList/Buy", "wait 30", "tap DialogBox/OK", "wait 30", "tap Shop/Close", "wait 30" }));
+
+			Assert.Contains("+ Shop/ItemPanel/Items/Content/Row(Clone)/Top/Price  \"250\"", output);
+			Assert.DoesNotContain("Row(Clone)/Top/Possesse", output.Substring(0, output.IndexOf("> tap DialogBox/OK")));
+			var tried = After(output, "tap Row(Clone)/Top");
+			Assert.Contains("+ Shop/Cart/Count  \"1\"", tried);
+			Assert.Contains("+ ShopView/RoomView/Frames/back_0000001004  [skeleton", tried);
+			Assert.Contains("+ ShopPurchaseList/Content/Item(Clone)/Name  \"ほしぞらのはいけい\"", tried);
+			Assert.Contains("+ ShopPurchaseList/Total/Value  \"250\"", tried);
+			var bought = After(output, "tap ShopPurchaseList/Buy");
+			Assert.Contains("/DialogBox/Message  \"購入しました。\"", bought);
+			Assert.Contains("+ Main/Canvas/INFO0::ShopPurchaseList/Coin/Value  \"950\"", bought);
+			var back = After(output, "tap DialogBox/OK");
+			Assert.Contains("+ Shop/Cart/Count  \"0\"", back);
+			Assert.Contains("- ShopView/RoomView/Frames/back_0000001004", back);
+			Assert.Contains("+ Shop/ItemPanel/Items/Content/Row(Clone)/Top/Possesse  \"もっている\"", back);
+			Assert.Contains("Main/Canvas/INFO0::ShopList/Coin/Value  \"950\"", After(output, "tap Shop/Close"));
+		}
+
+		[Fact]
+		public void TheShopListsTheShopItemsInTheirPublishWindowAndTheCartHoldsAtMost21()
+		{
+			var frames = Enumerable.Range(3001, 21).Select(id => Frame(id, 10))
+				.Concat(new[] { Frame(3100, 999, 1, "2024-01-01 00:00:00", "2024-12-31 23:59:59"), Frame(3101, 998, 1, "2098-01-01 00:00:00"), Frame(3102, 997, 0) });
+			var taps = Enumerable.Range(0, 11).SelectMany(row => new[] { "tap Row(Clone)" + (row == 0 ? "" : "[" + (row + 1) + "]") + "/Top", "tap Row(Clone)" + (row == 0 ? "" : "[" + (row + 1) + "]") + "/Bottom" });
+			var output = new PlayerRun().Registered().Answer("furnitureshop/index.json", FramesBefore(frames.ToArray())).Run(FromMain(ToFramesFromRoom, taps.ToArray()));
+
+			Assert.Contains("+ Shop/ItemPanel/Items/Content/Row(Clone)[11]/Bottom/Price  \"250\"", output);
+			Assert.DoesNotContain("Row(Clone)[12]", output);
+			Assert.Contains("+ Shop/Cart/Count  \"21\"", output);
+			var full = After(output, "tap Row(Clone)[11]/Bottom");
+			Assert.Contains("/DialogBox/Message  \"カートに入れられるのは21こまでです。\"", full);
+			Assert.DoesNotContain("Cart/Count", full);
+		}
+
+		[Fact]
+		public void ThePurchaseListBuysOnlyTheItemsKeptWhenTheCoinsCoverThemAndStopsAtARefusal()
+		{
+			var output = new PlayerRun().Registered().Answer("furnitureshop/index.json", FramesBefore(Frame(3001, 100), Frame(3002, 2000), Frame(3003, 50)))
+				.Answer("furnitureshop/buy.furniture_id=3001.json", "{\"status\":0,\"data\":{\"coin\":1100,\"idlist\":[{\"item_id\":3001,\"id\":301}]}}")
+				.Run(FromMain(ToFrames, new[] { "tap Row(Clone)/Top", "tap Row(Clone)/Bottom", "tap Row(Clone)[2]/Top", "wait 30", "tap ItemPanel/Buy",
+					"tap ShopPurchaseList/Buy", "tap DialogBox/No", "tap Item(Clone)[2]/Toggle", "tap ShopPurchaseList/Buy", "wait 30", "tap DialogBox/OK", "tap ShopPurchaseList/Close", "wait 30" }));
+
+			Assert.Contains("+ ShopPurchaseList/Total/Value  \"2150\"", output);
+			Assert.Contains("/DialogBox/Message  \"アポロコインが足りません。\\nアポロコインを購入しますか？\"", After(output, "tap ShopPurchaseList/Buy"));
+			Assert.Contains("+ ShopPurchaseList/Total/Value  \"150\"", After(output, "tap Item(Clone)[2]/Toggle"));
+			var bought = After(output, "tap DialogBox/No");
+			bought = bought.Substring(bought.IndexOf("> tap ShopPurchaseList/Buy"));
+			Assert.Contains("- ShopPurchaseList/Content/Item(Clone)/Name  \"はいけい3001\"", bought);
+			Assert.Contains("+ Main/Canvas/INFO0::ShopPurchaseList/Coin/Value  \"1100\"", bought);
+			Assert.Contains("/DialogBox/Message  \"購入できませんでした。\"", bought);
+			Assert.Contains("+ ShopPurchaseList/Total/Value  \"50\"", bought);
+			Assert.Contains("+ Shop/Cart/Count  \"1\"", After(output, "tap ShopPurchaseList/Close"));
 		}
 
 		[Fact]

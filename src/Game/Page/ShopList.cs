@@ -4,7 +4,8 @@ namespace Game.Page
 
 	/// <summary>
 	/// 「ショップ」の先頭ページ.
-	/// The shop's top, a page of the bottom menu: it opens the gacha and the coin and gacha ticket purchase.
+	/// The shop's top, a page of the bottom menu: it opens the gacha, the avatar and furniture shops and the coin and gacha
+	/// ticket purchase.
 	/// </summary>
 	public class ShopList : PageBehaviour
 	{
@@ -23,6 +24,20 @@ namespace Game.Page
 		public void OnClickGachaButton()
 		{
 			GotoNext("Gacha");
+		}
+
+		// きせかえショップボタン
+		public void OnClickAvatarShopButton()
+		{
+			DontDestroyClass.ParamTable(this, ShopItemSelectionViewModel.KEY_SHOP_TYPE, ShopItemSelectionViewModel.Type.Avatar);
+			GotoNext("AvatarAndFurnitureShop");
+		}
+
+		// かぐショップボタン
+		public void OnClickFurnitureShopButton()
+		{
+			DontDestroyClass.ParamTable(this, ShopItemSelectionViewModel.KEY_SHOP_TYPE, ShopItemSelectionViewModel.Type.Furniture);
+			GotoNext("AvatarAndFurnitureShop");
 		}
 
 		// アポロコイン購入ボタン
