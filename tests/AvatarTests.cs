@@ -1,3 +1,5 @@
+using System.IO;
+using System.Linq;
 using Xunit;
 
 namespace Tests
@@ -19,6 +21,107 @@ namespace Tests
 		static string After(string output, string command)
 		{
 			return output.Substring(output.IndexOf("> " + command));
+		}
+
+		[Fact]
+		public void DressUpPutsOnAPartColoursItChangesTheSkinAndSavesThatOutfit()
+		{
+			var saved = File.ReadAllText(Path.Combine(PlayerRun.Root, "stubs", "GameServer", "data", "body", "setavatarcode.json"));
+			var output = new PlayerRun().Registered().Answer("body/setavatarcode.json", "{\"status\": 1}")
+				.Answer("body/setavatarcode.avatar_code=1-101-2,5-106-2,6-105,4-104.json", saved)
+				.Run(Then(ToItemTop, "tap ItemTop/Coorde", "tap CategoryTab/Tab(Clone)[2]", "tap Row(Clone)/Bottom", "tap Color(Clone)[3]",
+					"tap FamilyTab/Tab(Clone)[2]", "tap Row(Clone)/Bottom", "tap CategoryTab/Tab(Clone)[4]", "tap Row(Clone)[2]/Top", "tap Save", "tap DialogBox/Yes"));
+
+			Assert.Contains("+ Coorde/ItemPanel/Items/Content/Row(Clone)/Top/Icon  [image hair_0102_m]", After(output, "tap ItemTop/Coorde"));
+			var hair = After(output, "tap Row(Clone)/Bottom");
+			Assert.Contains("- Coorde/ItemPanel/Items/Content/Row(Clone)/Top/Used  \"きている\"", hair);
+			Assert.Contains("+ Coorde/ItemPanel/Items/Content/Row(Clone)/Bottom/Used  \"きている\"", hair);
+			Assert.Contains("+ Coorde/ItemPanel/Items/Content/Row(Clone)[2]/Top/Used  \"きている\"", After(output, "tap Row(Clone)[2]/Top"));
+			Assert.Contains("/DialogBox/Message  \"コーデをほぞんしました。\"", After(output, "tap DialogBox/Yes"));
+			Assert.DoesNotContain("! ", output);
+		}
+
+		[Fact]
+		public void AFavouriteOutfitIsPutOnAndDeleted()
+		{
+			var output = new PlayerRun().Registered().Run(Then(ToItemTop, "tap ItemTop/Coorde", "tap FamilyTab/Tab(Clone)[2]", "tap Row(Clone)/Top",
+				"tap FamilyTab/Tab(Clone)", "tap FamilyTab/Tab(Clone)[2]", "tap FavoClose"));
+
+			Assert.Contains("+ Coorde/ItemPanel/Items/Content/Row(Clone)/Top/Icon  [image http://api-alpha.example/slotimage/body_1_1.png]", output);
+			var worn = After(output, "tap FamilyTab/Tab(Clone)\n");
+			Assert.Contains("+ Coorde/ItemPanel/Items/Content/Row(Clone)/Top/Icon  [image hair_0106_m]", worn);
+			Assert.Contains("+ Coorde/ItemPanel/Items/Content/Row(Clone)/Bottom/Icon  [image top_0105_m]", worn);
+			Assert.Contains("- Coorde/ItemPanel/Items/Content/Row(Clone)/Top/Icon  [image http://api-alpha.example/slotimage/body_1_1.png]", After(output, "tap FavoClose"));
+		}
+
+		[Fact]
+		public void AnOutfitWithoutTopOrBottomIsNotSavedResetPutsItBackAndLeavingAsks()
+		{
+			var output = new PlayerRun().Registered().Run(Then(ToItemTop, "tap ItemTop/Coorde", "tap TakenOffButton", "tap Save", "tap DialogBox/OK",
+				"tap ResetButton", "tap INFO0::Coorde/Back", "tap DialogBox/Yes"));
+
+			var takenOff = After(output, "tap TakenOffButton");
+			Assert.Contains("- Coorde/ItemPanel/Items/Content/Row(Clone)/Bottom/Icon  [image top_0103_m]", takenOff);
+			Assert.Contains("- Coorde/ItemPanel/Items/Content/Row(Clone)[2]/Top/Icon  [image bottom_0104_m]", takenOff);
+			Assert.Contains("/DialogBox/Message  \"トップスとボトムスをきせてください。\"", After(output, "tap Save"));
+			Assert.Contains("+ Coorde/ItemPanel/Items/Content/Row(Clone)/Bottom/Icon  [image top_0103_m]", After(output, "tap ResetButton"));
+			Assert.Contains("/DialogBox/Message  \"きせかえをおわりますか？", After(output, "tap INFO0::Coorde/Back"));
+			Assert.Contains("+ ItemTop/Coorde  [button]", After(output, "tap DialogBox/Yes"));
+		}
+
+		[Fact]
+		public void ItemListFiltersThePartsAndTheFurnitureAndATapOpensTheDetail()
+		{
+			var output = new PlayerRun().Registered().Run(Then(ToItemTop, "tap ItemTop/ItemList", "tap Filters/WishList", "tap Filters/SameList",
+				"tap Types/Room", "tap Grid/Item(Clone)[2]"));
+
+			var wearing = After(output, "tap ItemTop/ItemList");
+			Assert.Contains("+ ItemList/Grid/Item(Clone)/Icon  [image hair_0102_m]", wearing);
+			Assert.Contains("+ ItemList/Grid/Item(Clone)[4]/Icon  [image skin_0101_m]", wearing);
+			Assert.Contains("+ ItemList/Grid/Item(Clone)/Icon  [image cheek_0107_m]", After(output, "tap Filters/WishList"));
+			Assert.Contains("+ ItemList/Grid/Item(Clone)/Icon  [image top_0103_m]", After(output, "tap Filters/SameList"));
+			var placed = After(output, "tap Types/Room");
+			Assert.Contains("+ ItemList/Filters/Wearing/Label  \"設置中\"", placed);
+			Assert.Contains("+ ItemList/Grid/Item(Clone)[3]/Icon  [image pet_0000001005_m]", placed);
+			Assert.Contains("+ ItemList/Grid/Item(Clone)[3]/Rare2  [image rare_r]", placed);
+			var detail = After(output, "tap Grid/Item(Clone)[2]");
+			Assert.Contains("+ ItemDetail/Name  \"まるいベッド\"", detail);
+			Assert.Contains("+ ItemDetail/Info  \"ふかふかのまるいベッド。\"", detail);
+			Assert.Contains("+ ItemDetail/Num  \"2\"", detail);
+			Assert.Contains("+ ItemDetailView/Room/bed_0000001002(Clone)  [skeleton bed_0000001002 at 0, -40]", detail);
+		}
+
+		[Fact]
+		public void ItemDetailShowsAWishedPartTakesItOffTheWishListAndMakesADuplicatePublic()
+		{
+			var output = new PlayerRun().Registered().Run(Then(ToItemTop, "tap ItemTop/ItemList", "tap Filters/WishList", "tap Grid/Item(Clone)",
+				"tap ItemDetail/Wish", "tap ItemDetail/Close", "tap Filters/SameList", "tap Grid/Item(Clone)", "tap ItemDetail/Same"));
+
+			var wished = After(output, "tap Grid/Item(Clone)");
+			Assert.Contains("+ ItemDetail/Title  \"しんちゃくアイテム\"", wished);
+			Assert.Contains("+ ItemDetail/Name  \"ピンクのほっぺ\"", wished);
+			Assert.Contains("+ ItemDetail/Num  \"0\"", wished);
+			Assert.Contains("+ ItemDetail/Category  [image coorde_family_cheek]", wished);
+			Assert.Contains("+ ItemDetail/Wish  [toggle on]", wished);
+			Assert.Contains("+ ItemDetail/Wish  [toggle off]", After(output, "tap ItemDetail/Wish"));
+			Assert.Contains("+ ItemDetail/Same  [toggle on]", After(output, "tap ItemDetail/Same"));
+			Assert.DoesNotContain("DialogBox", output);
+		}
+
+		[Fact]
+		public void ARefusedWishOrLockChangeIsSaidAndUndone()
+		{
+			var output = new PlayerRun().Registered().Answer("wantlist/delete.json", "{\"status\": 1}").Answer("avatarbag/lockflag.json", "{\"status\": 1}")
+				.Run(Then(ToItemTop, "tap ItemTop/ItemList", "tap Filters/WishList", "tap Grid/Item(Clone)", "tap ItemDetail/Wish", "tap DialogBox/OK",
+					"tap ItemDetail/Close", "tap INFO0::ItemList/Back", "tap ItemTop/Coorde", "tap CategoryTab/Tab(Clone)[2]", "tap FamilyTab/Tab(Clone)[2]",
+					"hold Row(Clone)/Bottom 30", "tap ItemDetail/Lock", "tap DialogBox/OK"));
+
+			Assert.Contains("/DialogBox/Message  \"ほしいものリストからはずせませんでした。\"", After(output, "tap ItemDetail/Wish"));
+			Assert.Contains("+ ItemDetail/Wish  [toggle on]", After(output, "tap DialogBox/OK"));
+			Assert.Contains("+ ItemDetail/Name  \"エプロン\"", After(output, "hold Row(Clone)/Bottom 30"));
+			Assert.Contains("+ ItemDetail/Title  \"おはなばたけ きせかえ\"", After(output, "hold Row(Clone)/Bottom 30"));
+			Assert.Contains("/DialogBox/Message  \"ロックできませんでした。\"", After(output, "tap ItemDetail/Lock"));
+			Assert.EndsWith("ItemDetail/Lock  [toggle off]", output.Split('\n').Last(line => line.Contains("ItemDetail/Lock  [")).TrimEnd());
 		}
 
 		[Fact]

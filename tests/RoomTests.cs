@@ -105,9 +105,9 @@ namespace Tests
 		[Fact]
 		public void ALongTapAndTheShopAndListButtonsGoToTheirPages()
 		{
-			var output = Run(new PlayerRun().Registered(), "hold Row(Clone)/Bottom 30", "tap ShopButton", "tap ListButton");
+			var output = Run(new PlayerRun().Registered(), "hold Row(Clone)/Bottom 30", "tap ItemDetail/Close", "tap ShopButton", "tap ListButton");
 
-			Assert.Contains("Scene 'ItemDetail'", After(output, "hold Row(Clone)/Bottom 30"));
+			Assert.Contains("+ ItemDetail/Name  \"まるいベッド\"", After(output, "hold Row(Clone)/Bottom 30"));
 			Assert.Contains("Scene 'AvatarAndFurnitureShop'", After(output, "tap ShopButton"));
 			Assert.Contains("- Main/Canvas/INFO0::Room/Title  \"おへや\"", After(output, "tap ListButton"));
 		}

@@ -1,4 +1,4 @@
-// Stand-in for spine-csharp's posed skeleton (Skeleton, Slot, Bone, Attachment, BoundingBoxAttachment): slots, skin and flip as the game sets them.
+// Stand-in for spine-csharp's posed skeleton (Skeleton, Slot, Bone, Attachment, RegionAttachment, BoundingBoxAttachment): slots, skin and flip as the game sets them.
 namespace Spine
 {
 	/// <summary>A skeleton made from its data: a slot for each slot of the data, all on the one root bone; it starts in the default skin.</summary>
@@ -86,6 +86,14 @@ namespace Spine
 		protected Attachment(string name) { Name = name; }
 
 		public string Name { get; }
+	}
+
+	/// <summary>An image shown on a slot.</summary>
+	public class RegionAttachment : Attachment
+	{
+		internal RegionAttachment(string name) : base(name)
+		{
+		}
 	}
 
 	/// <summary>A polygon (x, y pairs in the bone's space) used for hit areas.</summary>

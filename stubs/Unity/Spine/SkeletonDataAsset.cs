@@ -6,8 +6,9 @@ namespace Spine.Unity
 {
 	/// <summary>
 	/// The exported skeleton files are not here, so the data is blank (see SkeletonData); made once per asset. What the
-	/// game hears of an export, the events keyed on its animations and its bounding boxes (a slot each, the box its setup
-	/// attachment: the hit areas the game reads), the asset's values give (m_Animations, m_BoundingBoxes, JsonUtility's rules).
+	/// game hears of an export, the events keyed on its animations, its bounding boxes (a slot each, the box its setup
+	/// attachment: the hit areas the game reads) and the other slots it finds by name (each with an image of the slot's
+	/// name as its setup attachment), the asset's values give (m_Animations, m_BoundingBoxes, m_Slots, JsonUtility's rules).
 	/// </summary>
 	public class SkeletonDataAsset : ScriptableObject
 	{
@@ -35,6 +36,7 @@ namespace Spine.Unity
 
 		[SerializeField] AnimationEvents[] m_Animations;
 		[SerializeField] BoundingBox[] m_BoundingBoxes;
+		[SerializeField] string[] m_Slots;
 		SkeletonData m_SkeletonData;
 		AnimationStateData m_StateData;
 
@@ -52,6 +54,12 @@ namespace Spine.Unity
 				var attachment = new BoundingBoxAttachment(box.slot) { m_Vertices = box.vertices };
 				m_SkeletonData.Slots.Add(new SlotData(box.slot) { m_SetupAttachment = attachment });
 				m_SkeletonData.defaultSkin.AddAttachment(m_SkeletonData.Slots.Count - 1, box.slot, attachment);
+			}
+			foreach (var slot in m_Slots ?? new string[0])
+			{
+				var attachment = new RegionAttachment(slot);
+				m_SkeletonData.Slots.Add(new SlotData(slot) { m_SetupAttachment = attachment });
+				m_SkeletonData.defaultSkin.AddAttachment(m_SkeletonData.Slots.Count - 1, slot, attachment);
 			}
 			return m_SkeletonData;
 		}
