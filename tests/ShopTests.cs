@@ -131,6 +131,23 @@ namespace Tests
 		}
 
 		[Fact]
+		public void AvatarShopBuysThroughTheAvatarBuyCallIntoTheAvatarInventory()
+		{
+			var worn = string.Join(",", new[] { 101, 102, 103, 104 }.Select(id => "{\"id\":" + (id - 100) + ",\"status\":1,\"avatar_id\":" + id + ",\"use_flag\":true,\"body_id\":1}"));
+			var output = new PlayerRun().Registered().Answer("avatarbag/list.json", "{\"status\":0,\"data\":{\"avatar_inventory\":[" + worn + "]}}")
+				.Run(FromMain(new[] { "tap BottomMenu/ShopList", "tap ShopList/AvatarShop", "wait 60", "tap FamilyTab/Tab(Clone)[2]", "tap Row(Clone)/Top", "wait 30",
+					"tap ItemPanel/Buy", "tap ShopPurchaseList/Buy", "wait 30", "tap DialogBox/OK", "wait 30" }));
+
+			Assert.Contains("+ Shop/ItemPanel/Items/Content/Row(Clone)/Top/Price  \"200\"", output);
+			Assert.Contains("+ ShopPurchaseList/Content/Item(Clone)/Name  \"エプロン\"", output);
+			Assert.Contains("+ Main/Canvas/INFO0::ShopPurchaseList/Coin/Value  \"1000\"", After(output, "tap ShopPurchaseList/Buy"));
+			Assert.DoesNotContain("Possesse", output.Substring(0, output.IndexOf("> tap DialogBox/OK")));
+			var back = After(output, "tap DialogBox/OK");
+			Assert.Contains("+ Shop/ItemPanel/Items/Content/Row(Clone)/Top/Possesse  \"もっている\"", back);
+			Assert.Contains("+ Shop/Cart/Count  \"0\"", back);
+		}
+
+		[Fact]
 		public void TheShopListsTheShopItemsInTheirPublishWindowAndTheCartHoldsAtMost21()
 		{
 			var frames = Enumerable.Range(3001, 21).Select(id => Frame(id, 10))

@@ -59,7 +59,6 @@ namespace Game.Page
 			var ids = this.ParamTable<List<int>>(KEY_SELECT_LIST);
 			m_Shop = this.ParamTable<ShopItemSelectionViewModel>(KEY_SELECT_LIST_DATA);
 
-			m_Item.SetActive(false);
 			foreach (var id in ids)
 			{
 				var row = Instantiate(m_Item, m_Content);
