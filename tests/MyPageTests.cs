@@ -17,7 +17,17 @@ namespace Tests
 		/// <summary>What the screen gained and lost from that command on.</summary>
 		static string After(string output, string command) { return output.Substring(output.IndexOf("> " + command)); }
 
+		/// <summary>What the screen gained and lost from that command to the next one named.</summary>
+		static string Between(string output, string command, string next)
+		{
+			var after = After(output, command);
+			return after.Substring(0, after.IndexOf("> " + next));
+		}
+
 		static string Data(string name) { return File.ReadAllText(Path.Combine(PlayerRun.Root, "tests", "data", "mypage", name)); }
+
+		/// <summary>The server stand-in's own answer of that path.</summary>
+		static string Server(string path) { return File.ReadAllText(Path.Combine(PlayerRun.Root, "stubs", "GameServer", "data", path)); }
 
 		[Fact]
 		public void MainOpensTheHomeRoomWithTheAlienThePetTheBubbleTheStatusBarAndTheNewsBadge()
@@ -53,14 +63,15 @@ namespace Tests
 			var news = "{\"status\":0,\"data\":{\"info\":["
 				+ "{\"id\":31,\"title\":\"春のイベント\",\"status\":1,\"gacha_id\":0,\"priority\":1,\"url\":\"http://api-alpha.example/news/31.html\",\"category_id\":3,\"readflag\":0},"
 				+ "{\"id\":32,\"title\":\"メンテナンス\",\"status\":1,\"gacha_id\":0,\"priority\":2,\"url\":\"http://api-alpha.example/news/32.html\",\"category_id\":1,\"readflag\":0}]}}";
-			var output = Run(new PlayerRun().Registered().Answer("loginbonus/status.json", Data("loginbonus.json")).Answer("info/list.json", news),
+			var bonus = Server("loginbonus/status.json").Replace("\"dist_status\": {\"status\": 1}", "\"dist_status\": {\"status\": 0}");
+			var output = Run(new PlayerRun().Registered().Answer("loginbonus/status.json", bonus).Answer("info/list.json", news),
 				"wait 100", "tap DialogBox/OK", "tap LoginBonus/Panel/Close", "wait 60", "tap WebView/Close");
 
-			var bonus = After(output, "wait 400");
-			Assert.Contains("+ LoginBonus/Panel/Days/Day(Clone)/Stamp  [image loginbonus_stamp]", bonus);
-			Assert.DoesNotContain("Day(Clone)[2]/Stamp", bonus);
-			Assert.Contains("+ LoginBonus/Panel/Days/Day(Clone)[2]/Icon  [image item_0000000031_m]", bonus);
-			Assert.Contains("+ LoginBonus/Panel/Stamp  [image loginbonus_stamp]", bonus);
+			var stamped = After(output, "wait 400");
+			Assert.Contains("+ LoginBonus/Panel/Days/Day(Clone)/Stamp  [image loginbonus_stamp]", stamped);
+			Assert.DoesNotContain("Day(Clone)[2]/Stamp", stamped);
+			Assert.Contains("+ LoginBonus/Panel/Days/Day(Clone)[2]/Icon  [image item_0000000031_m]", stamped);
+			Assert.Contains("+ LoginBonus/Panel/Stamp  [image loginbonus_stamp]", stamped);
 			Assert.Contains("+ GameManager(Clone)/DialogBox/Message  \"2日目のログインボーナスをうけとったよ！\"", After(output, "wait 100"));
 			Assert.Contains("- LoginBonus/Panel/Close  [button]", After(output, "tap LoginBonus/Panel/Close"));
 			Assert.Contains("+ GameManager(Clone)/WebView/Url  \"http://api-alpha.example/news/31.html\"", After(output, "wait 60"));
@@ -87,7 +98,7 @@ namespace Tests
 		public void FeedingThePetFillsItsMeterAndPaysOrGivesTheDaysBonus()
 		{
 			var output = Run(new PlayerRun().Registered(), "tap RoomView/Swipe/MyPet");
-			var bonus = Run(new PlayerRun().Registered().Answer("pet/add.json", Data("petbonus.json")), "tap RoomView/Swipe/MyPet", "tap PetBuffResult(Clone)/Close");
+			var bonus = Run(new PlayerRun().Registered().Answer("pet/add.json", Server("pet/tutorialpetbonus.json")), "tap RoomView/Swipe/MyPet", "tap PetBuffResult(Clone)/Close");
 
 			var fed = After(output, "tap RoomView");
 			Assert.Contains("+ RoomView/Swipe/MyPet  [spine joy]", fed);
@@ -96,7 +107,7 @@ namespace Tests
 			Assert.Contains("+ Main/Canvas/INFO0::MyPage/Stamina/Value  \"29 / 50\"", fed);
 			Assert.Contains("+ PetBuffResult(Clone)/Title  \"ペットからおまもりをもらったよ！\"", bonus);
 			Assert.Contains("+ PetBuffResult(Clone)/Items/Item(Clone)/Name  \"ハムスターのおまもり\"", bonus);
-			Assert.DoesNotContain("Meter/Value  \"10/10\"", After(bonus, "tap RoomView").Substring(0, After(bonus, "tap RoomView").IndexOf("> tap PetBuffResult")));
+			Assert.DoesNotContain("Meter/Value", Between(bonus, "tap RoomView", "tap PetBuffResult"));
 			Assert.Contains("+ RoomView/Swipe/MyPet/Meter/Value  \"10/10\"", After(bonus, "tap PetBuffResult"));
 		}
 
@@ -193,7 +204,7 @@ namespace Tests
 			var again = Run(new PlayerRun().Registered().Answer("userflag/get.key=101.json", "{\"status\":0,\"data\":{\"flag\":5095}}"), toHouse);
 
 			Assert.Contains("+ RabbieHouse/Balloon/Text  \"ここはラビーハウス。\\nカードでうらないができるよ！\"", first);
-			Assert.DoesNotContain("RabbieHouse/Buttons/Fortune", After(first, "tap Town/Street/RabbieHouse").Substring(0, After(first, "tap Town/Street/RabbieHouse").IndexOf("> tap RabbieHouse/Balloon")));
+			Assert.DoesNotContain("RabbieHouse/Buttons/Fortune", Between(first, "tap Town/Street/RabbieHouse", "tap RabbieHouse/Balloon"));
 			Assert.Contains("+ RabbieHouse/Buttons/Fortune  [button]", After(first, "tap RabbieHouse/Balloon"));
 			Assert.Contains("+ Fortune/Confirm/Message  \"カードでうらなってみる？\"", After(first, "tap Buttons/Fortune"));
 			Assert.Contains("+ RabbieHouse/Balloon/Text  \"いらっしゃい！ラビーハウスへようこそ。\"", again);

@@ -5,6 +5,8 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Object = UnityEngine.Object;
@@ -849,9 +851,9 @@ namespace UnityStandIn
 		{
 			var file = (path != null ? FindFile(path + ".json") : null) ?? FindFile(asset.GetType().Name + ".json");
 			if (file == null) { return; }
-			using (var reader = new Newtonsoft.Json.JsonTextReader(new StringReader(File.ReadAllText(file))) { DateParseHandling = Newtonsoft.Json.DateParseHandling.None })
+			using (var reader = new JsonTextReader(new StringReader(File.ReadAllText(file))) { DateParseHandling = DateParseHandling.None })
 			{
-				Serialization.Populate(asset, Newtonsoft.Json.Linq.JObject.Load(reader), new AssetObjects(Path.GetFileNameWithoutExtension(file)));
+				Serialization.Populate(asset, JObject.Load(reader), new AssetObjects(Path.GetFileNameWithoutExtension(file)));
 			}
 		}
 
@@ -864,12 +866,12 @@ namespace UnityStandIn
 
 			public Object Resolve(string reference, Type type) { return null; }
 
-			public Object CreateInline(Newtonsoft.Json.Linq.JObject spec, Type type)
+			public Object CreateInline(JObject spec, Type type)
 			{
 				var componentType = FindType((string)spec["$type"]);
 				if (componentType == null || !type.IsAssignableFrom(componentType) || !typeof(Component).IsAssignableFrom(componentType)) { return null; }
 				var component = new GameObject(m_Name, null, AssetScene).AddComponent(componentType);
-				Serialization.Populate(component, new Newtonsoft.Json.Linq.JObject(spec.Properties().Where(p => p.Name != "$type")), this);
+				Serialization.Populate(component, new JObject(spec.Properties().Where(p => p.Name != "$type")), this);
 				return component;
 			}
 		}
