@@ -14,13 +14,13 @@ namespace Tests
 		{
 			var run = new PlayerRun();
 
-			var output = run.Run("tap Agree", "wait 150", "tap Title/Help", "tap Title/Support", "tap TapToStart");
+			var output = run.Run("tap Agree", "wait 150", "tap Title/Help", "tap Title/Support", "tap TapToStart", "wait 100");
 
 			Assert.Contains("\"Doui\": 1", File.ReadAllText(Path.Combine(run.Storage, "PlayerPrefs.json")));
 			Assert.Contains("+ Title/TapToStart  \"タップしてスタート\"", output);
 			Assert.Contains("/WebView/Url  \"http://api-alpha.example/ikepara_static/help.html\"", output);
 			Assert.Contains("+ Option/ModelChange/Label  \"機種変更\"", output);
-			Assert.Contains("Scene 'TutorialStart'", output);
+			Assert.Contains("+ TutorialStart/Prologue/Text", output);
 		}
 
 		[Fact]
@@ -33,7 +33,7 @@ namespace Tests
 
 			Assert.Contains("+ Main/Canvas/BottomMenu/MyPage  [button]", output);
 			Assert.DoesNotContain("Exception", output);
-			Assert.Contains("Scene 'TutorialNavi3'", newAlien);
+			Assert.Contains("+ TutorialNavi3/LeftBalloon/Text  \"あたらしい宇宙人がとどいたよ！", newAlien);
 			Assert.DoesNotContain("+ Main/Canvas/BottomMenu/MyPage", newAlien);
 		}
 

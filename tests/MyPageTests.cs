@@ -183,7 +183,7 @@ namespace Tests
 		{
 			var output = Run(new PlayerRun().Registered().Answer("pet/add.json", Data("levelup.json")), "tap RoomView/Swipe/MyPet", "wait 60", "tap LevelUpResult(Clone)/Close");
 			var alien = Run(new PlayerRun().Registered().Answer("pet/add.json", Data("levelup.json").Replace("\"body_dist\": false", "\"body_dist\": true")),
-				"tap RoomView/Swipe/MyPet", "wait 60", "tap LevelUpResult(Clone)/Close");
+				"tap RoomView/Swipe/MyPet", "wait 60", "tap LevelUpResult(Clone)/Close", "wait 100");
 
 			Assert.Contains("+ LevelUp(Clone)/Label  \"レベルアップ！\"", After(output, "tap RoomView"));
 			Assert.Contains("+ Main/Canvas/INFO0::MyPage/Level/Value  \"6\"", After(output, "tap RoomView"));
@@ -193,7 +193,7 @@ namespace Tests
 			Assert.Contains("+ Main/Canvas/INFO0::MyPage/Coin/Value  \"1310\"", closed);
 			Assert.Contains("+ Main/Canvas/INFO0::MyPage/Stamina/Value  \"50 / 50\"", closed);
 			Assert.DoesNotContain("TutorialNavi3", output);
-			Assert.Contains("Scene 'TutorialNavi3'", After(alien, "tap LevelUpResult"));
+			Assert.Contains("+ TutorialNavi3/LeftBalloon/Text  \"あたらしい宇宙人がとどいたよ！", After(alien, "tap LevelUpResult"));
 		}
 
 		[Fact]
