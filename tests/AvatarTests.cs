@@ -7,7 +7,10 @@ namespace Tests
 	/// <summary>Dress-up, items and the alien (#4), each job run from the player's start.</summary>
 	public class AvatarTests
 	{
-		static readonly string[] ToItemTop = { "tap Agree", "wait 150", "tap TapToStart", "wait 400", "tap BottomMenu/ItemTop" };
+		static readonly string[] ToMain = { "tap Agree", "wait 150", "tap TapToStart", "wait 400" };
+		static readonly string[] ToItemTop = Then(ToMain, "tap BottomMenu/ItemTop");
+		static readonly string[] ToFortune = Then(ToMain, "tap BottomMenu/Town", "wait 60", "tap Town/Street/RabbieHouse", "wait 60", "tap RabbieHouse/Balloon",
+			"tap Buttons/Fortune", "tap Confirm/Yes", "wait 200");
 		static readonly string[] ToTitle = { "tap Agree", "wait 150" };
 
 		static string[] Then(string[] start, params string[] commands)
@@ -23,19 +26,29 @@ namespace Tests
 			return output.Substring(output.IndexOf("> " + command));
 		}
 
+		static string Between(string output, string command, string next)
+		{
+			var after = After(output, command);
+			return after.Substring(0, after.IndexOf("> " + next));
+		}
+
 		[Fact]
 		public void DressUpPutsOnAPartColoursItChangesTheSkinAndSavesThatOutfit()
 		{
 			var saved = File.ReadAllText(Path.Combine(PlayerRun.Root, "stubs", "GameServer", "data", "body", "setavatarcode.json"));
-			var output = new PlayerRun().Registered().Answer("body/setavatarcode.json", "{\"status\": 1}")
+			var withCheek = File.ReadAllText(Path.Combine(PlayerRun.Root, "stubs", "GameServer", "data", "avatarbag", "list.json")).Replace("\"inventory_id\": 7, \"gacha_name\": \"\"}",
+				"\"inventory_id\": 7, \"gacha_name\": \"\"}, {\"id\": 8, \"status\": 1, \"user_id\": 10001, \"avatar_id\": 107, \"use_flag\": false, \"inventory_id\": 8}");
+			var output = new PlayerRun().Registered().Answer("body/setavatarcode.json", "{\"status\": 1}").Answer("avatarbag/list.json", withCheek)
 				.Answer("body/setavatarcode.avatar_code=1-101-2,5-106-2,6-105,4-104.json", saved)
 				.Run(Then(ToItemTop, "tap ItemTop/Coorde", "tap CategoryTab/Tab(Clone)[2]", "tap Row(Clone)/Bottom", "tap Color(Clone)[3]",
-					"tap FamilyTab/Tab(Clone)[2]", "tap Row(Clone)/Bottom", "tap CategoryTab/Tab(Clone)[4]", "tap Row(Clone)[2]/Top", "tap Save", "tap DialogBox/Yes"));
+					"tap FamilyTab/Tab(Clone)[2]", "tap Row(Clone)/Bottom", "tap CategoryTab/Tab(Clone)[3]", "tap FamilyTab/Tab(Clone)[2]", "tap Row(Clone)/Top", "tap Row(Clone)/Top",
+					"tap CategoryTab/Tab(Clone)[4]", "tap Row(Clone)[2]/Top", "tap Save", "tap DialogBox/Yes"));
 
 			Assert.Contains("+ Coorde/ItemPanel/Items/Content/Row(Clone)/Top/Icon  [image hair_0102_m]", After(output, "tap ItemTop/Coorde"));
-			var hair = After(output, "tap Row(Clone)/Bottom");
+			var hair = Between(output, "tap Row(Clone)/Bottom", "tap Color(Clone)[3]");
 			Assert.Contains("- Coorde/ItemPanel/Items/Content/Row(Clone)/Top/Used  \"きている\"", hair);
 			Assert.Contains("+ Coorde/ItemPanel/Items/Content/Row(Clone)/Bottom/Used  \"きている\"", hair);
+			Assert.Contains("- Coorde/ItemPanel/Items/Content/Row(Clone)/Top/Used  \"きている\"", Between(output, "tap CategoryTab/Tab(Clone)[3]", "tap CategoryTab/Tab(Clone)[4]"));
 			Assert.Contains("+ Coorde/ItemPanel/Items/Content/Row(Clone)[2]/Top/Used  \"きている\"", After(output, "tap Row(Clone)[2]/Top"));
 			Assert.Contains("/DialogBox/Message  \"コーデをほぞんしました。\"", After(output, "tap DialogBox/Yes"));
 			Assert.DoesNotContain("! ", output);
@@ -186,6 +199,57 @@ namespace Tests
 			Assert.Contains("/DialogBox/Message  \"このメールアドレスは登録されていません。\"", output);
 			Assert.Contains("/DialogBox/Message  \"機種変失敗しました。正しい番号を入力してください\"", output);
 			Assert.DoesNotContain("- ModelChangeStart/Send  [button]", output);
+		}
+
+		[Fact]
+		public void FortuneSendsTheTappedCardShowsTheStarsAndTalksAndKeepsTheDaysResult()
+		{
+			var output = new PlayerRun().Registered().Answer("talk/getfortune.json", "{\"status\":-1}")
+				.Answer("talk/getfortune.card=1.json", File.ReadAllText(Path.Combine(PlayerRun.Root, "stubs", "GameServer", "data", "talk", "getfortune.json")))
+				.Run(Then(ToFortune, "tap Fortune/Card2", "wait 100", "tap Result/Close", "tap Buttons/FortuneResult"));
+
+			var result = Between(output, "tap Fortune/Card2", "tap Result/Close");
+			Assert.Contains("+ Fortune/Result/Title  \"テストさんのうらない結果\"", result);
+			Assert.Contains("+ Fortune/Result/Total/Stars/Star4  \"★\"", result);
+			Assert.DoesNotContain("Total/Stars/Star5", result);
+			Assert.Contains("+ Fortune/Result/Money/Talk  \"むだづかいに気をつけてね。\"", result);
+			var closed = Between(output, "tap Result/Close", "tap Buttons/FortuneResult");
+			Assert.Contains("- RabbieHouse/Buttons/Fortune  [button]", closed);
+			Assert.Contains("+ RabbieHouse/Buttons/FortuneResult  [button]", closed);
+			var kept = After(output, "tap Buttons/FortuneResult");
+			Assert.Contains("+ Fortune/Result/Work/Talk  \"がんばりがみとめられる日！\"", kept);
+			Assert.DoesNotContain("Fortune/Confirm", kept);
+		}
+
+		[Fact]
+		public void ARefusedFortuneShowsNoStarsAndIsNotKept()
+		{
+			var output = new PlayerRun().Registered().Answer("talk/getfortune.json", "{\"status\":-1}")
+				.Run(Then(ToFortune, "tap Fortune/Card2", "wait 100", "tap Result/Close"));
+
+			var result = Between(output, "tap Fortune/Card2", "tap Result/Close");
+			Assert.Contains("+ Fortune/Result/Total/Talk  \"\"", result);
+			Assert.DoesNotContain("Stars/Star", result);
+			Assert.DoesNotContain("FortuneResult", After(output, "tap Result/Close"));
+		}
+
+		[Fact]
+		public void DebugAnimationFromMyPagePlaysEachMotionAndSkinColourRoundAndGoesBack()
+		{
+			var output = new PlayerRun().Registered().Run(Then(ToMain, "tap Icons/Debug", "tap Debugs/Animation", "wait 60",
+				"tap DebugAnimation/Previous", "tap DebugAnimation/Next", "tap DebugAnimation/Next", "tap DebugAnimation/PreviousColor", "tap DebugAnimation/NextColor",
+				"tap DebugAnimation/Back"));
+
+			Assert.Contains("+ DebugAnimation/Motion  \"31_mission_comp3_lvUp\"", After(output, "tap DebugAnimation/Previous"));
+			var motions = Between(output, "tap DebugAnimation/Next", "tap DebugAnimation/PreviousColor");
+			Assert.Contains("+ DebugAnimation/Motion  \"stop\"", motions);
+			Assert.Contains("+ DebugAnimation/Alien/Avatar/Skeleton  [spine stay]", motions);
+			Assert.Contains("+ DebugAnimation/Color  \"3\"", After(output, "tap DebugAnimation/PreviousColor"));
+			Assert.Contains("+ DebugAnimation/Color  \"0\"", After(output, "tap DebugAnimation/NextColor"));
+			var back = After(output, "tap DebugAnimation/Back");
+			Assert.Contains("- DebugAnimation/Back  [button]", back);
+			Assert.Contains("+ RoomView/Swipe/MyAlien/Avatar  [spine stay, face_stop]", back);
+			Assert.DoesNotContain("! ", output);
 		}
 	}
 }

@@ -5,7 +5,7 @@ namespace Spine
 {
 	/// <summary>
 	/// A skeleton's setup. The stand-in has no exported skeleton files, so a data asset gives blank data: the default
-	/// skin and nothing else. An animation asked for by a name it does not know is made then, 1 second long.
+	/// skin and what the asset's values name. An animation asked for by a name it does not know is made then, 1 second long.
 	/// </summary>
 	public class SkeletonData
 	{

@@ -1,4 +1,4 @@
-// Stand-in for Spine.Unity.SkeletonDataAsset: the asset a skeleton component is built from; it gives blank skeleton data, with the events and hit boxes the asset's values name.
+// Stand-in for Spine.Unity.SkeletonDataAsset: the asset a skeleton component is built from; it gives blank skeleton data, with the events, hit boxes and skins the asset's values name.
 using System;
 using UnityEngine;
 
@@ -7,8 +7,10 @@ namespace Spine.Unity
 	/// <summary>
 	/// The exported skeleton files are not here, so the data is blank (see SkeletonData); made once per asset. What the
 	/// game hears of an export, the events keyed on its animations, its bounding boxes (a slot each, the box its setup
-	/// attachment: the hit areas the game reads) and the other slots it finds by name (each with an image of the slot's
-	/// name as its setup attachment), the asset's values give (m_Animations, m_BoundingBoxes, m_Slots, JsonUtility's rules).
+	/// attachment: the hit areas the game reads), the other slots it finds by name (each with an image of the slot's
+	/// name as its setup attachment) and the skins after the default one (as a face part's: an image of the slot's name
+	/// on each slot it names, slots that show nothing at setup), the asset's values give (m_Animations, m_BoundingBoxes,
+	/// m_Slots, m_Skins, JsonUtility's rules).
 	/// </summary>
 	public class SkeletonDataAsset : ScriptableObject
 	{
@@ -34,9 +36,17 @@ namespace Spine.Unity
 			public float[] vertices;
 		}
 
+		[Serializable]
+		class NamedSkin
+		{
+			public string name;
+			public string[] slots;
+		}
+
 		[SerializeField] AnimationEvents[] m_Animations;
 		[SerializeField] BoundingBox[] m_BoundingBoxes;
 		[SerializeField] string[] m_Slots;
+		[SerializeField] NamedSkin[] m_Skins;
 		SkeletonData m_SkeletonData;
 		AnimationStateData m_StateData;
 
@@ -60,6 +70,16 @@ namespace Spine.Unity
 				var attachment = new RegionAttachment(slot);
 				m_SkeletonData.Slots.Add(new SlotData(slot) { m_SetupAttachment = attachment });
 				m_SkeletonData.defaultSkin.AddAttachment(m_SkeletonData.Slots.Count - 1, slot, attachment);
+			}
+			foreach (var named in m_Skins ?? new NamedSkin[0])
+			{
+				var skin = new Skin(named.name);
+				foreach (var slot in named.slots ?? new string[0])
+				{
+					m_SkeletonData.Slots.Add(new SlotData(slot));
+					skin.AddAttachment(m_SkeletonData.Slots.Count - 1, slot, new RegionAttachment(slot));
+				}
+				m_SkeletonData.skins.Add(skin);
 			}
 			return m_SkeletonData;
 		}

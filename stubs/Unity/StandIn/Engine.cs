@@ -857,7 +857,7 @@ namespace UnityStandIn
 			}
 		}
 
-		/// <summary>What an asset's values make inline: a component on a blank object kept with the assets, named after the values file.</summary>
+		/// <summary>What an asset's values make inline: a data asset (as a part's skeleton data), or a component on a blank object kept with the assets, named after the values file.</summary>
 		sealed class AssetObjects : IReferenceResolver
 		{
 			readonly string m_Name;
@@ -868,9 +868,17 @@ namespace UnityStandIn
 
 			public Object CreateInline(JObject spec, Type type)
 			{
-				var componentType = FindType((string)spec["$type"]);
-				if (componentType == null || !type.IsAssignableFrom(componentType) || !typeof(Component).IsAssignableFrom(componentType)) { return null; }
-				var component = new GameObject(m_Name, null, AssetScene).AddComponent(componentType);
+				var inlineType = FindType((string)spec["$type"]);
+				if (inlineType == null || !type.IsAssignableFrom(inlineType)) { return null; }
+				if (typeof(ScriptableObject).IsAssignableFrom(inlineType))
+				{
+					var asset = ScriptableObject.CreateInstance(inlineType);
+					asset.name = m_Name;
+					Serialization.Populate(asset, new JObject(spec.Properties().Where(p => p.Name != "$type")), this);
+					return asset;
+				}
+				if (!typeof(Component).IsAssignableFrom(inlineType)) { return null; }
+				var component = new GameObject(m_Name, null, AssetScene).AddComponent(inlineType);
 				Serialization.Populate(component, new JObject(spec.Properties().Where(p => p.Name != "$type")), this);
 				return component;
 			}
