@@ -64,7 +64,7 @@ namespace Tests
 				+ "{\"id\":31,\"title\":\"春のイベント\",\"status\":1,\"gacha_id\":0,\"priority\":1,\"url\":\"http://api-alpha.example/news/31.html\",\"category_id\":3,\"readflag\":0},"
 				+ "{\"id\":32,\"title\":\"メンテナンス\",\"status\":1,\"gacha_id\":0,\"priority\":2,\"url\":\"http://api-alpha.example/news/32.html\",\"category_id\":1,\"readflag\":0}]}}";
 			var bonus = Server("loginbonus/status.json").Replace("\"dist_status\": {\"status\": 1}", "\"dist_status\": {\"status\": 0}");
-			var output = Run(new PlayerRun().Registered().Answer("loginbonus/status.json", bonus).Answer("info/list.json", news),
+			var output = Run(new PlayerRun().Registered().Answer("loginbonus/status.json", bonus).Answer("info/list.category_id=1.json", news),
 				"wait 100", "tap DialogBox/OK", "tap LoginBonus/Panel/Close", "wait 60", "tap WebView/Close");
 
 			var stamped = After(output, "wait 400");
@@ -76,7 +76,7 @@ namespace Tests
 			Assert.Contains("- LoginBonus/Panel/Close  [button]", After(output, "tap LoginBonus/Panel/Close"));
 			Assert.Contains("+ GameManager(Clone)/WebView/Url  \"http://api-alpha.example/news/31.html\"", After(output, "wait 60"));
 			Assert.DoesNotContain("news/32.html", output);
-			Assert.Contains("Scene 'Post'", After(output, "tap WebView/Close"));
+			Assert.Contains("+ PostRoot/StartNotice/Label  \"あたらしいおしらせ\"", After(output, "tap WebView/Close"));
 			Assert.DoesNotContain("Exception", output);
 		}
 
@@ -158,7 +158,7 @@ namespace Tests
 			Assert.Contains("+ MyPage/AlienName  \"ピコ のへや\"", home);
 			Assert.Contains("- MyPage/Return  [button]", home);
 			Assert.Contains("+ MyPage/Kouryu/Open  [button]", home);
-			Assert.Contains("Scene 'Post'", After(post, "tap RoomView/Post"));
+			Assert.Contains("+ PostRoot/OtherTabs/PostTrade  [toggle on]", After(post, "tap RoomView/Post"));
 			Assert.DoesNotContain("Exception", output);
 		}
 

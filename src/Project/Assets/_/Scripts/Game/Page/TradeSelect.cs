@@ -287,7 +287,7 @@ namespace Game.Page
 				var info = new ItemDetail.ItemInfo();
 				info.type = isAvatar ? ItemType.Avatar : ItemType.Room;
 				info.id = isAvatar ? avatarInv.id : roomInv.id;
-				info.item_id = isAvatar ? avatarInv.avatar_id : roomInv.room_id;
+				info.item_id = isAvatar ? avatarInv.avatar_id : roomInv.furniture_id;
 				info.wishActive = false;
 				info.sameActive = false;
 				info.m_lock = false;
