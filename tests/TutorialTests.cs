@@ -15,6 +15,7 @@ namespace Tests
 		static readonly string[] NameUser = { "tap Balloon", "type Name ハナコ", "tap Start", "wait 60", "tap Balloon", "wait 30" };
 		static readonly string[] NameAlien = { "wait 90", "tap Balloon", "type Name ポチ", "tap Start", "wait 90", "tap Balloon", "wait 30" };
 		static readonly string[] SkipMail = { "tap Skip", "wait 100", "tap LeftBalloon", "wait 100", "tap RightBalloon", "wait 30" };
+		static readonly string[] ToRoom = Steps(Intro, NameUser, new[] { "tap Decide" }, NameAlien);
 		static readonly string[] ToMain = { "tap Agree", "wait 150", "tap TapToStart", "wait 400" };
 		static readonly string[] NewAlien = { "wait 100", "tap LeftBalloon", "wait 100", "tap RightBalloon", "tap Type(Clone)", "tap Dialog/OK", "wait 90",
 			"type Name モモ", "tap Start", "wait 30", "tap AddAlienRoom/Screen", "wait 100", "tap RightBalloon" };
@@ -91,8 +92,7 @@ namespace Tests
 			var room = "{\"furniture_code\":[{\"decoId\":-1,\"id\":1,\"furniture_id\":1001,\"inverse\":false,\"layer\":0,\"x\":0,\"y\":0,\"scale\":1,\"rotate\":0},"
 				+ "{\"decoId\":-1,\"id\":2,\"furniture_id\":1003,\"inverse\":false,\"layer\":0,\"x\":1,\"y\":2,\"scale\":1,\"rotate\":0}]}";
 			var run = new PlayerRun().Answer("user/approval.json", "{\"status\":-1}").Answer("user/approval.init_furniture_code=" + room + ".json", "{\"status\":0}");
-			var output = run.Run(Steps(Intro, NameUser, new[] { "tap Decide" }, NameAlien,
-				new[] { "tap Buttons/Right", "wait 30", "swipe left", "wait 30", "swipe left", "wait 30", "tap Buttons/Decide", "wait 30" }, SkipMail));
+			var output = run.Run(Steps(ToRoom, new[] { "tap Buttons/Right", "wait 30", "swipe left", "wait 30", "swipe left", "wait 30", "tap Buttons/Decide", "wait 30" }, SkipMail));
 
 			Assert.Contains("+ TutorialRoomSelect/10336/Items/bed_0000001002(Clone)  [skeleton bed_0000001002 at -40, -100]", output);
 			Assert.Contains("+ TutorialRoomSelect/10339/Items/light_0000001003(Clone)  [skeleton light_0000001003 at 80, -80]", After(output, "tap Buttons/Right"));
@@ -103,7 +103,7 @@ namespace Tests
 		[Fact]
 		public void TheEMailIsAskedForRegisteredAndADuplicateShowsItsError()
 		{
-			var toMail = Steps(Intro, NameUser, new[] { "tap Decide" }, NameAlien, new[] { "tap Buttons/Decide", "wait 30" });
+			var toMail = Steps(ToRoom, new[] { "tap Buttons/Decide", "wait 30" });
 			var output = new PlayerRun().Run(Steps(toMail, new[] { "tap Regist", "tap DialogBox/OK", "type Mail hanako@example.com", "tap Regist", "tap DialogBox/OK", "wait 30" }));
 			var duplicate = new PlayerRun().Answer("user/setemail.json", "{\"status\":-501}").Run(Steps(toMail, new[] { "type Mail hanako@example.com", "tap Regist", "tap DialogBox/OK", "wait 30" }));
 
@@ -118,7 +118,7 @@ namespace Tests
 		[Fact]
 		public void RegistrationKeepsTheRegularUuidAndGoesOnToMainUnlessTheServerRefusesIt()
 		{
-			var way = Steps(Intro, NameUser, new[] { "tap Decide" }, NameAlien, new[] { "tap Buttons/Decide", "wait 30" }, SkipMail, new[] { "wait 400" });
+			var way = Steps(ToRoom, new[] { "tap Buttons/Decide", "wait 30" }, SkipMail, new[] { "wait 400" });
 			var run = new PlayerRun();
 			var output = run.Run(way);
 			var refused = new PlayerRun().Answer("user/approval.json", "{\"status\":-1}");
