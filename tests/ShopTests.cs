@@ -12,7 +12,15 @@ namespace Tests
 		static readonly string[] ToTown = { "tap BottomMenu/Town", "wait 60" };
 		static readonly string[] ToFrames = { "tap BottomMenu/ShopList", "tap ShopList/FurnitureShop", "wait 60", "tap CategoryTab/Tab(Clone)[4]" };
 		static readonly string[] ToFramesFromRoom = { "tap BottomMenu/ItemTop", "tap ItemTop/Room", "wait 60", "tap Room/ShopButton", "wait 60", "tap CategoryTab/Tab(Clone)[4]" };
+		static readonly string[] ToGachaInfo = { "tap BottomMenu/ShopList", "tap ShopList/Gacha", "wait 30", "tap Content/1", "wait 30" };
 		static readonly string[] ToClaim = { "tap Town/Street/QuestBoard", "wait 60", "tap m_Content/Quest(Clone)", "wait 30", "tap QuestInfo/Reward", "wait 30" };
+
+		/// <summary>The avatar bag with only the four parts worn, and the furniture with only the house and the bed.</summary>
+		static readonly string WornOnly = "{\"status\":0,\"data\":{\"avatar_inventory\":[" + string.Join(",", new[] { 101, 102, 103, 104 }
+			.Select(id => "{\"id\":" + (id - 100) + ",\"status\":1,\"avatar_id\":" + id + ",\"use_flag\":true,\"body_id\":1}")) + "]}}";
+		static readonly string HouseAndBedOnly = "{\"status\":0,\"data\":{\"furniture_inventory\":["
+			+ "{\"id\":201,\"status\":1,\"furniture_id\":1001,\"use_flag\":true,\"room_id\":101,\"rare\":1,\"deco_use_flag\":[]},"
+			+ "{\"id\":202,\"status\":1,\"furniture_id\":1002,\"use_flag\":true,\"room_id\":101,\"rare\":1,\"deco_use_flag\":[]}],\"next_page\":0}}";
 
 		static string[] FromMain(params string[][] steps) { return ToMain.Concat(steps.SelectMany(s => s)).ToArray(); }
 
@@ -37,7 +45,90 @@ namespace Tests
 			Assert.DoesNotContain("Content/1/Expiring", output);
 			Assert.Contains("+ GachaList/Content/1/First/Label", output);
 			Assert.DoesNotContain("Content/2/First", output);
-			Assert.Contains("Scene 'GachaInfo'", After(output, "tap Content/2"));
+			Assert.Contains("+ GachaInfo/Name  \"ほしぞらナイト\"", After(output, "tap Content/2"));
+		}
+
+		[Fact]
+		public void GachaInfoShowsTheLineupInItsTabsWithThePreviewsAndPricesAndConfirmsADrawByCoinOrTicket()
+		{
+			var output = new PlayerRun().Registered().Run(FromMain(ToGachaInfo, new[] { "tap GachaInfo/Single", "wait 30", "tap GachaConfirm/Ticket", "tap DialogBox/No",
+				"tap GachaConfirm/Close", "wait 30", "tap Tabs/Interior", "tap GachaInfo/Five", "wait 30", "tap GachaConfirm/Ticket", "tap DialogBox/Yes", "wait 30" }));
+
+			Assert.Contains("+ GachaInfo/ItemPanel/Items/Content/Row(Clone)[2]/Top/Icon  [image hair_0102_m]", output);
+			Assert.Contains("+ GachaInfo/ItemPanel/Items/Content/Row(Clone)[2]/Top/SR  \"SR\"", output);
+			Assert.Contains("+ GachaInfoView/AvatarView/Avatar/Body  [spine", output);
+			Assert.Contains("+ GachaInfo/Single/Price  \"300\"", output);
+			Assert.Contains("+ GachaInfo/Single/Discount/Times  \"1回目限定\"", output);
+			Assert.Contains("+ GachaInfo/Single/Discount/Price  \"150\"", output);
+			Assert.Contains("+ GachaInfo/Five/Discount/Price  \"1250\"", output);
+			Assert.Contains("/DialogBox/Message  \"ガチャチケットを1枚使ってガチャをまわしますか？\"", After(output, "tap GachaConfirm/Ticket"));
+			var interior = After(output, "tap Tabs/Interior");
+			Assert.Contains("+ GachaInfo/ItemPanel/Items/Content/Row(Clone)/Bottom/Icon  [image star_0000001006_m]", interior);
+			Assert.Contains("+ GachaInfoView/RoomView/Items/light_0000001003(Clone)  [skeleton", interior);
+			Assert.Contains("- GachaInfo/Single/Discount/Price  \"150\"", interior);
+			Assert.Contains("+ GachaInfo/Five/Discount/Price  \"1000\"", interior);
+			var five = After(output, "tap GachaInfo/Five");
+			Assert.Contains("+ GachaConfirm/Type  \"インテリア\"", five);
+			Assert.Contains("+ GachaConfirm/Coin/Num  \"1000\"", five);
+			Assert.Contains("+ GachaConfirm/Ticket/Num  \"5\"", five);
+			Assert.Contains("/DialogBox/Message  \"ガチャチケットが足りません。\\nガチャチケットを購入しますか？\"", After(five, "tap GachaConfirm/Ticket"));
+			Assert.Contains("+ ShopCoinAge/Layout/Age(Clone)[3]/3/Range  \"20歳以上\"", After(five, "tap DialogBox/Yes"));
+		}
+
+		[Fact]
+		public void ADrawTakesTheCoinsPlaysTheAnimationOfItsRarityAndShowsTheResultInItsFrameThenInTheInventory()
+		{
+			var output = new PlayerRun().Registered().Answer("avatarbag/list.json", WornOnly)
+				.Run(FromMain(ToGachaInfo, new[] { "tap GachaInfo/Single", "wait 30", "tap GachaConfirm/Coin", "tap DialogBox/Yes", "wait 120", "tap GachaAnime/Skip", "tap GachaResult/Close", "wait 30" }));
+
+			Assert.DoesNotContain("Row(Clone)/Top/Possesse", output.Substring(0, output.IndexOf("> tap DialogBox/Yes")));
+			Assert.Contains("/DialogBox/Message  \"150アポロコインを使ってガチャをまわしますか？\"", After(output, "tap GachaConfirm/Coin"));
+			var drawn = After(output, "tap DialogBox/Yes");
+			Assert.Contains("+ GachaAnime/Tanpatsu  [spine 1-10]", drawn);
+			Assert.Contains("+ Main/Canvas/INFO0::GachaConfirm/Coin/Value  \"1050\"", drawn);
+			Assert.Contains("+ GachaInfo/Single/Discount/Times  \"2回目限定\"", drawn);
+			Assert.Contains("+ GachaInfo/Single/Discount/Price  \"200\"", drawn);
+			Assert.Contains("+ GachaAnime/Tanpatsu  [spine rare]", After(output, "wait 120"));
+			Assert.Contains("+ GachaAnime/Result/Mannequin(Clone)/Body  [spine stay", After(output, "wait 120"));
+			var result = After(output, "tap GachaAnime/Skip");
+			Assert.Contains("+ GachaResult/Tan/Name  \"エプロン\"", result);
+			Assert.Contains("+ GachaResult/Tan/Icon/Frame  [image gacha_frame_r]", result);
+			Assert.Contains("+ GachaInfo/ItemPanel/Items/Content/Row(Clone)/Top/Possesse  \"もっている\"", result);
+			Assert.Contains("- GachaResult/Tan/Name  \"エプロン\"", After(output, "tap GachaResult/Close"));
+		}
+
+		[Fact]
+		public void AFiveDrawShowsEachResultInTurnATapSkipsToTheNextAndTheResultsShowTheFiveInTheirFrames()
+		{
+			var output = new PlayerRun().Registered().Answer("room/list.json", HouseAndBedOnly).Run(FromMain(ToGachaInfo, new[] { "tap Tabs/Interior", "tap GachaInfo/Five", "wait 30",
+				"tap GachaConfirm/Coin", "tap DialogBox/Yes", "wait 120", "tap GachaAnime/Skip", "tap GachaAnime/Skip", "tap GachaAnime/Skip", "tap GachaAnime/Skip", "tap GachaAnime/Skip" }));
+
+			Assert.Contains("- GachaInfo/ItemPanel/Items/Content/Row(Clone)/Bottom/Possesse  \"もっている\"", After(output, "tap Tabs/Interior"));
+			var drawn = After(output, "tap DialogBox/Yes");
+			Assert.Contains("+ GachaAnime/Renzoku  [spine 1-5]", drawn);
+			Assert.Contains("+ Main/Canvas/INFO0::GachaConfirm/Coin/Value  \"200\"", drawn);
+			Assert.Contains("+ GachaAnime/Result/Interior/InteriorScale/star_0000001006(Clone)  [skeleton", After(output, "wait 120"));
+			var skipped = After(output, "tap GachaAnime/Skip");
+			Assert.Contains("+ GachaAnime/Result/Interior/InteriorScale/light_0000001003(Clone)  [skeleton", skipped.Substring(0, skipped.IndexOf("> tap GachaAnime/Skip", 1)));
+			var results = skipped.Substring(skipped.LastIndexOf("> tap GachaAnime/Skip"));
+			Assert.Contains("+ GachaResult/Ren/Content/Item(Clone)[4]/Name  \"ハムスター\"", results);
+			Assert.Contains("+ GachaResult/Ren/Content/Item(Clone)[4]/Icon/Frame  [image gacha_frame_r]", results);
+			Assert.Contains("+ GachaResult/Ren/Content/Item(Clone)[5]/Icon/Frame  [image gacha_frame_n]", results);
+			Assert.Contains("+ GachaInfo/ItemPanel/Items/Content/Row(Clone)/Bottom/Possesse  \"もっている\"", results);
+		}
+
+		[Fact]
+		public void TooFewCoinsForADrawAskToBuyCoinsAndARefusedDrawKeepsTheCoins()
+		{
+			var few = new PlayerRun().Registered().Run(FromMain(ToGachaInfo, new[] { "tap GachaInfo/Five", "wait 30", "tap GachaConfirm/Coin", "tap DialogBox/Yes", "wait 30" }));
+			var refused = new PlayerRun().Registered().Answer("gacha/gachaexecute.json", "{\"status\":-1}")
+				.Run(FromMain(ToGachaInfo, new[] { "tap GachaInfo/Single", "wait 30", "tap GachaConfirm/Coin", "tap DialogBox/Yes", "wait 60", "show" }));
+
+			Assert.Contains("/DialogBox/Message  \"アポロコインが足りません。\\nアポロコインを購入しますか？\"", After(few, "tap GachaConfirm/Coin"));
+			Assert.Contains("+ ShopCoinAge/Layout/Age(Clone)[3]/3/Range  \"20歳以上\"", After(few, "tap DialogBox/Yes"));
+			Assert.DoesNotContain("GachaAnime", refused);
+			Assert.Contains("  Main/Canvas/INFO0::GachaConfirm/Coin/Value  \"1200\"", After(refused, "show"));
+			Assert.Contains("  GachaConfirm/Coin  [button]", After(refused, "show"));
 		}
 
 		[Fact]
@@ -107,10 +198,7 @@ namespace Tests
 		[Fact]
 		public void FurnitureShopTriesOnTheItemAndBuysTheCartThroughThePurchaseList()
 		{
-			var notOwned = "{\"status\":0,\"data\":{\"furniture_inventory\":["
-				+ "{\"id\":201,\"status\":1,\"furniture_id\":1001,\"use_flag\":true,\"room_id\":101,\"rare\":1,\"deco_use_flag\":[]},"
-				+ "{\"id\":202,\"status\":1,\"furniture_id\":1002,\"use_flag\":true,\"room_id\":101,\"rare\":1,\"deco_use_flag\":[]}],\"next_page\":0}}";
-			var output = new PlayerRun().Registered().Answer("room/list.json", notOwned).Run(FromMain(ToFrames, new[] { "tap Row(Clone)/Top", "wait 30",
+			var output = new PlayerRun().Registered().Answer("room/list.json", HouseAndBedOnly).Run(FromMain(ToFrames, new[] { "tap Row(Clone)/Top", "wait 30",
 				"tap ItemPanel/Buy", "tap ShopPurchaseList/Buy", "wait 30", "tap DialogBox/OK", "wait 30", "tap Shop/Close", "wait 30" }));
 
 			Assert.Contains("+ Shop/ItemPanel/Items/Content/Row(Clone)/Top/Price  \"250\"", output);
@@ -133,8 +221,7 @@ namespace Tests
 		[Fact]
 		public void AvatarShopBuysThroughTheAvatarBuyCallIntoTheAvatarInventory()
 		{
-			var worn = string.Join(",", new[] { 101, 102, 103, 104 }.Select(id => "{\"id\":" + (id - 100) + ",\"status\":1,\"avatar_id\":" + id + ",\"use_flag\":true,\"body_id\":1}"));
-			var output = new PlayerRun().Registered().Answer("avatarbag/list.json", "{\"status\":0,\"data\":{\"avatar_inventory\":[" + worn + "]}}")
+			var output = new PlayerRun().Registered().Answer("avatarbag/list.json", WornOnly)
 				.Run(FromMain(new[] { "tap BottomMenu/ShopList", "tap ShopList/AvatarShop", "wait 60", "tap FamilyTab/Tab(Clone)[2]", "tap Row(Clone)/Top", "wait 30",
 					"tap ItemPanel/Buy", "tap ShopPurchaseList/Buy", "wait 30", "tap DialogBox/OK", "wait 30" }));
 

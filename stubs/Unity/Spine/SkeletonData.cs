@@ -35,14 +35,14 @@ namespace Spine
 			return null;
 		}
 
-		/// <summary>The animation of that name, made (1 second, no events) when the data does not know it.</summary>
-		internal Animation FindAnimation(string animationName)
+		/// <summary>The animation of that name, made (the seconds given or 1 second, no events) when the data does not know it.</summary>
+		internal Animation FindAnimation(string animationName, float duration = 0f)
 		{
 			foreach (var animation in m_Animations)
 			{
 				if (animation.name == animationName) { return animation; }
 			}
-			var made = new Animation(animationName, UnknownAnimationDuration);
+			var made = new Animation(animationName, duration > 0f ? duration : UnknownAnimationDuration);
 			m_Animations.Add(made);
 			return made;
 		}

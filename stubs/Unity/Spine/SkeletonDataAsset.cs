@@ -6,9 +6,10 @@ namespace Spine.Unity
 {
 	/// <summary>
 	/// The exported skeleton files are not here, so the data is blank (see SkeletonData); made once per asset. What the
-	/// game hears of an export, the events keyed on its animations, its bounding boxes (a slot each, the box its setup
-	/// attachment: the hit areas the game reads) and the other slots it finds by name (each with an image of the slot's
-	/// name as its setup attachment), the asset's values give (m_Animations, m_BoundingBoxes, m_Slots, JsonUtility's rules).
+	/// game hears of an export, its animations' lengths and the events keyed on them, its bounding boxes (a slot each,
+	/// the box its setup attachment: the hit areas the game reads) and the other slots it finds by name (each with an
+	/// image of the slot's name as its setup attachment), the asset's values give (m_Animations, m_BoundingBoxes,
+	/// m_Slots, JsonUtility's rules).
 	/// </summary>
 	public class SkeletonDataAsset : ScriptableObject
 	{
@@ -16,6 +17,8 @@ namespace Spine.Unity
 		class AnimationEvents
 		{
 			public string name;
+			/// <summary>Seconds; 0 leaves the blank data's length.</summary>
+			public float duration;
 			public EventKey[] events;
 		}
 
@@ -46,7 +49,7 @@ namespace Spine.Unity
 			m_SkeletonData = new SkeletonData();
 			foreach (var keyed in m_Animations ?? new AnimationEvents[0])
 			{
-				var animation = m_SkeletonData.FindAnimation(keyed.name);
+				var animation = m_SkeletonData.FindAnimation(keyed.name, keyed.duration);
 				foreach (var key in keyed.events ?? new EventKey[0]) { animation.m_Events.Add(new Event(key.time, new EventData(key.name))); }
 			}
 			foreach (var box in m_BoundingBoxes ?? new BoundingBox[0])
