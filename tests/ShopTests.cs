@@ -147,7 +147,7 @@ namespace Tests
 			Assert.Contains("+ Town/Canvas/NumPlate(Clone)/Count  \"+50\"", opened);
 			Assert.Contains("- Town/Street/Square/3  [object]", opened);
 			Assert.Contains("- Town/Street/Square/1  [object]", After(output, "swipe left"));
-			Assert.Contains("Scene 'OtherProfile'", After(output, "tap Square/10003"));
+			Assert.Contains("+ OtherProfile/Name  \"ハナコ\"", After(output, "tap Square/10003"));
 		}
 
 		[Fact]

@@ -66,9 +66,9 @@ namespace Tests
 			Assert.Contains("+ UserSearch/List/Scroll/Content/User(Clone)[2]/Name  \"タロウ\"", names);
 			Assert.DoesNotContain("ラビー", names);
 			Assert.DoesNotContain("\"テスト\"", names);
-			Assert.Contains("Scene 'OtherProfile'", After(output, "tap Search/SearchID"));
+			Assert.Contains("+ OtherProfile/Name  \"ハナコ\"", After(output, "tap Search/SearchID"));
 			Assert.Contains("+ GameManager(Clone)/DialogBox/Message  \"ID:10002 のユーザーは見つかりませんでした。\"", unknown);
-			Assert.DoesNotContain("Scene 'OtherProfile'", unknown);
+			Assert.DoesNotContain("OtherProfile", unknown);
 		}
 
 		[Fact]
@@ -81,6 +81,71 @@ namespace Tests
 			Assert.Contains("+ VisitersList/List/Scroll/Content/Visiter(Clone)/ResponseLike  \"日記のおかえし\"", output);
 			Assert.Contains("+ VisitersList/List/Scroll/Content/Visiter(Clone)[2]/Time  \"2024-04-01 21:10:00\"", output);
 			Assert.DoesNotContain("Visiter(Clone)[2]/IsFriend", output);
+		}
+
+		[Fact]
+		public void VisitListListsTheCarersOpensAProfileAndATapVisitsThatUser()
+		{
+			var output = new PlayerRun().Registered().Run("tap Agree", "wait 150", "tap TapToStart", "wait 400", "tap BottomMenu/Town", "wait 60",
+				"tap Town/Street/RocketPort", "wait 30", "tap Rocket/Cared", "tap User(Clone)/Profile", "tap OtherProfile/Close", "tap User(Clone)[2]/Name");
+
+			var carers = Step(output, "tap Rocket/Cared");
+			Assert.Contains("+ Main/Canvas/INFO2::VisitList/Title  \"お気に入り\"", carers);
+			Assert.Contains("+ VisitList/List/Scroll/Content/User(Clone)[2]/Name  \"サクラ\"", carers);
+			Assert.Contains("+ OtherProfile/Name  \"ハナコ\"", Step(output, "tap User(Clone)/Profile"));
+			Assert.Contains("+ VisitList/List/Scroll/Content/User(Clone)/Name  \"ハナコ\"", Step(output, "tap OtherProfile/Close"));
+			var visit = Step(output, "tap User(Clone)[2]/Name");
+			Assert.Contains("- Main/Canvas/INFO2::VisitList/Title  \"お気に入り\"", visit);
+			Assert.DoesNotContain("\n! ", visit);
+		}
+
+		[Fact]
+		public void OtherProfileShowsTheUserAsksBeforeEachRequestAndLinksToTheirBoardAndRoom()
+		{
+			var output = new PlayerRun().Registered().Run(FromProfile("tap MyProfile/Friend", "tap Friend(Clone)/Name",
+				"tap OtherProfile/Friend", "tap DialogBox/No", "tap OtherProfile/Follow", "tap DialogBox/Yes", "tap OtherProfile/Block", "tap DialogBox/No",
+				"tap OtherProfile/Report", "tap DialogBox/Yes", "tap DialogBox/OK", "tap OtherProfile/BBS", "tap INFO2::BBS/Back", "tap OtherProfile/Visit"));
+
+			var shown = Step(output, "tap Friend(Clone)/Name");
+			Assert.Contains("+ OtherProfile/AlienName  \"モモ\"", shown);
+			Assert.Contains("+ OtherProfile/ID  \"ID:10002\"", shown);
+			Assert.Contains("+ OtherProfile/Lv  \"Lv.8\"", shown);
+			Assert.Contains("+ OtherProfile/Comment  \"おへやづくりが好きです。\"", shown);
+			Assert.Contains("+ OtherProfile/Avatar/Body  [spine", shown);
+			Assert.Contains("+ OtherProfile/Friend/Label  \"フレンド解除\"", shown);
+			Assert.Contains("+ GameManager(Clone)/DialogBox/Message  \"フレンドを解除しますか？\"", Step(output, "tap OtherProfile/Friend"));
+			Assert.Contains("+ OtherProfile/Follow/Label  \"フォロー解除\"", After(output, "tap OtherProfile/Follow"));
+			Assert.Contains("+ GameManager(Clone)/DialogBox/Message  \"ハナコさんをブロックしますか？\"", Step(output, "tap OtherProfile/Block"));
+			Assert.Contains("+ GameManager(Clone)/DialogBox/Message  \"通報しました。\"", After(output, "tap OtherProfile/Report"));
+			Assert.Contains("+ BBS/Board/Scroll/Content/Board(Clone)/Name  \"ハナコ\"", Step(output, "tap OtherProfile/BBS"));
+			Assert.Contains("+ OtherProfile/Name  \"ハナコ\"", Step(output, "tap INFO2::BBS/Back"));
+			var visit = Step(output, "tap OtherProfile/Visit");
+			Assert.Contains("- Main/Canvas/INFO2::OtherProfile/Title  \"ユーザー情報\"", visit);
+			Assert.DoesNotContain("\n! ", visit);
+		}
+
+		[Fact]
+		public void OtherProfileNamesTheFriendButtonByStatusHidesAPrivateProfileAndDisablesWhatABlockOrAnOfficialUserCannotTake()
+		{
+			var run = new PlayerRun().Registered();
+			var other = File.ReadAllText(Path.Combine(run.ServerData, "user", "getotherdata.json"));
+			var received = run.Answer("user/getotherdata.json", other.Replace("\"friend\": 2", "\"friend\": 6")).Answer("userflag/get.json", "{\"status\":0,\"data\":{\"flag\":0}}")
+				.Run(FromProfile("tap MyProfile/Friend", "tap Tabs/FriendAccept", "tap Accept(Clone)/Name", "tap OtherProfile/Friend"));
+			var blocked = new PlayerRun().Registered().Answer("user/getotherdata.json", other.Replace("\"friend\": 2", "\"friend\": 7"))
+				.Run(FromProfile("tap MyProfile/BlockList", "tap User(Clone)/Name", "tap OtherProfile/Friend", "tap OtherProfile/Block"));
+			var official = new PlayerRun().Registered().Answer("friend/getfriendlist.json", "{\"status\":0,\"data\":{\"friendlist\":[{\"user_id\":20,\"to_user_id\":20,\"name\":\"うんえい\"}],\"next_page\":0}}")
+				.Run(FromProfile("tap MyProfile/Friend", "tap Friend(Clone)/Name", "tap OtherProfile/Report", "tap OtherProfile/BBS", "tap OtherProfile/Follow"));
+
+			Assert.Contains("+ OtherProfile/Friend/Label  \"承認する\"", received);
+			Assert.Contains("+ OtherProfile/Comment  \"プロフィールは非公開です。\"", received);
+			Assert.Contains("+ GameManager(Clone)/DialogBox/Message  \"フレンド申請を承認しますか？\"", After(received, "tap OtherProfile/Friend"));
+			Assert.Contains("+ OtherProfile/Friend/Label  \"ブロック中\"", blocked);
+			Assert.DoesNotContain("DialogBox", Step(blocked, "tap OtherProfile/Friend"));
+			Assert.Contains("+ OtherProfile/Block/Label  \"ブロック解除\"", blocked);
+			Assert.Contains("+ GameManager(Clone)/DialogBox/Message  \"ブロックを解除しますか？\"", After(blocked, "tap OtherProfile/Block"));
+			Assert.DoesNotContain("DialogBox", Step(official, "tap OtherProfile/Report"));
+			Assert.DoesNotContain("BBS", Step(official, "tap OtherProfile/BBS"));
+			Assert.Contains("+ GameManager(Clone)/DialogBox/Message  \"ハナコさんをフォローしますか？\"", After(official, "tap OtherProfile/Follow"));
 		}
 
 		[Fact]
@@ -169,6 +234,21 @@ namespace Tests
 			Assert.Contains("+ BBS/Board/Scroll/Content/Board(Clone)[3]/Text  \"まえの書きこみ\"", After(output, "drag Board/Scroll 0,300"));
 			Assert.DoesNotContain("Exception", output);
 			Assert.DoesNotContain("+ BBS/Comment/Reply", After(output, "tap Board(Clone)"));
+		}
+
+		[Fact]
+		public void FavoriteListsTheAliensLikedTalksAndLoadsTheNextPageWhenScrolled()
+		{
+			var output = new PlayerRun().Registered()
+				.Answer("talk/finelist.json", "{\"status\":0,\"data\":{\"timeline\":[{\"id\":9102,\"user_id\":10002,\"body_id\":2,\"talk_date\":\"2024-04-02 08:00:00\",\"talk\":\"モモ「おはよう」いいてんきだね。\"}],\"next_page\":1}}")
+				.Answer("talk/finelist.page=2.json", "{\"status\":0,\"data\":{\"timeline\":[{\"id\":9101,\"user_id\":10002,\"body_id\":2,\"talk_date\":\"2024-04-01 19:00:00\",\"talk\":\"モモ「ごはん」おいしかった。\"}],\"next_page\":0}}")
+				.Run(FromProfile("tap MyProfile/Friend", "tap Friend(Clone)/Name", "tap OtherProfile/Favorite", "drag Favorite/List/Scroll 0,300"));
+
+			var opened = Step(output, "tap OtherProfile/Favorite");
+			Assert.Contains("+ Favorite/AlienName  \"モモ\"", opened);
+			Assert.Contains("+ Favorite/List/Scroll/Content/Talk(Clone)/Talk  \"モモ「おはよう」いいてんきだね。\"", opened);
+			Assert.DoesNotContain("ごはん", opened);
+			Assert.Contains("+ Favorite/List/Scroll/Content/Talk(Clone)[2]/Talk  \"モモ「ごはん」おいしかった。\"", After(output, "drag Favorite/List/Scroll 0,300"));
 		}
 	}
 }
