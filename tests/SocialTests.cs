@@ -100,11 +100,11 @@ namespace Tests
 		}
 
 		[Fact]
-		public void OtherProfileShowsTheUserAsksBeforeEachRequestAndLinksToTheirBoardAndRoom()
+		public void OtherProfileShowsTheUserAsksBeforeEachRequestAndLinksToTheirBoardAndItems()
 		{
 			var output = new PlayerRun().Registered().Run(FromProfile("tap MyProfile/Friend", "tap Friend(Clone)/Name",
 				"tap OtherProfile/Friend", "tap DialogBox/No", "tap OtherProfile/Follow", "tap DialogBox/Yes", "tap OtherProfile/Block", "tap DialogBox/No",
-				"tap OtherProfile/Report", "tap DialogBox/Yes", "tap DialogBox/OK", "tap OtherProfile/BBS", "tap INFO2::BBS/Back", "tap OtherProfile/Visit"));
+				"tap OtherProfile/Report", "tap DialogBox/Yes", "tap DialogBox/OK", "tap OtherProfile/BBS", "tap INFO2::BBS/Back", "tap OtherProfile/ItemList", "tap Filters/WishList"));
 
 			var shown = Step(output, "tap Friend(Clone)/Name");
 			Assert.Contains("+ OtherProfile/AlienName  \"モモ\"", shown);
@@ -119,13 +119,11 @@ namespace Tests
 			Assert.Contains("+ GameManager(Clone)/DialogBox/Message  \"通報しました。\"", After(output, "tap OtherProfile/Report"));
 			Assert.Contains("+ BBS/Board/Scroll/Content/Board(Clone)/Name  \"ハナコ\"", Step(output, "tap OtherProfile/BBS"));
 			Assert.Contains("+ OtherProfile/Name  \"ハナコ\"", Step(output, "tap INFO2::BBS/Back"));
-			var visit = Step(output, "tap OtherProfile/Visit");
-			Assert.Contains("- Main/Canvas/INFO2::OtherProfile/Title  \"ユーザー情報\"", visit);
-			Assert.DoesNotContain("\n! ", visit);
+			Assert.Contains("+ ItemList/Grid/Item(Clone)/Icon  [image top_0105_m]", Step(output, "tap Filters/WishList"));
 		}
 
 		[Fact]
-		public void OtherProfileNamesTheFriendButtonByStatusHidesAPrivateProfileAndDisablesWhatABlockOrAnOfficialUserCannotTake()
+		public void OtherProfileButtonsFollowTheFriendStatusAndTheOfficialUserRuleAndAPrivateProfileIsHidden()
 		{
 			var run = new PlayerRun().Registered();
 			var other = File.ReadAllText(Path.Combine(run.ServerData, "user", "getotherdata.json"));
@@ -134,7 +132,7 @@ namespace Tests
 			var blocked = new PlayerRun().Registered().Answer("user/getotherdata.json", other.Replace("\"friend\": 2", "\"friend\": 7"))
 				.Run(FromProfile("tap MyProfile/BlockList", "tap User(Clone)/Name", "tap OtherProfile/Friend", "tap OtherProfile/Block"));
 			var official = new PlayerRun().Registered().Answer("friend/getfriendlist.json", "{\"status\":0,\"data\":{\"friendlist\":[{\"user_id\":20,\"to_user_id\":20,\"name\":\"うんえい\"}],\"next_page\":0}}")
-				.Run(FromProfile("tap MyProfile/Friend", "tap Friend(Clone)/Name", "tap OtherProfile/Report", "tap OtherProfile/BBS", "tap OtherProfile/Follow"));
+				.Run(FromProfile("tap MyProfile/Friend", "tap Friend(Clone)/Name", "tap OtherProfile/Report", "tap OtherProfile/BBS", "tap OtherProfile/Follow", "tap DialogBox/No", "tap OtherProfile/Visit"));
 
 			Assert.Contains("+ OtherProfile/Friend/Label  \"承認する\"", received);
 			Assert.Contains("+ OtherProfile/Comment  \"プロフィールは非公開です。\"", received);
@@ -146,6 +144,9 @@ namespace Tests
 			Assert.DoesNotContain("DialogBox", Step(official, "tap OtherProfile/Report"));
 			Assert.DoesNotContain("BBS", Step(official, "tap OtherProfile/BBS"));
 			Assert.Contains("+ GameManager(Clone)/DialogBox/Message  \"ハナコさんをフォローしますか？\"", After(official, "tap OtherProfile/Follow"));
+			var visit = Step(official, "tap OtherProfile/Visit");
+			Assert.Contains("- Main/Canvas/INFO2::OtherProfile/Title  \"ユーザー情報\"", visit);
+			Assert.DoesNotContain("\n! ", visit);
 		}
 
 		[Fact]
