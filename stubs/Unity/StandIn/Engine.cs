@@ -5,6 +5,8 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Object = UnityEngine.Object;
@@ -843,11 +845,43 @@ namespace UnityStandIn
 			return File.Exists(folder) ? folder : null;
 		}
 
-		/// <summary>Fills an authored asset from its values file: the file of its path (Resources or asset bundle), else the one named after its type.</summary>
+		/// <summary>Fills an authored asset from its values file: the file of its path (Resources or asset bundle), else the one named after its type.
+		/// A component field may take an inline { "$type": ... } (as a room item's skeleton of another kind than the field's).</summary>
 		internal static void FillAsset(ScriptableObject asset, string path)
 		{
 			var file = (path != null ? FindFile(path + ".json") : null) ?? FindFile(asset.GetType().Name + ".json");
-			if (file != null) { JsonUtility.FromJsonOverwrite(File.ReadAllText(file), asset); }
+			if (file == null) { return; }
+			using (var reader = new JsonTextReader(new StringReader(File.ReadAllText(file))) { DateParseHandling = DateParseHandling.None })
+			{
+				Serialization.Populate(asset, JObject.Load(reader), new AssetObjects(Path.GetFileNameWithoutExtension(file)));
+			}
+		}
+
+		/// <summary>What an asset's values make inline: a data asset (as a part's skeleton data), or a component on a blank object kept with the assets, named after the values file.</summary>
+		sealed class AssetObjects : IReferenceResolver
+		{
+			readonly string m_Name;
+
+			public AssetObjects(string name) { m_Name = name; }
+
+			public Object Resolve(string reference, Type type) { return null; }
+
+			public Object CreateInline(JObject spec, Type type)
+			{
+				var inlineType = FindType((string)spec["$type"]);
+				if (inlineType == null || !type.IsAssignableFrom(inlineType)) { return null; }
+				if (typeof(ScriptableObject).IsAssignableFrom(inlineType))
+				{
+					var asset = ScriptableObject.CreateInstance(inlineType);
+					asset.name = m_Name;
+					Serialization.Populate(asset, new JObject(spec.Properties().Where(p => p.Name != "$type")), this);
+					return asset;
+				}
+				if (!typeof(Component).IsAssignableFrom(inlineType)) { return null; }
+				var component = new GameObject(m_Name, null, AssetScene).AddComponent(inlineType);
+				Serialization.Populate(component, new JObject(spec.Properties().Where(p => p.Name != "$type")), this);
+				return component;
+			}
 		}
 		#endregion
 	}
