@@ -7,7 +7,12 @@ namespace Tests
 	/// <summary>Friends, profiles, settings and the board (#9), each job run from the player's start through the profile page.</summary>
 	public class SocialTests
 	{
-		static readonly string[] ToProfile = { "tap Agree", "wait 150", "tap TapToStart", "wait 400", "tap BottomMenu/ItemTop", "tap INFO0::ItemTop/Level" };
+		static readonly string[] ToMain = { "tap Agree", "wait 150", "tap TapToStart", "wait 400" };
+
+		static readonly string[] ToProfile = ToMain.Concat(new[] { "tap BottomMenu/ItemTop", "tap INFO0::ItemTop/Level" }).ToArray();
+
+		/// <summary>Commands from MyPage, the page Main opens first.</summary>
+		static string[] FromMain(params string[] commands) { return ToMain.Concat(commands).ToArray(); }
 
 		static string[] FromProfile(params string[] commands) { return ToProfile.Concat(commands).ToArray(); }
 
@@ -86,17 +91,34 @@ namespace Tests
 		[Fact]
 		public void VisitListListsTheCarersOpensAProfileAndATapVisitsThatUser()
 		{
-			var output = new PlayerRun().Registered().Run("tap Agree", "wait 150", "tap TapToStart", "wait 400", "tap BottomMenu/Town", "wait 60",
-				"tap Town/Street/RocketPort", "wait 30", "tap Rocket/Cared", "tap User(Clone)/Profile", "tap OtherProfile/Close", "tap User(Clone)[2]/Name");
+			var output = new PlayerRun().Registered().Run(FromMain("tap BottomMenu/Town", "wait 60", "tap Town/Street/RocketPort", "wait 30", "tap Rocket/Cared", "tap User(Clone)/Profile", "tap OtherProfile/Close", "tap User(Clone)[2]/Name"));
 
 			var carers = Step(output, "tap Rocket/Cared");
 			Assert.Contains("+ Main/Canvas/INFO2::VisitList/Title  \"お気に入り\"", carers);
 			Assert.Contains("+ VisitList/List/Scroll/Content/User(Clone)[2]/Name  \"サクラ\"", carers);
 			Assert.Contains("+ OtherProfile/Name  \"ハナコ\"", Step(output, "tap User(Clone)/Profile"));
 			Assert.Contains("+ VisitList/List/Scroll/Content/User(Clone)/Name  \"ハナコ\"", Step(output, "tap OtherProfile/Close"));
-			var visit = Step(output, "tap User(Clone)[2]/Name");
-			Assert.Contains("- Main/Canvas/INFO2::VisitList/Title  \"お気に入り\"", visit);
-			Assert.DoesNotContain("\n! ", visit);
+			Assert.Contains("+ MyPage/AlienName  \"モモ のへや\"", Step(output, "tap User(Clone)[2]/Name"));
+		}
+
+		[Fact]
+		public void MyPageKouryuMarksANewFriendMailAndOpensTheFriendsTheSearchAndTheFootprints()
+		{
+			var mail = "{\"status\":0,\"data\":{\"list\":[{\"id\":3,\"user_id\":10005,\"to_user_id\":10001,\"title\":\"フレンド申請\",\"name\":\"ケン\",\"read_flag\":0,\"type\":5}],\"next_page\":0}}";
+			var output = new PlayerRun().Registered().Answer("mailbox/list.json", mail).Run(FromMain("tap Kouryu/Open", "tap Kouryu/Buttons/Friend",
+				"tap INFO2::Friend/Back", "tap Kouryu/Buttons/Search", "tap INFO2::UserSearch/Back", "tap Kouryu/Buttons/Visiters"));
+
+			Assert.Contains("+ MyPage/Kouryu/New  \"NEW\"", output.Substring(0, output.IndexOf("> tap Kouryu/Open")));
+			Assert.Contains("+ MyPage/Kouryu/Buttons/New  \"NEW\"", Step(output, "tap Kouryu/Open"));
+			var friends = Step(output, "tap Kouryu/Buttons/Friend");
+			Assert.Contains("+ Friend/List/Scroll/Content/Friend(Clone)/Name  \"ハナコ\"", friends);
+			Assert.Contains("- MyPage/Kouryu/Buttons/New  \"NEW\"", friends);
+			var back = Step(output, "tap INFO2::Friend/Back");
+			Assert.Contains("+ MyPage/Kouryu/Buttons/Friend  [button]", back);
+			Assert.DoesNotContain("Kouryu/New", back);
+			Assert.DoesNotContain("Kouryu/Buttons/New", back);
+			Assert.Contains("+ UserSearch/Search/SearchID  [button]", Step(output, "tap Kouryu/Buttons/Search"));
+			Assert.Contains("+ VisitersList/List/Scroll/Content/Visiter(Clone)/Name  \"ハナコ\"", Step(output, "tap Kouryu/Buttons/Visiters"));
 		}
 
 		[Fact]
@@ -144,9 +166,7 @@ namespace Tests
 			Assert.DoesNotContain("DialogBox", Step(official, "tap OtherProfile/Report"));
 			Assert.DoesNotContain("BBS", Step(official, "tap OtherProfile/BBS"));
 			Assert.Contains("+ GameManager(Clone)/DialogBox/Message  \"ハナコさんをフォローしますか？\"", After(official, "tap OtherProfile/Follow"));
-			var visit = Step(official, "tap OtherProfile/Visit");
-			Assert.Contains("- Main/Canvas/INFO2::OtherProfile/Title  \"ユーザー情報\"", visit);
-			Assert.DoesNotContain("\n! ", visit);
+			Assert.Contains("+ MyPage/AlienName  \"モモ のへや\"", Step(official, "tap OtherProfile/Visit"));
 		}
 
 		[Fact]
@@ -191,6 +211,39 @@ namespace Tests
 			Assert.Contains("\"bgm_volume\":40", save);
 			Assert.Contains("\"se_volume\":25", save);
 			Assert.Contains("+ MyProfile/Setup  [button]", After(output, "tap Settings/Close"));
+		}
+
+		[Fact]
+		public void MyProFileSettingShowsTheProfileAndTalkFlagsAndTogglesThem()
+		{
+			var output = new PlayerRun().Registered().Answer("userflag/get.key=6.json", "{\"status\":0,\"data\":{\"flag\":0}}")
+				.Run(FromMain("tap Icons/Option", "tap Option/MyProFileSetting", "tap MyProFileSetting/Talk", "tap MyProFileSetting/Close"));
+
+			var shown = Step(output, "tap Option/MyProFileSetting");
+			Assert.Contains("+ MyProFileSetting/Profile  [toggle on]", shown);
+			Assert.Contains("+ MyProFileSetting/Talk  [toggle off]", shown);
+			Assert.Contains("+ MyProFileSetting/Talk  [toggle on]", Step(output, "tap MyProFileSetting/Talk"));
+			Assert.Contains("+ Option/MyProFileSetting  [button]", Step(output, "tap MyProFileSetting/Close"));
+		}
+
+		[Fact]
+		public void OptionOpensTheHelpAndItsPagesAndEmailRegistRegistersTheMailRefusingAMismatchOrATakenOne()
+		{
+			var output = new PlayerRun().Registered().Run(FromMain("tap Icons/Option", "tap Option/Help", "tap WebView/Close", "tap Option/EmailRegist",
+				"type EmailRegist/Mail pico@example.com", "type EmailRegist/Confirm pico@example.jp", "tap EmailRegist/Regist", "tap DialogBox/OK",
+				"type EmailRegist/Confirm pico@example.com", "tap EmailRegist/Regist", "tap DialogBox/OK", "tap EmailRegist/Close", "tap Option/GamedateProcedure"));
+			var taken = new PlayerRun().Registered().Answer("user/setemail.json", "{\"status\":-501}").Run(FromMain("tap Icons/Option", "tap Option/EmailRegist",
+				"type EmailRegist/Mail pico@example.com", "type EmailRegist/Confirm pico@example.com", "tap EmailRegist/Regist"));
+
+			Assert.Contains("+ GameManager(Clone)/WebView/Url  \"http://api-alpha.example/ikepara_static/help.html\"", Step(output, "tap Option/Help"));
+			Assert.Contains("+ EmailRegist/Comment  \"メールアドレスはまだ登録されていません。\"", Step(output, "tap Option/EmailRegist"));
+			Assert.Contains("+ GameManager(Clone)/DialogBox/Message  \"メールアドレスが一致しません。\"", Step(output, "tap EmailRegist/Regist"));
+			var registered = After(After(output, "type EmailRegist/Confirm pico@example.com"), "tap EmailRegist/Regist");
+			Assert.Contains("+ GameManager(Clone)/DialogBox/Message  \"メールアドレスを登録しました。\"", registered);
+			Assert.Contains("+ EmailRegist/Comment  \"pico@example.com\"", After(registered, "tap DialogBox/OK"));
+			Assert.Contains("+ GamedateProcedure/SubNavi/Title  \"ゲーム起動日時申告\"", Step(output, "tap Option/GamedateProcedure"));
+			Assert.Contains("+ GameManager(Clone)/DialogBox/Message  \"このメールアドレスはすでに使われています。\"", taken);
+			Assert.DoesNotContain("登録しました", taken);
 		}
 
 		[Fact]
