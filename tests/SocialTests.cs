@@ -122,11 +122,11 @@ namespace Tests
 		}
 
 		[Fact]
-		public void OtherProfileShowsTheUserAsksBeforeEachRequestAndLinksToTheirBoardAndItems()
+		public void OtherProfileShowsTheUserAsksBeforeEachRequestAndLinksToTheirBoardMailAndItems()
 		{
 			var output = new PlayerRun().Registered().Run(FromProfile("tap MyProfile/Friend", "tap Friend(Clone)/Name",
 				"tap OtherProfile/Friend", "tap DialogBox/No", "tap OtherProfile/Follow", "tap DialogBox/Yes", "tap OtherProfile/Block", "tap DialogBox/No",
-				"tap OtherProfile/Report", "tap DialogBox/Yes", "tap DialogBox/OK", "tap OtherProfile/BBS", "tap INFO2::BBS/Back", "tap OtherProfile/ItemList", "tap Filters/WishList"));
+				"tap OtherProfile/Report", "tap DialogBox/Yes", "tap DialogBox/OK", "tap OtherProfile/BBS", "tap INFO2::BBS/Back", "tap OtherProfile/Mail", "tap PostRoot/Close", "tap OtherProfile/ItemList", "tap Filters/WishList"));
 
 			var shown = Step(output, "tap Friend(Clone)/Name");
 			Assert.Contains("+ OtherProfile/AlienName  \"モモ\"", shown);
@@ -141,6 +141,7 @@ namespace Tests
 			Assert.Contains("+ GameManager(Clone)/DialogBox/Message  \"通報しました。\"", After(output, "tap OtherProfile/Report"));
 			Assert.Contains("+ BBS/Board/Scroll/Content/Board(Clone)/Name  \"ハナコ\"", Step(output, "tap OtherProfile/BBS"));
 			Assert.Contains("+ OtherProfile/Name  \"ハナコ\"", Step(output, "tap INFO2::BBS/Back"));
+			Assert.Contains("+ PostRoot/List/Scroll/Content/Reciver(Clone)/Name  \"ハナコさんから\"", Step(output, "tap OtherProfile/Mail"));
 			Assert.Contains("+ ItemList/Grid/Item(Clone)/Icon  [image top_0105_m]", Step(output, "tap Filters/WishList"));
 		}
 
@@ -174,7 +175,7 @@ namespace Tests
 		{
 			var output = new PlayerRun().Registered().Run(FromProfile(
 				"type MyProfile/Name ハナマルタロウジロウ", "type MyProfile/AlienName ", "type MyProfile/AlienName ポコ", "type MyProfile/Comment あたらしいプロフィール",
-				"tap MyProfile/Close", "tap INFO0::ItemTop/Level"));
+				"tap MyProfile/Close", "tap INFO0::ItemTop/Level", "tap MyProfile/Mail"));
 			var refused = new PlayerRun().Registered().Answer("body/setname.json", "{\"status\":-1}").Run(FromProfile("type MyProfile/AlienName ポコ"));
 
 			Assert.Contains("+ MyProfile/Name  [input \"ハナマルタロウジ\"]", output);
@@ -183,6 +184,7 @@ namespace Tests
 			Assert.Contains("+ MyProfile/Name  [input \"ハナマルタロウジ\"]", reopened);
 			Assert.Contains("+ MyProfile/AlienName  [input \"ポコ\"]", reopened);
 			Assert.Contains("+ MyProfile/Comment  [input \"あたらしいプロフィール\"]", reopened);
+			Assert.Contains("+ PostRoot/MyTabs/PostNotice  [toggle on]", Step(output, "tap MyProfile/Mail"));
 			Assert.DoesNotContain("AlienName", Step(refused, "type MyProfile/AlienName ポコ"));
 		}
 
