@@ -7,7 +7,12 @@ namespace Tests
 	/// <summary>Friends, profiles, settings and the board (#9), each job run from the player's start through the profile page.</summary>
 	public class SocialTests
 	{
-		static readonly string[] ToProfile = { "tap Agree", "wait 150", "tap TapToStart", "wait 400", "tap BottomMenu/ItemTop", "tap INFO0::ItemTop/Level" };
+		static readonly string[] ToMain = { "tap Agree", "wait 150", "tap TapToStart", "wait 400" };
+
+		static readonly string[] ToProfile = ToMain.Concat(new[] { "tap BottomMenu/ItemTop", "tap INFO0::ItemTop/Level" }).ToArray();
+
+		/// <summary>Commands from MyPage, the page Main opens first.</summary>
+		static string[] FromMain(params string[] commands) { return ToMain.Concat(commands).ToArray(); }
 
 		static string[] FromProfile(params string[] commands) { return ToProfile.Concat(commands).ToArray(); }
 
@@ -66,9 +71,9 @@ namespace Tests
 			Assert.Contains("+ UserSearch/List/Scroll/Content/User(Clone)[2]/Name  \"タロウ\"", names);
 			Assert.DoesNotContain("ラビー", names);
 			Assert.DoesNotContain("\"テスト\"", names);
-			Assert.Contains("Scene 'OtherProfile'", After(output, "tap Search/SearchID"));
+			Assert.Contains("+ OtherProfile/Name  \"ハナコ\"", After(output, "tap Search/SearchID"));
 			Assert.Contains("+ GameManager(Clone)/DialogBox/Message  \"ID:10002 のユーザーは見つかりませんでした。\"", unknown);
-			Assert.DoesNotContain("Scene 'OtherProfile'", unknown);
+			Assert.DoesNotContain("OtherProfile", unknown);
 		}
 
 		[Fact]
@@ -84,11 +89,93 @@ namespace Tests
 		}
 
 		[Fact]
+		public void VisitListListsTheCarersOpensAProfileAndATapVisitsThatUser()
+		{
+			var output = new PlayerRun().Registered().Run(FromMain("tap BottomMenu/Town", "wait 60", "tap Town/Street/RocketPort", "wait 30", "tap Rocket/Cared", "tap User(Clone)/Profile", "tap OtherProfile/Close", "tap User(Clone)[2]/Name"));
+
+			var carers = Step(output, "tap Rocket/Cared");
+			Assert.Contains("+ Main/Canvas/INFO2::VisitList/Title  \"お気に入り\"", carers);
+			Assert.Contains("+ VisitList/List/Scroll/Content/User(Clone)[2]/Name  \"サクラ\"", carers);
+			Assert.Contains("+ OtherProfile/Name  \"ハナコ\"", Step(output, "tap User(Clone)/Profile"));
+			Assert.Contains("+ VisitList/List/Scroll/Content/User(Clone)/Name  \"ハナコ\"", Step(output, "tap OtherProfile/Close"));
+			Assert.Contains("+ MyPage/AlienName  \"モモ のへや\"", Step(output, "tap User(Clone)[2]/Name"));
+		}
+
+		[Fact]
+		public void MyPageKouryuMarksANewFriendMailAndOpensTheFriendsTheSearchAndTheFootprints()
+		{
+			var mail = "{\"status\":0,\"data\":{\"list\":[{\"id\":3,\"user_id\":10005,\"to_user_id\":10001,\"title\":\"フレンド申請\",\"name\":\"ケン\",\"read_flag\":0,\"type\":5}],\"next_page\":0}}";
+			var output = new PlayerRun().Registered().Answer("mailbox/list.json", mail).Run(FromMain("tap Kouryu/Open", "tap Kouryu/Buttons/Friend",
+				"tap INFO2::Friend/Back", "tap Kouryu/Buttons/Search", "tap INFO2::UserSearch/Back", "tap Kouryu/Buttons/Visiters"));
+
+			Assert.Contains("+ MyPage/Kouryu/New  \"NEW\"", output.Substring(0, output.IndexOf("> tap Kouryu/Open")));
+			Assert.Contains("+ MyPage/Kouryu/Buttons/New  \"NEW\"", Step(output, "tap Kouryu/Open"));
+			var friends = Step(output, "tap Kouryu/Buttons/Friend");
+			Assert.Contains("+ Friend/List/Scroll/Content/Friend(Clone)/Name  \"ハナコ\"", friends);
+			Assert.Contains("- MyPage/Kouryu/Buttons/New  \"NEW\"", friends);
+			var back = Step(output, "tap INFO2::Friend/Back");
+			Assert.Contains("+ MyPage/Kouryu/Buttons/Friend  [button]", back);
+			Assert.DoesNotContain("Kouryu/New", back);
+			Assert.DoesNotContain("Kouryu/Buttons/New", back);
+			Assert.Contains("+ UserSearch/Search/SearchID  [button]", Step(output, "tap Kouryu/Buttons/Search"));
+			Assert.Contains("+ VisitersList/List/Scroll/Content/Visiter(Clone)/Name  \"ハナコ\"", Step(output, "tap Kouryu/Buttons/Visiters"));
+		}
+
+		[Fact]
+		public void OtherProfileShowsTheUserAsksBeforeEachRequestAndLinksToTheirBoardMailAndItems()
+		{
+			var output = new PlayerRun().Registered().Run(FromProfile("tap MyProfile/Friend", "tap Friend(Clone)/Name",
+				"tap OtherProfile/Friend", "tap DialogBox/No", "tap OtherProfile/Follow", "tap DialogBox/Yes", "tap OtherProfile/Block", "tap DialogBox/No",
+				"tap OtherProfile/Report", "tap DialogBox/Yes", "tap DialogBox/OK", "tap OtherProfile/BBS", "tap INFO2::BBS/Back", "tap OtherProfile/Mail", "tap PostRoot/Close", "tap OtherProfile/ItemList", "tap Filters/WishList"));
+
+			var shown = Step(output, "tap Friend(Clone)/Name");
+			Assert.Contains("+ OtherProfile/AlienName  \"モモ\"", shown);
+			Assert.Contains("+ OtherProfile/ID  \"ID:10002\"", shown);
+			Assert.Contains("+ OtherProfile/Lv  \"Lv.8\"", shown);
+			Assert.Contains("+ OtherProfile/Comment  \"おへやづくりが好きです。\"", shown);
+			Assert.Contains("+ OtherProfile/Avatar/Body  [spine", shown);
+			Assert.Contains("+ OtherProfile/Friend/Label  \"フレンド解除\"", shown);
+			Assert.Contains("+ GameManager(Clone)/DialogBox/Message  \"フレンドを解除しますか？\"", Step(output, "tap OtherProfile/Friend"));
+			Assert.Contains("+ OtherProfile/Follow/Label  \"フォロー解除\"", After(output, "tap OtherProfile/Follow"));
+			Assert.Contains("+ GameManager(Clone)/DialogBox/Message  \"ハナコさんをブロックしますか？\"", Step(output, "tap OtherProfile/Block"));
+			Assert.Contains("+ GameManager(Clone)/DialogBox/Message  \"通報しました。\"", After(output, "tap OtherProfile/Report"));
+			Assert.Contains("+ BBS/Board/Scroll/Content/Board(Clone)/Name  \"ハナコ\"", Step(output, "tap OtherProfile/BBS"));
+			Assert.Contains("+ OtherProfile/Name  \"ハナコ\"", Step(output, "tap INFO2::BBS/Back"));
+			Assert.Contains("+ PostRoot/List/Scroll/Content/Reciver(Clone)/Name  \"ハナコさんから\"", Step(output, "tap OtherProfile/Mail"));
+			Assert.Contains("+ ItemList/Grid/Item(Clone)/Icon  [image top_0105_m]", Step(output, "tap Filters/WishList"));
+		}
+
+		[Fact]
+		public void OtherProfileButtonsFollowTheFriendStatusAndTheOfficialUserRuleAndAPrivateProfileIsHidden()
+		{
+			var run = new PlayerRun().Registered();
+			var other = File.ReadAllText(Path.Combine(run.ServerData, "user", "getotherdata.json"));
+			var received = run.Answer("user/getotherdata.json", other.Replace("\"friend\": 2", "\"friend\": 6")).Answer("userflag/get.json", "{\"status\":0,\"data\":{\"flag\":0}}")
+				.Run(FromProfile("tap MyProfile/Friend", "tap Tabs/FriendAccept", "tap Accept(Clone)/Name", "tap OtherProfile/Friend"));
+			var blocked = new PlayerRun().Registered().Answer("user/getotherdata.json", other.Replace("\"friend\": 2", "\"friend\": 7"))
+				.Run(FromProfile("tap MyProfile/BlockList", "tap User(Clone)/Name", "tap OtherProfile/Friend", "tap OtherProfile/Block"));
+			var official = new PlayerRun().Registered().Answer("friend/getfriendlist.json", "{\"status\":0,\"data\":{\"friendlist\":[{\"user_id\":20,\"to_user_id\":20,\"name\":\"うんえい\"}],\"next_page\":0}}")
+				.Run(FromProfile("tap MyProfile/Friend", "tap Friend(Clone)/Name", "tap OtherProfile/Report", "tap OtherProfile/BBS", "tap OtherProfile/Follow", "tap DialogBox/No", "tap OtherProfile/Visit"));
+
+			Assert.Contains("+ OtherProfile/Friend/Label  \"承認する\"", received);
+			Assert.Contains("+ OtherProfile/Comment  \"プロフィールは非公開です。\"", received);
+			Assert.Contains("+ GameManager(Clone)/DialogBox/Message  \"フレンド申請を承認しますか？\"", After(received, "tap OtherProfile/Friend"));
+			Assert.Contains("+ OtherProfile/Friend/Label  \"ブロック中\"", blocked);
+			Assert.DoesNotContain("DialogBox", Step(blocked, "tap OtherProfile/Friend"));
+			Assert.Contains("+ OtherProfile/Block/Label  \"ブロック解除\"", blocked);
+			Assert.Contains("+ GameManager(Clone)/DialogBox/Message  \"ブロックを解除しますか？\"", After(blocked, "tap OtherProfile/Block"));
+			Assert.DoesNotContain("DialogBox", Step(official, "tap OtherProfile/Report"));
+			Assert.DoesNotContain("BBS", Step(official, "tap OtherProfile/BBS"));
+			Assert.Contains("+ GameManager(Clone)/DialogBox/Message  \"ハナコさんをフォローしますか？\"", After(official, "tap OtherProfile/Follow"));
+			Assert.Contains("+ MyPage/AlienName  \"モモ のへや\"", Step(official, "tap OtherProfile/Visit"));
+		}
+
+		[Fact]
 		public void MyProfileEditsTheNamesAndTheProfileCuttingANameToEightAndRefusingAnEmptyOne()
 		{
 			var output = new PlayerRun().Registered().Run(FromProfile(
 				"type MyProfile/Name ハナマルタロウジロウ", "type MyProfile/AlienName ", "type MyProfile/AlienName ポコ", "type MyProfile/Comment あたらしいプロフィール",
-				"tap MyProfile/Close", "tap INFO0::ItemTop/Level"));
+				"tap MyProfile/Close", "tap INFO0::ItemTop/Level", "tap MyProfile/Mail"));
 			var refused = new PlayerRun().Registered().Answer("body/setname.json", "{\"status\":-1}").Run(FromProfile("type MyProfile/AlienName ポコ"));
 
 			Assert.Contains("+ MyProfile/Name  [input \"ハナマルタロウジ\"]", output);
@@ -97,6 +184,7 @@ namespace Tests
 			Assert.Contains("+ MyProfile/Name  [input \"ハナマルタロウジ\"]", reopened);
 			Assert.Contains("+ MyProfile/AlienName  [input \"ポコ\"]", reopened);
 			Assert.Contains("+ MyProfile/Comment  [input \"あたらしいプロフィール\"]", reopened);
+			Assert.Contains("+ PostRoot/MyTabs/PostNotice  [toggle on]", Step(output, "tap MyProfile/Mail"));
 			Assert.DoesNotContain("AlienName", Step(refused, "type MyProfile/AlienName ポコ"));
 		}
 
@@ -125,6 +213,39 @@ namespace Tests
 			Assert.Contains("\"bgm_volume\":40", save);
 			Assert.Contains("\"se_volume\":25", save);
 			Assert.Contains("+ MyProfile/Setup  [button]", After(output, "tap Settings/Close"));
+		}
+
+		[Fact]
+		public void MyProFileSettingShowsTheProfileAndTalkFlagsAndTogglesThem()
+		{
+			var output = new PlayerRun().Registered().Answer("userflag/get.key=6.json", "{\"status\":0,\"data\":{\"flag\":0}}")
+				.Run(FromMain("tap Icons/Option", "tap Option/MyProFileSetting", "tap MyProFileSetting/Talk", "tap MyProFileSetting/Close"));
+
+			var shown = Step(output, "tap Option/MyProFileSetting");
+			Assert.Contains("+ MyProFileSetting/Profile  [toggle on]", shown);
+			Assert.Contains("+ MyProFileSetting/Talk  [toggle off]", shown);
+			Assert.Contains("+ MyProFileSetting/Talk  [toggle on]", Step(output, "tap MyProFileSetting/Talk"));
+			Assert.Contains("+ Option/MyProFileSetting  [button]", Step(output, "tap MyProFileSetting/Close"));
+		}
+
+		[Fact]
+		public void OptionOpensTheHelpAndItsPagesAndEmailRegistRegistersTheMailRefusingAMismatchOrATakenOne()
+		{
+			var output = new PlayerRun().Registered().Run(FromMain("tap Icons/Option", "tap Option/Help", "tap WebView/Close", "tap Option/EmailRegist",
+				"type EmailRegist/Mail pico@example.com", "type EmailRegist/Confirm pico@example.jp", "tap EmailRegist/Regist", "tap DialogBox/OK",
+				"type EmailRegist/Confirm pico@example.com", "tap EmailRegist/Regist", "tap DialogBox/OK", "tap EmailRegist/Close", "tap Option/GamedateProcedure"));
+			var taken = new PlayerRun().Registered().Answer("user/setemail.json", "{\"status\":-501}").Run(FromMain("tap Icons/Option", "tap Option/EmailRegist",
+				"type EmailRegist/Mail pico@example.com", "type EmailRegist/Confirm pico@example.com", "tap EmailRegist/Regist"));
+
+			Assert.Contains("+ GameManager(Clone)/WebView/Url  \"http://api-alpha.example/ikepara_static/help.html\"", Step(output, "tap Option/Help"));
+			Assert.Contains("+ EmailRegist/Comment  \"メールアドレスはまだ登録されていません。\"", Step(output, "tap Option/EmailRegist"));
+			Assert.Contains("+ GameManager(Clone)/DialogBox/Message  \"メールアドレスが一致しません。\"", Step(output, "tap EmailRegist/Regist"));
+			var registered = After(After(output, "type EmailRegist/Confirm pico@example.com"), "tap EmailRegist/Regist");
+			Assert.Contains("+ GameManager(Clone)/DialogBox/Message  \"メールアドレスを登録しました。\"", registered);
+			Assert.Contains("+ EmailRegist/Comment  \"pico@example.com\"", After(registered, "tap DialogBox/OK"));
+			Assert.Contains("+ GamedateProcedure/SubNavi/Title  \"ゲーム起動日時申告\"", Step(output, "tap Option/GamedateProcedure"));
+			Assert.Contains("+ GameManager(Clone)/DialogBox/Message  \"このメールアドレスはすでに使われています。\"", taken);
+			Assert.DoesNotContain("登録しました", taken);
 		}
 
 		[Fact]
@@ -169,6 +290,21 @@ namespace Tests
 			Assert.Contains("+ BBS/Board/Scroll/Content/Board(Clone)[3]/Text  \"まえの書きこみ\"", After(output, "drag Board/Scroll 0,300"));
 			Assert.DoesNotContain("Exception", output);
 			Assert.DoesNotContain("+ BBS/Comment/Reply", After(output, "tap Board(Clone)"));
+		}
+
+		[Fact]
+		public void FavoriteListsTheAliensLikedTalksAndLoadsTheNextPageWhenScrolled()
+		{
+			var output = new PlayerRun().Registered()
+				.Answer("talk/finelist.json", "{\"status\":0,\"data\":{\"timeline\":[{\"id\":9102,\"user_id\":10002,\"body_id\":2,\"talk_date\":\"2024-04-02 08:00:00\",\"talk\":\"モモ「おはよう」いいてんきだね。\"}],\"next_page\":1}}")
+				.Answer("talk/finelist.page=2.json", "{\"status\":0,\"data\":{\"timeline\":[{\"id\":9101,\"user_id\":10002,\"body_id\":2,\"talk_date\":\"2024-04-01 19:00:00\",\"talk\":\"モモ「ごはん」おいしかった。\"}],\"next_page\":0}}")
+				.Run(FromProfile("tap MyProfile/Friend", "tap Friend(Clone)/Name", "tap OtherProfile/Favorite", "drag Favorite/List/Scroll 0,300"));
+
+			var opened = Step(output, "tap OtherProfile/Favorite");
+			Assert.Contains("+ Favorite/AlienName  \"モモ\"", opened);
+			Assert.Contains("+ Favorite/List/Scroll/Content/Talk(Clone)/Talk  \"モモ「おはよう」いいてんきだね。\"", opened);
+			Assert.DoesNotContain("ごはん", opened);
+			Assert.Contains("+ Favorite/List/Scroll/Content/Talk(Clone)[2]/Talk  \"モモ「ごはん」おいしかった。\"", After(output, "drag Favorite/List/Scroll 0,300"));
 		}
 	}
 }
