@@ -8,7 +8,8 @@ namespace Arbor
 {
 	/// <summary>
 	/// Holds its states, serialized, and the ID of the start state. At Start each state's behaviours get OnStateAwake
-	/// once, then the start state begins. A transition happens at once (Arbor's immediate timing): the current state's
+	/// once, then the start state begins. A link's transition is taken in the machine's LateUpdate (Arbor's default timing;
+	/// the last asked for in a frame wins), one marked immediateTransition, or one to a State, at once: the current state's
 	/// behaviours get OnStateEnd and are disabled, the next state's are enabled and get OnStateBegin. A transition asked
 	/// for inside OnStateBegin or OnStateEnd is taken as soon as that call returns.
 	/// <para>In the scene table the behaviours are written inline, so they are made on the FSM's own GameObject, and a
@@ -31,6 +32,8 @@ namespace Arbor
 		/// <summary>The behaviours of the current state whose OnStateBegin has been called: those get OnStateEnd.</summary>
 		readonly List<StateBehaviour> m_Begun = new List<StateBehaviour>();
 		State m_PendingState;
+		/// <summary>The state a link asked for, taken in LateUpdate.</summary>
+		State m_LateState;
 		bool m_Changing;
 		bool m_StatesAwoken;
 
@@ -43,10 +46,15 @@ namespace Arbor
 			return m_States.FirstOrDefault(s => s != null && s.stateID == stateID);
 		}
 
-		/// <summary>Moves to the linked state at once; false when the link leads to no state.</summary>
+		/// <summary>Moves to the linked state, in this frame's LateUpdate (Arbor's default timing; a later call in the frame wins),
+		/// or at once for a link marked immediateTransition; false when the link leads to no state.</summary>
 		public bool Transition(StateLink nextStateLink)
 		{
-			return nextStateLink != null && Transition(GetStateFromID(nextStateLink.stateID));
+			if (nextStateLink == null) { return false; }
+			var next = GetStateFromID(nextStateLink.stateID);
+			if (nextStateLink.immediateTransition || next == null) { return Transition(next); }
+			m_LateState = next;
+			return true;
 		}
 
 		/// <summary>Moves to the state at once (or, asked for while a state is beginning or ending, right after that).</summary>
@@ -54,6 +62,7 @@ namespace Arbor
 		{
 			if (nextState == null || !m_States.Contains(nextState)) { return false; }
 			AwakeStates();
+			m_LateState = null;
 			m_PendingState = nextState;
 			if (m_Changing) { return true; }
 			m_Changing = true;
@@ -93,6 +102,7 @@ namespace Arbor
 
 		void LateUpdate()
 		{
+			if (m_LateState != null) { Transition(m_LateState); }
 			var state = m_CurrentState;
 			if (state == null) { return; }
 			foreach (var behaviour in state.behaviours.ToArray())

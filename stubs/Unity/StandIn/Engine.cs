@@ -68,7 +68,8 @@ namespace UnityStandIn
 		static readonly List<Coroutine> s_Coroutines = new List<Coroutine>();
 		static readonly List<Tuple<MonoBehaviour, string, float>> s_Invokes = new List<Tuple<MonoBehaviour, string, float>>();
 		static readonly List<Tuple<Object, float>> s_Destroys = new List<Tuple<Object, float>>();
-		static readonly List<Action> s_SceneOperations = new List<Action>();
+		/// <summary>Scene loads and unloads, each with the frame at whose end it is done.</summary>
+		static readonly List<Tuple<int, Action>> s_SceneOperations = new List<Tuple<int, Action>>();
 		static readonly List<Tuple<int, Action>> s_Answers = new List<Tuple<int, Action>>();
 		static readonly Dictionary<string, MethodInfo> s_Methods = new Dictionary<string, MethodInfo>();
 		static readonly Dictionary<string, Type> s_Types = new Dictionary<string, Type>();
@@ -720,25 +721,26 @@ namespace UnityStandIn
 		#region Scenes
 		internal static void LoadScene(string name, LoadSceneMode mode, AsyncOperation operation)
 		{
-			s_SceneOperations.Add(() => LoadSceneNow(name, mode, operation));
+			s_SceneOperations.Add(Tuple.Create(Frame, (Action)(() => LoadSceneNow(name, mode, operation))));
 		}
 
+		/// <summary>An unload takes a frame more, as Unity's asynchronous unload does: a scene loaded meanwhile comes first.</summary>
 		internal static void UnloadScene(SceneData scene, AsyncOperation operation)
 		{
-			s_SceneOperations.Add(() =>
+			s_SceneOperations.Add(Tuple.Create(Frame + 1, (Action)(() =>
 			{
 				if (scene.isLoaded) { UnloadSceneNow(scene); }
 				operation.Complete();
-			});
+			})));
 		}
 
 		static void RunSceneOperations()
 		{
-			while (s_SceneOperations.Count > 0)
+			Tuple<int, Action> operation;
+			while ((operation = s_SceneOperations.FirstOrDefault(o => o.Item1 <= Frame)) != null)
 			{
-				var operation = s_SceneOperations[0];
-				s_SceneOperations.RemoveAt(0);
-				operation();
+				s_SceneOperations.Remove(operation);
+				operation.Item2();
 			}
 		}
 
