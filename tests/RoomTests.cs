@@ -1,3 +1,4 @@
+using System.IO;
 using System.Linq;
 using Xunit;
 
@@ -77,38 +78,48 @@ namespace Tests
 		[Fact]
 		public void KeepsFavouriteLayoutsAppliesThemAndDeletesThem()
 		{
-			var output = Run(new PlayerRun().Registered(), "tap FamilyTab/Tab(Clone)[2]", "tap FavoAdd", "tap Row(Clone)/Bottom", "tap FavoClose");
+			var output = Run(new PlayerRun().Registered(), "tap FamilyTab/Tab(Clone)[2]", "tap FavoAdd", "tap Row(Clone)/Top", "tap Row(Clone)/Bottom", "tap FavoClose");
 
 			Assert.Contains("+ Room/ItemPanel/Items/Content/Row(Clone)/Top/Icon  [image http://api-alpha.example/slotimage/room_101_1.png]", After(output, "tap FamilyTab/Tab(Clone)[2]"));
 			Assert.Contains("+ Room/ItemPanel/Items/Content/Row(Clone)/Bottom/Icon  [image http://api-alpha.example/slotimage/room_101_2.png]", After(output, "tap FavoAdd"));
-			var applied = After(output, "tap Row(Clone)/Bottom");
+			var applied = After(output, "tap Row(Clone)/Top");
 			Assert.Contains("+ RoomView/Items/light_0000001003(Clone)1  [skeleton light_0000001003 at -160, -120]", applied);
-			Assert.Contains("+ RoomView/Decos/star_0000001006(Clone)  [skeleton star_0000001006 at -120, 260 turn 15]", applied);
+			Assert.Contains("+ RoomView/Decos/star_0000001006(Clone)  [skeleton star_0000001006 at 100, 200 size 0.65]", applied);
+			var added = After(output, "tap Row(Clone)/Bottom");
+			Assert.Contains("- RoomView/Items/light_0000001003(Clone)1", added);
+			Assert.Contains("+ RoomView/Items/bed_0000001002(Clone)0  [skeleton bed_0000001002 at -40, -100]", added);
 			Assert.Contains("- Room/ItemPanel/Items/Content/Row(Clone)/Bottom  [touch]", After(output, "tap FavoClose"));
 		}
 
 		[Fact]
-		public void TakesOffResetsAsksBeforeLeavingAndSavesTheRoom()
+		public void TakesOffResetsAsksBeforeLeavingAndSavesTheRoomThatMyPageThenShows()
 		{
-			var output = Run(new PlayerRun().Registered(), "tap TakenOffButton", "tap ResetButton", "tap INFO0::Room/Back", "tap DialogBox/No",
-				"tap Save", "tap DialogBox/Yes", "tap DialogBox/OK", "tap DialogBox/Yes", "tap ItemTop/Room");
+			// the server answers the save with its room list as it then keeps it: the bed at (2, 3) and the light after it at (3, 2)
+			var bed = "'x':2,'y':3,'scale':1,'rotate':0}".Replace("'", "\\\"");
+			var saved = File.ReadAllText(Path.Combine(PlayerRun.Root, "stubs", "GameServer", "data", "room", "getroomlist.json"))
+				.Replace(bed, bed + ",{'decoId':-1,'id':203,'furniture_id':1003,'inverse':false,'layer':0,'x':3,'y':2,'scale':1,'rotate':0}".Replace("'", "\\\""));
+			var output = Run(new PlayerRun().Registered().Answer("room/setfurniturecode.json", saved), "tap TakenOffButton", "tap ResetButton",
+				"tap FamilyTab/Tab(Clone)[4]", "tap Row(Clone)/Top", "drag Editor/ItemMove 40,-100", "tap Base/Room/Decide", "tap INFO0::Room/Back", "tap DialogBox/No",
+				"tap Save", "tap DialogBox/Yes", "tap DialogBox/OK", "tap DialogBox/Yes", "tap BottomMenu/MyPage");
 
 			Assert.Contains("- RoomView/Items/bed_0000001002(Clone)0", After(output, "tap TakenOffButton"));
 			Assert.Contains("+ RoomView/Items/bed_0000001002(Clone)0  [skeleton bed_0000001002 at -40, -100]", After(output, "tap ResetButton"));
 			Assert.Contains("+ GameManager(Clone)/DialogBox/Message  \"おへやのへんしゅうをおわりますか？", After(output, "tap INFO0::Room/Back"));
 			Assert.Contains("+ GameManager(Clone)/DialogBox/Message  \"おへやをほぞんしました。\"", After(output, "tap DialogBox/Yes"));
-			Assert.Contains("+ ItemTop/Room  [button]", After(output, "tap DialogBox/Yes", 2));
-			var saved = After(output, "tap ItemTop/Room", 2);
-			Assert.Contains("+ RoomView/Items/bed_0000001002(Clone)0  [skeleton bed_0000001002 at 120, -100 flipped]", saved);
+			var myPage = After(output, "tap BottomMenu/MyPage");
+			Assert.Contains("+ RoomView/Items/bed_0000001002(Clone)  [skeleton bed_0000001002 at -40, -100]", myPage);
+			Assert.Contains("+ RoomView/Items/light_0000001003(Clone)  [skeleton light_0000001003 at 40, -100]", myPage);
+			Assert.DoesNotContain("Exception", output);
 		}
 
 		[Fact]
-		public void ALongTapAndTheListButtonGoToTheirPages()
+		public void ALongTapTheShopAndTheListButtonGoToTheirPages()
 		{
-			var output = Run(new PlayerRun().Registered(), "hold Row(Clone)[2]/Top 30", "tap ItemDetail/Close", "tap ListButton");
+			var output = Run(new PlayerRun().Registered(), "hold Row(Clone)[2]/Top 30", "tap ItemDetail/Close", "tap ShopButton", "tap INFO0::Shop/Back", "tap ListButton");
 
 			Assert.Contains("+ ItemDetail/Name  \"まるいベッド\"", After(output, "hold Row(Clone)[2]/Top 30"));
-			Assert.Contains("- Main/Canvas/INFO0::Room/Title  \"おへや\"", After(output, "tap ListButton"));
+			Assert.Contains("+ Main/Canvas/INFO0::Shop/Title  \"かぐショップ\"", After(output, "tap ShopButton"));
+			Assert.Contains("+ ItemList/RoomTitle  \"かぐ\"", After(output, "tap ListButton"));
 		}
 
 		[Fact]
