@@ -51,14 +51,16 @@ namespace Tests
 		{
 			var run = new PlayerRun().Registered();
 			run.Answer("gacha/checktowngacha.json", File.ReadAllText(Path.Combine(run.ServerData, "gacha", "checktowngacha.json")).Replace("\"i\": 5, \"s\": 0", "\"i\": 0, \"s\": 1"));
-			var output = run.Run(ToMain[0], ToMain[1], ToMain[2], ToMain[3], "tap BottomMenu/ItemTop", "wait 2s");
+			var output = run.Run(ToMain[0], ToMain[1], ToMain[2], ToMain[3], "tap BottomMenu/ItemTop", "wait 3s");
+			var first = output.Substring(0, output.IndexOf("> tap BottomMenu/ItemTop"));
 
+			Assert.Contains("+ Main/Canvas/INFO0::MyPage/Coin/Value  \"1200\"", first);
+			Assert.Contains("+ Main/Canvas/INFO0::MyPage/Ticket/Value  \"3\"", first);
+			Assert.Contains("+ Main/Canvas/INFO0::MyPage/Stamina/Value  \"30 / 50\"", first);
+			Assert.Contains("+ Main/Canvas/INFO0::MyPage/Level/Value  \"5\"", first);
 			Assert.Contains("+ Main/Canvas/INFO0::ItemTop/Title  \"アイテム\"", output);
-			Assert.Contains("+ Main/Canvas/INFO0::ItemTop/Coin/Value  \"1200\"", output);
-			Assert.Contains("+ Main/Canvas/INFO0::ItemTop/Ticket/Value  \"3\"", output);
-			Assert.Contains("+ Main/Canvas/INFO0::ItemTop/Stamina/Value  \"30 / 50\"", output);
-			Assert.Contains("+ Main/Canvas/INFO0::ItemTop/Level/Value  \"5\"", output);
-			Assert.Contains("+ Main/Canvas/BottomMenu/Town/New  \"NEW\"", output.Substring(output.IndexOf("> wait 2s")));
+			Assert.Contains("- Main/Canvas/INFO0::MyPage/Title", output.Substring(output.IndexOf("> tap BottomMenu/ItemTop")));
+			Assert.Contains("+ Main/Canvas/BottomMenu/Town/New  \"NEW\"", output.Substring(output.IndexOf("> wait 3s")));
 		}
 
 		[Fact]
