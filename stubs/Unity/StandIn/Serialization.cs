@@ -66,6 +66,20 @@ namespace UnityStandIn
 			return null;
 		}
 
+		/// <summary>A T[] or List&lt;T&gt; holding the items.</summary>
+		static object Collection(Type type, Type element, object[] items)
+		{
+			if (type.IsArray)
+			{
+				var array = Array.CreateInstance(element, items.Length);
+				for (int i = 0; i < items.Length; i++) { array.SetValue(items[i], i); }
+				return array;
+			}
+			var list = (IList)Activator.CreateInstance(type);
+			foreach (var item in items) { list.Add(item); }
+			return list;
+		}
+
 		static bool IsSerializableType(Type type)
 		{
 			var element = ElementType(type);
@@ -192,15 +206,7 @@ namespace UnityStandIn
 			if (element != null)
 			{
 				var items = (token as JArray ?? new JArray()).Select(t => Convert(t, element, null, resolver, depth + 1)).ToArray();
-				if (type.IsArray)
-				{
-					var array = Array.CreateInstance(element, items.Length);
-					for (int i = 0; i < items.Length; i++) { array.SetValue(items[i], i); }
-					return array;
-				}
-				var list = (IList)Activator.CreateInstance(type);
-				foreach (var item in items) { list.Add(item); }
-				return list;
+				return Collection(type, element, items);
 			}
 			if (IsSerializableClass(type) && token.Type == JTokenType.Object)
 			{
@@ -277,15 +283,7 @@ namespace UnityStandIn
 			if (element != null)
 			{
 				var items = ((IEnumerable)value).Cast<object>().Select(v => Copy(v, element, map, depth + 1)).ToArray();
-				if (type.IsArray)
-				{
-					var array = Array.CreateInstance(element, items.Length);
-					for (int i = 0; i < items.Length; i++) { array.SetValue(items[i], i); }
-					return array;
-				}
-				var list = (IList)Activator.CreateInstance(type);
-				foreach (var item in items) { list.Add(item); }
-				return list;
+				return Collection(type, element, items);
 			}
 			var instance = Create(value.GetType());
 			CopySerialized(value, instance, map, depth + 1);
