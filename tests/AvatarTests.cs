@@ -234,6 +234,29 @@ namespace Tests
 		}
 
 		[Fact]
+		public void ANewAlienAtStartIsSentThePickedTypeAndNameShowsItsRoomAndIsOnMyPage()
+		{
+			var bodies = File.ReadAllText(Path.Combine(PlayerRun.Root, "tests", "data", "mypage", "bodies.json"));
+			var delivered = bodies.Replace("\"name\": \"ルナ\"", "\"name\": \"\"").Replace("\"room_id\": 102, \"init_flag\": true", "\"room_id\": 102, \"init_flag\": false");
+			var output = new PlayerRun().Registered().Answer("user/getbodylist.json", delivered).Answer("room/getroomlist.json", "@mypage/rooms.json")
+				.Answer("body/setchara.json", "{\"status\":-2}").Answer("body/setchara.chara=2.json", "{\"status\":0}")
+				.Answer("body/setname.json", "{\"status\":-2}").Answer("body/setname.name=モモ.json", "{\"status\":0}")
+				.Run(Then(ToMain, "wait 100", "tap LeftBalloon", "wait 100", "tap RightBalloon", "tap Type(Clone)", "tap Dialog/NO", "tap Type(Clone)[2]", "tap Dialog/OK",
+					"wait 90", "tap Start", "type Name モモ", "tap Start", "wait 30", "tap AddAlienRoom/Screen", "wait 100", "tap RightBalloon", "tap MyPage/Arrows/Right"));
+
+			Assert.Contains("+ AddAlienGetNew/Dialog/Title  \"げんきタイプ\"", After(output, "tap Type(Clone)[2]"));
+			Assert.DoesNotContain("AddAlienName/Name", Between(output, "tap Start", "type Name"));
+			var room = Between(output, "type Name", "tap AddAlienRoom/Screen");
+			Assert.Contains("+ AddAlienRoom/Title  \"モモのおへやができたよ！\"", room);
+			Assert.Contains("+ AddAlienRoom/Room/Items/light_0000001003(Clone)  [skeleton light_0000001003 at -160, -120]", room);
+			Assert.Contains("+ MyPage/AlienName  \"ピコ のへや\"", Between(output, "tap AddAlienRoom/Screen", "tap MyPage/Arrows/Right"));
+			var next = After(output, "tap MyPage/Arrows/Right");
+			Assert.Contains("+ MyPage/AlienName  \"モモ のへや\"", next);
+			Assert.Contains("+ RoomView/Items/light_0000001003(Clone)  [skeleton light_0000001003 at -160, -120]", next);
+			Assert.DoesNotContain("! ", output);
+		}
+
+		[Fact]
 		public void DebugAnimationFromMyPagePlaysEachMotionAndSkinColourRoundAndGoesBack()
 		{
 			var output = new PlayerRun().Registered().Run(Then(ToMain, "tap Icons/Debug", "tap Debugs/Animation", "wait 60",
