@@ -71,14 +71,7 @@ namespace GameSystem.UI
 
 		private Transform itemParent
 		{
-			get
-			{
-				if (m_Content != null)
-				{
-					return m_Content;
-				}
-				return transform;
-			}
+			get { return m_Content != null ? m_Content : transform; }
 		}
 
 		private void CreateButtons()
