@@ -33,15 +33,11 @@ namespace Game
 			activeList.AddRange(gameObject.scene.GetRootGameObjects());
 		}
 
+		/// <summary>
+		/// 破棄されても、ステートは前のシーンとしてこのビヘイビアを参照し続ける (Unity と同じく).
+		/// </summary>
 		protected virtual void OnDestroy()
 		{
-			if (scene != null && scene.sceneBehaviour == this)
-			{
-				scene.sceneBehaviour = null;
-				scene.onStateBegin = null;
-				scene.onStateBack = null;
-				scene.onStateEnd = null;
-			}
 		}
 		#endregion
 

@@ -32,7 +32,15 @@ namespace UnityEngine
 			scene?.roots.Add(this);
 		}
 
-		public Transform transform { get { return m_Transform; } }
+		/// <summary>As in Unity, a destroyed object's transform can no longer be read.</summary>
+		public Transform transform
+		{
+			get
+			{
+				if (m_Destroyed) { throw new MissingReferenceException("The object of type 'GameObject' has been destroyed but you are still trying to access it."); }
+				return m_Transform;
+			}
+		}
 
 		public GameObject gameObject { get { return this; } }
 
@@ -177,5 +185,10 @@ namespace UnityEngine
 		{
 			return Engine.LiveRoots().SelectMany(r => r.SelfAndDescendants(false)).Where(g => g.tag == tag).ToArray();
 		}
+	}
+
+	public class MissingReferenceException : Exception
+	{
+		public MissingReferenceException(string message) : base(message) { }
 	}
 }

@@ -169,7 +169,7 @@ namespace Game.Page
             {
                 if (m_PageType == PageType.Screen)
                 {
-                    if (scene.oldScene && scene.oldScene.sceneBehaviour)
+                    if (scene.oldScene)
                     {
                         scene.oldScene.sceneBehaviour.SetActive(true);
                     }
