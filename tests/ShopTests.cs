@@ -355,5 +355,21 @@ namespace Tests
 			Assert.Contains("  Rocket/Random  [button]", After(refused, "show"));
 			Assert.Contains("+ Main/Canvas/INFO2::VisitList/Title  \"フレンド\"", After(refused, "tap Rocket/Friend"));
 		}
+
+		[Fact]
+		public void GachaInfoOpensTheDressUpAndTheRoomEditorAndTheirBackReturnsToIt()
+		{
+			var output = new PlayerRun().Registered().Run(FromMain(ToGachaInfo, new[] { "tap GachaInfo/FashionButton", "wait 30", "tap Save",
+				"tap DialogBox/Yes", "tap DialogBox/OK", "tap DialogBox/Yes", "wait 30", "tap Tabs/Interior", "tap GachaInfo/RoomButton", "wait 60",
+				"tap INFO0::Room/Back", "tap DialogBox/Yes", "wait 30", "tap GachaInfo/Single" }));
+
+			Assert.Contains("+ Coorde/ItemPanel/Save  [button]", After(output, "tap GachaInfo/FashionButton"));
+			Assert.Contains("- Coorde/ItemPanel/Save  [button]", After(output, "tap DialogBox/OK"));
+			Assert.Contains("+ GachaInfo/RoomButton  [button]", After(output, "tap Tabs/Interior"));
+			Assert.Contains("+ Room/ItemPanel/Save  [button]", After(output, "tap GachaInfo/RoomButton"));
+			Assert.Contains("- Room/ItemPanel/Save  [button]", After(output, "tap INFO0::Room/Back"));
+			Assert.Contains("+ GachaConfirm", After(output, "tap GachaInfo/Single"));
+			Assert.DoesNotContain("! ", output);
+		}
 	}
 }
