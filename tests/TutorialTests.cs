@@ -169,5 +169,41 @@ namespace Tests
 			Assert.DoesNotContain("QMark", tutorial);
 			Assert.DoesNotContain("QMark", done);
 		}
+
+		[Fact]
+		public void TheTownsNavigatorWaitsForAPresentBoxWhoseOpeningSavesTheTownFlagAndEndsIt()
+		{
+			// The server stand-in's flags, 999, without Town and TownBox.
+			var output = new PlayerRun().Registered().Answer("userflag/get.key=101.json", "{\"status\":0,\"data\":{\"flag\":996}}")
+				.Run(Steps(ToMain, new[] { "tap BottomMenu/Town", "wait 90", "tap TutorialNavi4/LeftBalloon", "tap Square/3", "wait 150", "tap TutorialNavi4/LeftBalloon",
+					"tap BottomMenu/MyPage", "wait 60", "tap BottomMenu/Town", "wait 60" }));
+
+			Assert.Contains("+ Main/Canvas/BottomMenu/Town/QMark/Image  \"？\"", output);
+			Assert.Contains("+ TutorialNavi4/LeftBalloon/Text  \"ここがタウンだよ。\\nプレゼントボックスをタップしてあけてみよう！\"", Between(output, "tap BottomMenu/Town", "tap Square/3"));
+			Assert.Contains("- Main/Canvas/BottomMenu/Town/QMark/Image  \"？\"", Between(output, "tap Square/3", "wait 150"));
+			Assert.Contains("+ TutorialNavi4/LeftBalloon/Text  \"プレゼントをゲットしたね！\\nタウンではいろいろなひとにあえるよ。\"", After(output, "wait 150"));
+			Assert.Contains("- TutorialNavi4/LeftBalloon  [button]", Between(After(output, "wait 150"), "tap TutorialNavi4/LeftBalloon", "tap BottomMenu/MyPage"));
+			var again = After(After(output, "tap BottomMenu/MyPage"), "tap BottomMenu/Town");
+			Assert.Contains("+ Town/Street/Square/3  [object]", again);
+			Assert.DoesNotContain("TutorialNavi4", again);
+			Assert.DoesNotContain("QMark", again);
+			Assert.DoesNotContain("\n! ", output);
+		}
+
+		[Fact]
+		public void TheProfileOfTheTownsUserThirteenHasANavigatorThatStaysForTheVisitsBonusAndEndsWithTheDiary()
+		{
+			// The server stand-in's flags, 999 (Diary unset), without VisitStart and Visit.
+			var output = new PlayerRun().Registered().Answer("userflag/get.key=101.json", "{\"status\":0,\"data\":{\"flag\":615}}")
+				.Run(Steps(ToMain, new[] { "tap BottomMenu/Town", "wait 60", "tap Square/13", "wait 90", "tap TutorialNavi6/LeftBalloon", "tap OtherProfile/Visit", "wait 120",
+					"tap TutorialNavi6/LeftBalloon", "tap RoomView/Diary", "tap DialogBox/OK", "wait 90", "tap TutorialNavi6/LeftBalloon" }));
+
+			Assert.Contains("+ TutorialNavi6/LeftBalloon/Text  \"ここはプロフィールだよ。\\nおへやにあそびにいってみよう！\"", Between(output, "tap Square/13", "tap OtherProfile/Visit"));
+			Assert.Contains("+ MyPage/AlienName  \"モモ のへや\"", After(output, "tap OtherProfile/Visit"));
+			Assert.Contains("+ TutorialNavi6/LeftBalloon/Text  \"あそびにきたボーナスをもらったよ！\\nにっきをよんでみよう。\"", Between(output, "tap OtherProfile/Visit", "tap RoomView/Diary"));
+			Assert.Contains("+ TutorialNavi6/LeftBalloon/Text  \"そのちょうし！\\nいろいろなひとのおへやにあそびにいってみてね。\"", After(output, "tap DialogBox/OK"));
+			Assert.Contains("- TutorialNavi6/LeftBalloon  [button]", After(After(output, "tap DialogBox/OK"), "tap TutorialNavi6/LeftBalloon"));
+			Assert.DoesNotContain("\n! ", output);
+		}
 	}
 }

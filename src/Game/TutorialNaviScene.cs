@@ -20,7 +20,7 @@ namespace Game
 			obj.GetComponent<TutorialNaviInit>().SetParam(GetComponent<TutorialNaviParam>());
 		}
 
-		public void OnEnd()
+		public virtual void OnEnd()
 		{
 			SceneManager.UnloadSceneAsync(gameObject.scene);
 		}
