@@ -23,5 +23,58 @@ namespace Tests
 			Assert.Contains("+ MyProfile/ItemList  [button]", back);
 			Assert.DoesNotContain("\n! ", output);
 		}
+
+		/// <summary>A page loaded anew on the way back begins as on a first visit: MyPage's back (ReturnMyRoom) is for a MyPage that stayed under another page.
+		/// ItemTop's back goes to the page it was opened over.</summary>
+		[Fact]
+		public void MyPageLoadedAnewOnTheWayBackIsBuiltOnce()
+		{
+			var output = Run(new PlayerRun().Registered(), "tap BottomMenu/ItemTop", "tap ItemTop/ItemList", "tap INFO0::ItemList/Back", "tap INFO0::ItemTop/Back", "wait 60");
+
+			Assert.Contains("+ MyPage/AlienName  \"ピコ のへや\"", After(output, "tap INFO0::ItemTop/Back"));
+			Assert.DoesNotContain("\n! ", output);
+		}
+
+		/// <summary>ShopList, opened from MyPage's shop icon, is a screen with a back to MyPage.</summary>
+		[Fact]
+		public void ShopListGoesBackToMyPage()
+		{
+			var output = Run(new PlayerRun().Registered(), "tap MyPage/Icons/Shop", "tap INFO0::ShopList/Back", "wait 60");
+
+			Assert.Contains("+ MyPage/Icons/Shop  [button]", After(output, "tap INFO0::ShopList/Back"));
+			Assert.DoesNotContain("\n! ", output);
+		}
+
+		/// <summary>The device-change code page's own bar has a back to the title.</summary>
+		[Fact]
+		public void DeviceChangeCodeGoesBackToTheTitle()
+		{
+			var output = new PlayerRun().Registered().Run("tap Agree", "wait 150", "tap Title/ModelChange", "tap ModelChangeStart/SubNavi/Back", "wait 30");
+
+			Assert.Contains("- ModelChangeStart/Send  [button]", After(output, "tap ModelChangeStart/SubNavi/Back"));
+			Assert.DoesNotContain("\n! ", output);
+		}
+
+		/// <summary>The room editor goes back twice in one frame (HideComplete and GotoBack): Arbor takes one transition, in LateUpdate.</summary>
+		[Fact]
+		public void LeavingTheRoomEditorGoesBackOnePage()
+		{
+			var output = Run(new PlayerRun().Registered(), "tap BottomMenu/ItemTop", "tap ItemTop/Room", "wait 60", "tap INFO0::Room/Back", "tap DialogBox/Yes", "wait 30");
+
+			Assert.Contains("+ ItemTop/Room  [button]", After(output, "tap DialogBox/Yes"));
+			Assert.DoesNotContain("\n! ", output);
+		}
+
+		/// <summary>PetBuff shows the icon of each bonus id (1 to 3).</summary>
+		[Fact]
+		public void PetBuffShowsTheIconsOfBonusesTwoAndThree()
+		{
+			var bonus = "{'user_id':10001,'bonus_id':N,'item_id':1005,'category':6,'name':'おまもり','status':1,'prefab_name':'pet_0000001005','point':10,'bonus_count':3,'bonus_limit_count':3}";
+			var answer = ("{'status':0,'bonus_info':[" + bonus.Replace("N", "2") + "," + bonus.Replace("N", "3") + "]}").Replace("'", "\"");
+			var output = Run(new PlayerRun().Registered().Answer("user/getbonusdata.json", answer), "tap INFO0::MyPage/PetBuff", "wait 30");
+
+			Assert.Contains("+ PetBuff/List/Item(Clone)/Icon  [image petbuff_2]", output);
+			Assert.Contains("+ PetBuff/List/Item(Clone)[2]/Icon  [image petbuff_3]", output);
+		}
 	}
 }

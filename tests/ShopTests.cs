@@ -85,7 +85,7 @@ namespace Tests
 			Assert.Contains("/DialogBox/Message  \"150アポロコインを使ってガチャをまわしますか？\"", After(output, "tap GachaConfirm/Coin"));
 			var drawn = After(output, "tap DialogBox/Yes");
 			Assert.Contains("+ GachaAnime/Tanpatsu  [spine 1-10]", drawn);
-			Assert.Contains("+ Main/Canvas/INFO0::GachaConfirm/Coin/Value  \"1050\"", drawn);
+			Assert.Contains("+ Main/Canvas/INFO0::GachaResult/Coin/Value  \"1050\"", After(output, "tap GachaAnime/Skip"));
 			Assert.Contains("+ GachaInfo/Single/Discount/Times  \"2回目限定\"", drawn);
 			Assert.Contains("+ GachaInfo/Single/Discount/Price  \"200\"", drawn);
 			Assert.Contains("+ GachaAnime/Tanpatsu  [spine rare]", After(output, "wait 120"));
@@ -106,7 +106,7 @@ namespace Tests
 			Assert.Contains("- GachaInfo/ItemPanel/Items/Content/Row(Clone)/Bottom/Possesse  \"もっている\"", After(output, "tap Tabs/Interior"));
 			var drawn = After(output, "tap DialogBox/Yes");
 			Assert.Contains("+ GachaAnime/Renzoku  [spine 1-5]", drawn);
-			Assert.Contains("+ Main/Canvas/INFO0::GachaConfirm/Coin/Value  \"200\"", drawn);
+			Assert.Contains("+ Main/Canvas/INFO0::GachaResult/Coin/Value  \"200\"", After(output, "tap GachaAnime/Skip"));
 			Assert.Contains("+ GachaAnime/Result/Interior/InteriorScale/star_0000001006(Clone)  [skeleton", After(output, "wait 120"));
 			var skipped = After(output, "tap GachaAnime/Skip");
 			Assert.Contains("+ GachaAnime/Result/Interior/InteriorScale/light_0000001003(Clone)  [skeleton", skipped.Substring(0, skipped.IndexOf("> tap GachaAnime/Skip", 1)));

@@ -26,6 +26,8 @@ namespace Game
 			if (scene != null)
 			{
 				scene.sceneBehaviour = this;
+				// 読み込み直したページは戻りではなく初めから (OnStateBack は残っていたページだけ)
+				scene.isBack = false;
 				scene.onStateBegin = OnStateBegin;
 				scene.onStateBack = OnStateBack;
 				scene.onStateEnd = OnStateEnd;

@@ -8,8 +8,8 @@ namespace Arbor
 {
 	/// <summary>
 	/// Holds its states, serialized, and the ID of the start state. At Start each state's behaviours get OnStateAwake
-	/// once, then the start state begins. A link's transition is taken in the machine's LateUpdate (Arbor's default timing;
-	/// the last asked for in a frame wins), one marked immediateTransition, or one to a State, at once: the current state's
+	/// once, then the start state begins. A transition, to a link's state or to a State, is taken in the machine's LateUpdate
+	/// (Arbor's default timing; the last asked for in a frame wins), one marked immediateTransition at once: the current state's
 	/// behaviours get OnStateEnd and are disabled, the next state's are enabled and get OnStateBegin. A transition asked
 	/// for inside OnStateBegin or OnStateEnd is taken as soon as that call returns.
 	/// <para>In the scene table the behaviours are written inline, so they are made on the FSM's own GameObject, and a
@@ -52,13 +52,20 @@ namespace Arbor
 		{
 			if (nextStateLink == null) { return false; }
 			var next = GetStateFromID(nextStateLink.stateID);
-			if (nextStateLink.immediateTransition || next == null) { return Transition(next); }
-			m_LateState = next;
+			if (nextStateLink.immediateTransition || next == null) { return TransitionNow(next); }
+			return Transition(next);
+		}
+
+		/// <summary>Moves to the state in this frame's LateUpdate, as Arbor's Transition(State) does (a later call in the frame wins).</summary>
+		public bool Transition(State nextState)
+		{
+			if (nextState == null || !m_States.Contains(nextState)) { return false; }
+			m_LateState = nextState;
 			return true;
 		}
 
 		/// <summary>Moves to the state at once (or, asked for while a state is beginning or ending, right after that).</summary>
-		public bool Transition(State nextState)
+		bool TransitionNow(State nextState)
 		{
 			if (nextState == null || !m_States.Contains(nextState)) { return false; }
 			AwakeStates();
@@ -97,12 +104,12 @@ namespace Arbor
 		void Start()
 		{
 			AwakeStates();
-			if (m_CurrentState == null) { Transition(GetStateFromID(m_StartStateID)); }
+			if (m_CurrentState == null) { TransitionNow(GetStateFromID(m_StartStateID)); }
 		}
 
 		void LateUpdate()
 		{
-			if (m_LateState != null) { Transition(m_LateState); }
+			if (m_LateState != null) { TransitionNow(m_LateState); }
 			var state = m_CurrentState;
 			if (state == null) { return; }
 			foreach (var behaviour in state.behaviours.ToArray())

@@ -35,7 +35,7 @@ namespace Arbor
 		/// <summary>Called each frame from the FSM's LateUpdate while the state is current and the behaviour enabled.</summary>
 		public virtual void OnStateLateUpdate() { }
 
-		/// <summary>Moves the FSM to the linked state at once; false when the link leads nowhere.</summary>
+		/// <summary>Moves the FSM to the linked state, as ArborFSM.Transition(StateLink) does; false when the link leads nowhere.</summary>
 		public bool Transition(StateLink nextStateLink)
 		{
 			return m_StateMachine != null && m_StateMachine.Transition(nextStateLink);

@@ -269,6 +269,7 @@ namespace Game.Room
             if (m_NewFlagList.Count == 0)
             {
                 base.HideComplete();
+                base.GotoBack();
                 return;
             }
 
@@ -285,6 +286,7 @@ namespace Game.Room
                 (status) =>
             {
                 base.HideComplete();
+                base.GotoBack();
             });
         }
 
