@@ -69,7 +69,8 @@ namespace Player
 		#region Screen
 		/// <summary>
 		/// What is shown: each active text, button, toggle, input and slider, named image (sprite or texture), skeleton's
-		/// animations or, for a still skeleton, its data and place, world object in view, and what else takes a touch, by path.
+		/// animations or, for a still skeleton, its data and place, world object in view, and what else takes a touch, by path;
+		/// then the push notifications left on the device.
 		/// </summary>
 		public List<string> Screen()
 		{
@@ -92,6 +93,7 @@ namespace Player
 					else if (c is UnityEngine.EventSystems.IPointerDownHandler && !(c is Selectable)) { lines.Add(pair.Key + "  [touch]"); }
 				}
 			}
+			lines.AddRange(PushService.Delivered.Select(from => "[notification " + from + "]"));
 			return lines;
 		}
 
@@ -214,10 +216,11 @@ namespace Player
 					Gestures.Swipe((EasyTouch.SwipeDirection)Enum.Parse(typeof(EasyTouch.SwipeDirection), words[1], true));
 					Engine.Tick(SettleFrames);
 					break;
+				case "push": PushService.Deliver(words.Length > 1 ? words[1] : ""); Engine.Tick(SettleFrames); break;
 				case "pause": Engine.Pause(true); Engine.Tick(SettleFrames); break;
 				case "resume": Engine.Pause(false); Engine.Tick(SettleFrames); break;
 				case "quit": Engine.Quit(); return false;
-				default: m_Out.WriteLine("? commands: show, tap PATH, hold PATH [FRAMES], type PATH TEXT, slide PATH VALUE, drag PATH DX,DY, swipe left|right|up|down, wait [FRAMES | SECONDSs], pause, resume, quit"); return true;
+				default: m_Out.WriteLine("? commands: show, tap PATH, hold PATH [FRAMES], type PATH TEXT, slide PATH VALUE, drag PATH DX,DY, swipe left|right|up|down, wait [FRAMES | SECONDSs], push FROM, pause, resume, quit"); return true;
 			}
 			PrintChanges();
 			return !Engine.QuitRequested;

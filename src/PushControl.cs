@@ -1,10 +1,10 @@
 using System;
+using Firebase.Messaging;
 using GameSystem.Pattern;
+using UnityEngine.iOS;
 
 /// <summary>
-/// プッシュ通知の登録.
-/// This build has no push service on the device: registration ends at once and gives no token,
-/// so Startup goes on after its wait, and no notification ever calls back.
+/// プッシュ通知の登録と受信.
 /// </summary>
 public class PushControl : Singleton<PushControl>
 {
@@ -13,26 +13,32 @@ public class PushControl : Singleton<PushControl>
 	/// </summary>
 	public class tPushCallbackParam
 	{
-		public tMessageEvent m_Mesg;
+		public MessageReceivedEventArgs m_Mesg;
 	}
 
-	public class tMessageEvent
-	{
-		public tMessage Message;
-	}
-
-	public class tMessage
-	{
-		public string From;
-	}
-
+	// 登録を始めたか
 	public bool m_ResisterOK;
 
+	bool m_RegistLock;
+	string m_Token = string.Empty;
+
 	/// <summary>
-	/// 端末を登録する (no push service here: nothing will call back).
+	/// 端末を登録する. トークンが届くまで登録中.
 	/// </summary>
 	public void RegisterDevice(Action<tPushCallbackParam> callback)
 	{
+		m_RegistLock = true;
+		FirebaseMessaging.TokenReceived += (sender, token) =>
+		{
+			m_Token = token.Token;
+			m_RegistLock = false;
+		};
+		FirebaseMessaging.MessageReceived += (sender, e) =>
+		{
+			tPushCallbackParam param = new tPushCallbackParam();
+			param.m_Mesg = e;
+			callback(param);
+		};
 	}
 
 	/// <summary>
@@ -40,15 +46,22 @@ public class PushControl : Singleton<PushControl>
 	/// </summary>
 	public bool IsRegistLock()
 	{
-		return false;
+		return m_RegistLock;
 	}
 
+	/// <summary>
+	/// 受け取ったトークン.
+	/// </summary>
 	public string GetToken()
 	{
-		return string.Empty;
+		return m_Token;
 	}
 
+	/// <summary>
+	/// 届いた通知を消す.
+	/// </summary>
 	public void clearNotification()
 	{
+		NotificationServices.ClearRemoteNotifications();
 	}
 }

@@ -4,7 +4,6 @@ using UnityEngine;
 
 /// <summary>
 /// 端末内のセーブデータ.
-/// The save file under persistentDataPath: who the player is on this device, and what the game keeps between runs.
 /// </summary>
 [Serializable]
 public class SaveData
@@ -22,12 +21,12 @@ public class SaveData
 	public string uranai_date;
 	public FortuneData uranai_data;
 
-	// 通知から起動した時のパラメータ (not kept in the file)
+	// 通知から受け取ったパラメータ (保存しない)
 	[NonSerialized]
 	public PushControl.tPushCallbackParam m_CallbackParam;
 
 	/// <summary>
-	/// 初回登録を終えているか (the registration of the tutorial, or a debug login, kept the uuid).
+	/// 初回登録を終えているか.
 	/// </summary>
 	public bool isFirstLogin
 	{

@@ -202,6 +202,19 @@ namespace Tests
 		}
 
 		[Fact]
+		public void ADeviceChangeOnANewInstallLogsInAsTheMovedUserNowAndAtTheNextStart()
+		{
+			var run = new PlayerRun().Answer("login/login.json", "@errors/login-restart.json")
+				.Answer("login/login.uuid=0b1c2d3e-4f50-6172-8394-a5b6c7d8e9f0.json", File.ReadAllText(Path.Combine(PlayerRun.Root, "stubs", "GameServer", "data", "login", "login.json")));
+			var moved = run.Run(Then(ToTitle, "tap Title/ModelChange", "type ModelChangeStart/Code 482913", "tap ModelChangeStart/Send", "tap DialogBox/OK",
+				"tap TapToStart", "wait 400"));
+			var next = run.Run(Then(ToTitle, "tap TapToStart", "wait 400"));
+
+			Assert.Contains("+ Main/Canvas/BottomMenu/MyPage  [button]", After(moved, "tap TapToStart"));
+			Assert.Contains("+ Main/Canvas/BottomMenu/MyPage  [button]", next);
+		}
+
+		[Fact]
 		public void FortuneSendsTheTappedCardShowsTheStarsAndTalksAndKeepsTheDaysResult()
 		{
 			var output = new PlayerRun().Registered().Answer("talk/getfortune.json", "{\"status\":-1}")

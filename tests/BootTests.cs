@@ -47,11 +47,24 @@ namespace Tests
 		}
 
 		[Fact]
+		public void StartupLogsInWithThePushTokenAtOnce()
+		{
+			var run = new PlayerRun().Registered();
+			run.Run("tap Agree", "wait 150", "tap TapToStart", "wait 30");
+			var token = File.ReadAllText(Path.Combine(run.Storage, "PushToken"));
+			var output = run.Answer("login/login.json", "@errors/login-restart.json")
+				.Answer("login/login.fcm_token=" + token + ".json", File.ReadAllText(Path.Combine(PlayerRun.Root, "stubs", "GameServer", "data", "login", "login.json")))
+				.Run("tap Agree", "wait 150", "tap TapToStart", "wait 150");
+
+			Assert.Contains("+ Main/Canvas/BottomMenu/MyPage  [button]", output);
+		}
+
+		[Fact]
 		public void MainShowsTheUsersStatusSwitchesThePageAndMarksTheTownWhenItsPresentsAreBack()
 		{
 			var run = new PlayerRun().Registered();
 			run.Answer("gacha/checktowngacha.json", File.ReadAllText(Path.Combine(run.ServerData, "gacha", "checktowngacha.json")).Replace("\"i\": 5, \"s\": 0", "\"i\": 0, \"s\": 1"));
-			var output = run.Run(ToMain[0], ToMain[1], ToMain[2], ToMain[3], "tap BottomMenu/ItemTop", "wait 3s");
+			var output = run.Run(ToMain[0], ToMain[1], ToMain[2], "wait 140", "tap BottomMenu/ItemTop", "wait 3s");
 			var first = output.Substring(0, output.IndexOf("> tap BottomMenu/ItemTop"));
 
 			Assert.Contains("+ Main/Canvas/INFO0::MyPage/Coin/Value  \"1200\"", first);

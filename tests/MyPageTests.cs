@@ -10,7 +10,7 @@ namespace Tests
 	/// </summary>
 	public class MyPageTests
 	{
-		static readonly string[] ToMain = { "tap Agree", "wait 150", "tap TapToStart", "wait 400" };
+		static readonly string[] ToMain = { "tap Agree", "wait 150", "tap TapToStart", "wait 140" };
 
 		static string Run(PlayerRun run, params string[] commands) { return run.Run(ToMain.Concat(commands).ToArray()); }
 
@@ -35,7 +35,7 @@ namespace Tests
 			var output = Run(new PlayerRun().Registered(), "wait 900");
 			var read = Run(new PlayerRun().Registered().Answer("mailbox/list.json", "{\"status\":0,\"data\":{\"list\":[],\"next_page\":0}}"));
 
-			var home = After(output, "wait 400");
+			var home = After(output, "wait 140");
 			Assert.Contains("+ MyPage/AlienName  \"ピコ のへや\"", home);
 			Assert.Contains("+ RoomView/House/house_0000001001  [skeleton house_0000001001 at 0, 0]", home);
 			Assert.Contains("+ RoomView/House/diary_0000001008  [spine stop]", home);
@@ -67,7 +67,7 @@ namespace Tests
 			var output = Run(new PlayerRun().Registered().Answer("loginbonus/status.json", bonus).Answer("info/list.category_id=1.json", news),
 				"wait 100", "tap DialogBox/OK", "tap LoginBonus/Panel/Close", "wait 60", "tap WebView/Close");
 
-			var stamped = After(output, "wait 400");
+			var stamped = After(output, "wait 140");
 			Assert.Contains("+ LoginBonus/Panel/Days/Day(Clone)/Stamp  [image loginbonus_stamp]", stamped);
 			Assert.DoesNotContain("Day(Clone)[2]/Stamp", stamped);
 			Assert.Contains("+ LoginBonus/Panel/Days/Day(Clone)[2]/Icon  [image item_0000000031_m]", stamped);
@@ -230,6 +230,21 @@ namespace Tests
 			Assert.Contains("debug/command.json command=allitem&session_key=", log);
 			Assert.Contains("debug/command.json command=pet_bonus_count&user_id=10001&count=10&inventory_id=204&session_key=", log);
 			Assert.Contains("debug/command.json command=login_bonus_reset&user_id=10001&day=1&session_key=", log);
+		}
+
+		[Fact]
+		public void APushOnMyPageRereadsTheMailboxAndTheResumeClearsTheNotification()
+		{
+			var run = new PlayerRun().Registered();
+			var save = Path.Combine(run.Storage, "SaveData");
+			File.WriteAllText(save, File.ReadAllText(save).Replace("\"mInfoCache\":[]", "\"mInfoCache\":[2]"));
+			var output = Run(run, "tap Debug", "tap InfoReset", "tap Debugs/Close", "push ops", "pause", "resume");
+
+			Assert.DoesNotContain("NEW", output.Substring(0, output.IndexOf("> push ops")));
+			var pushed = Between(output, "push ops", "pause");
+			Assert.Contains("+ MyPage/NewMail  \"NEW\"", pushed);
+			Assert.Contains("+ [notification ops]", pushed);
+			Assert.Contains("- [notification ops]", After(output, "resume"));
 		}
 	}
 }

@@ -64,6 +64,8 @@ namespace Game.Page
                         PopupManager.Instance.OpenOKDialogBox("機種変成功しました。", () =>
                         {
                             gamemgr.saveData.uuid = data.uuid;
+                            gamemgr.saveData.Regular_uuid = data.uuid;
+                            gamemgr.WriteSaveData();
                             Hide();
                         });
 
