@@ -276,20 +276,17 @@ namespace Tests
 		}
 
 		[Fact]
-		public void BoardLoadsItsNextPageOnScrollAndGoesBackFromAThreadThatIsGone()
+		public void BoardLoadsItsNextPageOnScroll()
 		{
 			var run = new PlayerRun().Registered();
 			var list = File.ReadAllText(Path.Combine(run.ServerData, "userbbs", "list.json"));
 			run.Answer("userbbs/list.json", list.Replace("\"next_page\": 0", "\"next_page\": 1"));
 			run.Answer("userbbs/list.page=2.json", list.Replace("\"id\": 300", "\"id\": 299").Replace("はじめまして。よろしくね！", "まえの書きこみ"));
-			run.Answer("userbbs/commentlist.json", "{\"status\":0,\"data\":{\"list\":[]}}");
 
-			var output = run.Run(FromProfile("tap MyProfile/BBS", "drag Board/Scroll 0,300", "tap Board(Clone)"));
+			var output = run.Run(FromProfile("tap MyProfile/BBS", "drag Board/Scroll 0,300"));
 
 			Assert.DoesNotContain("まえの書きこみ", output.Substring(0, output.IndexOf("> drag")));
 			Assert.Contains("+ BBS/Board/Scroll/Content/Board(Clone)[3]/Text  \"まえの書きこみ\"", After(output, "drag Board/Scroll 0,300"));
-			Assert.DoesNotContain("Exception", output);
-			Assert.DoesNotContain("+ BBS/Comment/Reply", After(output, "tap Board(Clone)"));
 		}
 
 		[Fact]

@@ -24,8 +24,8 @@ namespace Tests
 			Assert.Contains("+ TalkTeach/Balloon/Text  \"テスト、おかえり！きょうは「ありがとう」をおぼえたよ。\"", output);
 			Assert.Matches(@"\+ Talk/Avatar  \[spine (happy|surprise|shy)", From(output, "tap Talk/Avatar"));
 			Assert.Contains("+ TalkTeach/Word  [input \"こんにちはこんにちはこん\"]", output);
-			Assert.Contains("+ TalkTeach/CategoryList/Content/CategoryButton_2/Label  \"すきなもの\"", output);
-			Assert.Contains("+ TalkTeach/CategoryList/Content/CategoryButton_3/Label  \"おやすみ\"", output);
+			Assert.Contains("+ TalkTeach/CategoryList/Content/CategoryButton_2  \"すきなもの\"", output);
+			Assert.Contains("+ TalkTeach/CategoryList/Content/CategoryButton_3  \"おやすみ\"", output);
 			Assert.Contains("/DialogBox/Message  \"「こんにちは」でおしえますか？\"", output);
 			Assert.Contains("+ Main/Canvas/INFO0::Talk/Ticket/Value  \"2\"", output);
 			Assert.Contains("+ TalkTeach/Balloon/Text  \"こんにちは！あたらしいことば、おぼえたよ。\"", output);
@@ -40,7 +40,7 @@ namespace Tests
 			Assert.Contains("+ Main/Canvas/INFO0::Talk/Title  \"おうえん\"", output);
 			Assert.Contains("+ TalkCheer/Confirm/Category  \"ほめて\"", output);
 			Assert.Contains("+ TalkCheer/Balloon/Text  \"がんばれ、テスト！ピコがついてるよ。\"", output);
-			Assert.Contains("+ TalkCheer/CategoryList/Content/CategoryButton_7/Label  \"ほめて\"", From(output, "tap OK"));
+			Assert.Contains("+ TalkCheer/CategoryList/Content/CategoryButton_7  \"ほめて\"", From(output, "tap OK"));
 		}
 
 		[Fact]

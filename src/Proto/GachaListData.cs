@@ -138,10 +138,6 @@ public class GachaListData : ErrorCode
                 }
 
             }
-            else
-            {
-                result *= times;
-            }
             return result;
         }
     }

@@ -75,6 +75,14 @@ namespace Game.Room
 		}
 
 		/// <summary>
+		/// 全部外す (家はこの表示のものなので、オブジェクトごと削除).
+		/// </summary>
+		public void RemoveAllItems()
+		{
+			RemoveItemAndObject();
+		}
+
+		/// <summary>
 		/// 全部削除.
 		/// </summary>
 		public void RemoveItemAndObject()

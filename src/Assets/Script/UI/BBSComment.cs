@@ -66,13 +66,6 @@ namespace Game.Page
             BBSItem[] commentList = new BBSItem[list.Length];
 
             var board = list.FirstOrDefault(i => i.id == m_BBS.parentId);
-            if (board == null)
-            {
-                // 親の書きこみが消えていたら掲示板に戻る
-                m_BBS.isBoardInit = true;
-                Hide();
-                yield break;
-            }
 
             {
                 var inst = Instantiate(m_BoardItem);

@@ -59,7 +59,7 @@ namespace Game.Page
                     NextStepFlag = false;
                 }, true, false);
 
-            yield return new WaitUntil(() => !NextStepFlag);
+            yield return new WaitUntil(() => NextStepFlag);
 
             NextStepFlag = true;
 
@@ -75,7 +75,7 @@ namespace Game.Page
                     NextStepFlag = false;
                 }, true, false);
 
-            yield return new WaitUntil(() => !NextStepFlag);
+            yield return new WaitUntil(() => NextStepFlag);
 
             NextStepFlag = true;
         }

@@ -46,7 +46,7 @@ namespace Game
 					obj = GameObject.Instantiate<Button>( m_CategoryButton, m_Content, false );
 				}
 				obj.gameObject.name = "CategoryButton_" + category.Key;
-				obj.GetComponentInChildren<Text>(true).text = category.Value;
+				obj.GetComponentInChildren<Text>().text = category.Value;
 
 				m_CategoryButtonList.Add(obj);
 			}

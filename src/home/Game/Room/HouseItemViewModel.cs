@@ -109,7 +109,7 @@ namespace Game.Room
 
         private void RemoveAllItems()
 		{
-			view.RemoveItemAndObject();
+			view.RemoveAllItems();
 		}
 	}
 }

@@ -49,7 +49,7 @@ namespace Game
                 }
 
                 button.name = "CategoryButton_" + category.Key;
-                button.GetComponentInChildren<Text>(true).text = category.Value;
+                button.GetComponentInChildren<Text>().text = category.Value;
 
                 m_CategoryButtonList.Add(button);
             }

@@ -55,7 +55,7 @@ namespace Game.Page
             },
             true);
             yield return new WaitUntil(() => {
-                return !nextStepFlag;
+                return nextStepFlag;
             });
             nextStepFlag = true;
 
@@ -71,7 +71,7 @@ namespace Game.Page
             },
             true);
             yield return new WaitUntil(() => {
-                return !nextStepFlag;
+                return nextStepFlag;
             });
             nextStepFlag = true;
         }
