@@ -31,43 +31,19 @@ namespace UnityEngine.Purchasing
 		public ProductType type { get; }
 	}
 
-	/// <summary>What the store says of a product; this store knows no prices, so they are empty.</summary>
-	public class ProductMetadata
-	{
-		internal ProductMetadata(string title)
-		{
-			localizedTitle = title;
-		}
-
-		public string localizedPriceString { get; } = "";
-
-		public string localizedTitle { get; }
-
-		public string localizedDescription { get; } = "";
-
-		public string isoCurrencyCode { get; } = "";
-
-		public decimal localizedPrice { get; }
-	}
-
 	public class Product
 	{
 		internal Product(ProductDefinition definition)
 		{
 			this.definition = definition;
-			metadata = new ProductMetadata(definition.id);
 		}
 
 		public ProductDefinition definition { get; }
-
-		public ProductMetadata metadata { get; }
 
 		public bool availableToPurchase { get; } = true;
 
 		/// <summary>The last purchase's transaction; null before one.</summary>
 		public string transactionID { get; internal set; }
-
-		public bool hasReceipt { get { return !string.IsNullOrEmpty(receipt); } }
 
 		/// <summary>Unity IAP's unified receipt of the last purchase: { "Store", "TransactionID", "Payload" }; null before one.</summary>
 		public string receipt { get; internal set; }
@@ -78,8 +54,6 @@ namespace UnityEngine.Purchasing
 		readonly Product[] m_Products;
 
 		internal ProductCollection(IEnumerable<Product> products) { m_Products = products.ToArray(); }
-
-		public Product[] all { get { return m_Products; } }
 
 		public Product WithID(string id) { return m_Products.FirstOrDefault(p => p.definition.id == id); }
 	}

@@ -24,12 +24,6 @@ namespace UnityEngine.Purchasing
 
 		void InitiatePurchase(Product product, string payload);
 
-		void InitiatePurchase(string productId, string payload);
-
-		void InitiatePurchase(Product product);
-
-		void InitiatePurchase(string productId);
-
 		void ConfirmPendingPurchase(Product product);
 	}
 
@@ -127,17 +121,6 @@ namespace UnityEngine.Purchasing
 		}
 
 		public ProductCollection products { get; }
-
-		public void InitiatePurchase(Product product) { InitiatePurchase(product, ""); }
-
-		public void InitiatePurchase(string productId) { InitiatePurchase(productId, ""); }
-
-		public void InitiatePurchase(string productId, string payload)
-		{
-			var product = products.WithID(productId);
-			if (product == null) { Debug.LogWarning("Unable to purchase unknown product with id: " + productId); }
-			InitiatePurchase(product, payload);
-		}
 
 		public void InitiatePurchase(Product product, string payload)
 		{

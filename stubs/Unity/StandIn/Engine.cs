@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's player loop: the live objects, the MonoBehaviour messages, coroutines, Invoke, Destroy and scene loads, ticked frame by frame by the player and the tests.
+// Stand-in for the Unity engine's player loop: the live objects, the MonoBehaviour messages, coroutines, Destroy and scene loads, ticked frame by frame by the player and the tests.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -18,7 +18,6 @@ namespace UnityStandIn
 	{
 		public string name;
 		public int handle;
-		public int buildIndex = -1;
 		public bool isLoaded;
 		public bool isAsset;
 		public readonly List<GameObject> roots = new List<GameObject>();
@@ -37,7 +36,7 @@ namespace UnityStandIn
 	/// <summary>
 	/// The frame loop. Start() points it at the game's Resources folder (the scene table and asset values) and at a
 	/// folder for PlayerPrefs and persistentDataPath; Tick() runs frames. Each frame: Start, FixedUpdate (once: the physics
-	/// step is the frame's), Update, coroutines, Invoke, LateUpdate, end-of-frame coroutines, Destroy, then the scene loads
+	/// step is the frame's), Update, coroutines, LateUpdate, end-of-frame coroutines, Destroy, then the scene loads
 	/// asked for in it. Time advances a fixed step a frame.
 	/// </summary>
 	public static class Engine
@@ -66,7 +65,6 @@ namespace UnityStandIn
 		static int s_NextHandle;
 		static readonly List<MonoBehaviour> s_Behaviours = new List<MonoBehaviour>();
 		static readonly List<Coroutine> s_Coroutines = new List<Coroutine>();
-		static readonly List<Tuple<MonoBehaviour, string, float>> s_Invokes = new List<Tuple<MonoBehaviour, string, float>>();
 		static readonly List<Tuple<Object, float>> s_Destroys = new List<Tuple<Object, float>>();
 		/// <summary>Scene loads and unloads, each with the frame at whose end it is done.</summary>
 		static readonly List<Tuple<int, Action>> s_SceneOperations = new List<Tuple<int, Action>>();
@@ -88,7 +86,6 @@ namespace UnityStandIn
 			}
 			s_Behaviours.Clear();
 			s_Coroutines.Clear();
-			s_Invokes.Clear();
 			s_Destroys.Clear();
 			s_SceneOperations.Clear();
 			s_Answers.Clear();
@@ -122,12 +119,6 @@ namespace UnityStandIn
 		{
 			return Scenes.Where(s => s.isLoaded).SelectMany(s => s.roots).Concat(DontDestroyScene.roots).ToArray();
 		}
-
-		/// <summary>The loaded scenes' names, the active one first.</summary>
-		public static IEnumerable<string> LoadedSceneNames()
-		{
-			return Scenes.Where(s => s.isLoaded && s.name != "").OrderBy(s => s == ActiveSceneData ? 0 : 1).Select(s => s.name);
-		}
 		#endregion
 
 		#region Frame loop
@@ -158,7 +149,6 @@ namespace UnityStandIn
 			}
 			RunAnswers();
 			RunCoroutines(false);
-			RunInvokes();
 			foreach (var b in s_Behaviours.ToArray())
 			{
 				if (b.m_Started && b.m_OnEnableCalled && !b.m_Destroyed) { Call(b, "LateUpdate"); }
@@ -180,7 +170,7 @@ namespace UnityStandIn
 					if (b.m_Started || !b.m_OnEnableCalled || b.m_Destroyed) { continue; }
 					b.m_Started = true;
 					var routine = Call(b, "Start") as IEnumerator;
-					if (routine != null) { StartCoroutine(b, routine, null); }
+					if (routine != null) { StartCoroutine(b, routine); }
 				}
 			}
 		}
@@ -246,7 +236,7 @@ namespace UnityStandIn
 			return method == null ? null : Invoke(target, method, null);
 		}
 
-		/// <summary>Calls a method by name with no argument or with the one given (SendMessage, Invoke, StartCoroutine(string)).</summary>
+		/// <summary>Calls a method by name with no argument or with the one given (SendMessage, StartCoroutine(string)).</summary>
 		internal static object InvokeMethod(MonoBehaviour target, string name, object value)
 		{
 			var method = (value != null ? FindMethod(target.GetType(), name, 1) : null) ?? FindMethod(target.GetType(), name, 0) ?? FindMethod(target.GetType(), name, 1);
@@ -595,15 +585,14 @@ namespace UnityStandIn
 				}
 				if (b.m_Awoken) { Call(b, "OnDestroy"); }
 				StopCoroutines(b, c => true);
-				CancelInvokes(b, null);
 				s_Behaviours.Remove(b);
 			}
 			component.m_Destroyed = true;
 		}
 		#endregion
 
-		#region Coroutines and Invoke
-		internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
+		#region Coroutines
+		internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
 		{
 			if (routine == null) { return null; }
 			if (owner.m_GameObject == null || !owner.m_GameObject.activeInHierarchy || owner.m_Destroyed)
@@ -611,7 +600,7 @@ namespace UnityStandIn
 				Debug.LogError("Coroutine couldn't be started because the the game object '" + owner.name + "' is inactive!");
 				return null;
 			}
-			var coroutine = new Coroutine { m_Owner = owner, m_Routine = routine, m_MethodName = methodName };
+			var coroutine = new Coroutine { m_Owner = owner };
 			coroutine.m_Stack.Push(routine);
 			s_Coroutines.Add(coroutine);
 			Step(coroutine);
@@ -692,30 +681,6 @@ namespace UnityStandIn
 			}
 			return true;
 		}
-
-		internal static void ScheduleInvoke(MonoBehaviour target, string methodName, float delay)
-		{
-			s_Invokes.Add(Tuple.Create(target, methodName, Time.time + delay));
-		}
-
-		internal static void CancelInvokes(MonoBehaviour target, string methodName)
-		{
-			s_Invokes.RemoveAll(i => i.Item1 == (object)target && (methodName == null || i.Item2 == methodName));
-		}
-
-		internal static bool IsInvoking(MonoBehaviour target, string methodName)
-		{
-			return s_Invokes.Any(i => i.Item1 == (object)target && i.Item2 == methodName);
-		}
-
-		static void RunInvokes()
-		{
-			foreach (var invoke in s_Invokes.Where(i => i.Item3 <= Time.time + 1e-4f).ToArray())
-			{
-				s_Invokes.Remove(invoke);
-				if (!invoke.Item1.m_Destroyed) { InvokeMethod(invoke.Item1, invoke.Item2, null); }
-			}
-		}
 		#endregion
 
 		#region Scenes
@@ -755,7 +720,7 @@ namespace UnityStandIn
 			{
 				foreach (var loaded in Scenes.Where(s => s.isLoaded).ToArray()) { UnloadSceneNow(loaded); }
 			}
-			var scene = new SceneData { name = name, handle = ++s_NextHandle, buildIndex = Table.BuildIndex(name) };
+			var scene = new SceneData { name = name, handle = ++s_NextHandle,  };
 			Scenes.Add(scene);
 			if (mode == LoadSceneMode.Single) { ActiveSceneData = scene; }
 			Building++;

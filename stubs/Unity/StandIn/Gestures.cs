@@ -6,7 +6,7 @@ using UnityEngine;
 namespace UnityStandIn
 {
 	/// <summary>
-	/// Each call is one finger's (or, for a pinch, two fingers') whole gesture. The gestures the game subscribes to are
+	/// Each call is one finger's whole gesture. The gestures the game subscribes to are
 	/// raised at once; every step is also queued for EasyTouch.current, one a frame, so scripts that poll see it over the
 	/// next frames (tick a few). Positions are screen pixels, y up. What the finger touches is named by the caller: an
 	/// object with a RectTransform is the gesture's pickedUIElement, another its pickedObject.
@@ -21,12 +21,6 @@ namespace UnityStandIn
 		public static void Tap(Vector2 position, GameObject picked = null)
 		{
 			Press(position, picked, EasyTouch.EvtType.On_SimpleTap);
-		}
-
-		/// <summary>Two quick taps at one place: TouchStart, TouchDown, DoubleTap (raises On_DoubleTap), TouchUp.</summary>
-		public static void DoubleTap(Vector2 position, GameObject picked = null)
-		{
-			Press(position, picked, EasyTouch.EvtType.On_DoubleTap);
 		}
 
 		/// <summary>A held finger: TouchStart, TouchDown, LongTapStart (raises On_LongTapStart), TouchUp.</summary>
@@ -57,14 +51,6 @@ namespace UnityStandIn
 			}
 			Raise(Make(EasyTouch.EvtType.On_SwipeEnd, position, null), direction);
 			Raise(Make(EasyTouch.EvtType.On_TouchUp, position, null), direction);
-		}
-
-		/// <summary>Two fingers in the middle of the screen moving apart by delta pixels (closing when negative): raises On_Pinch.</summary>
-		public static void Pinch(float delta)
-		{
-			var pinch = Make(EasyTouch.EvtType.On_Pinch, ScreenCenter, null);
-			pinch.deltaPinch = delta;
-			Raise(pinch);
 		}
 
 		/// <summary>

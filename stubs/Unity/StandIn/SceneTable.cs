@@ -36,8 +36,6 @@ namespace UnityStandIn
 
 		public bool HasPrefab(string path) { return (m_Table["prefabs"] as JObject)?[path] != null; }
 
-		public int BuildIndex(string name) { return m_Build.IndexOf(name); }
-
 		public string SceneName(int index) { return index >= 0 && index < m_Build.Count ? m_Build[index] : null; }
 
 		public List<GameObject> BuildScene(string name, SceneData scene)

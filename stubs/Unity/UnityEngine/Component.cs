@@ -29,21 +29,13 @@ namespace UnityEngine
 
 		public T GetComponent<T>() { return m_GameObject.GetComponent<T>(); }
 
-		public Component GetComponent(Type type) { return m_GameObject.GetComponent(type); }
-
-		public Component GetComponent(string type) { return m_GameObject.GetComponent(type); }
-
 		public T[] GetComponents<T>() { return m_GameObject.GetComponents<T>(); }
-
-		public Component[] GetComponents(Type type) { return m_GameObject.GetComponents(type); }
 
 		public void GetComponents<T>(List<T> results) { m_GameObject.GetComponents(results); }
 
 		public T GetComponentInChildren<T>() { return m_GameObject.GetComponentInChildren<T>(); }
 
 		public T GetComponentInChildren<T>(bool includeInactive) { return m_GameObject.GetComponentInChildren<T>(includeInactive); }
-
-		public Component GetComponentInChildren(Type type) { return m_GameObject.GetComponentInChildren(type); }
 
 		public T[] GetComponentsInChildren<T>() { return m_GameObject.GetComponentsInChildren<T>(); }
 
@@ -52,10 +44,6 @@ namespace UnityEngine
 		public T GetComponentInParent<T>() { return m_GameObject.GetComponentInParent<T>(); }
 
 		public T[] GetComponentsInParent<T>(bool includeInactive = false) { return m_GameObject.GetComponentsInParent<T>(includeInactive); }
-
-		public void SendMessage(string methodName) { m_GameObject.SendMessage(methodName); }
-
-		public void SendMessage(string methodName, object value) { m_GameObject.SendMessage(methodName, value); }
 
 		public void SendMessageUpwards(string methodName, object value = null) { m_GameObject.SendMessageUpwards(methodName, value); }
 	}

@@ -14,8 +14,6 @@ namespace UnityEngine
 	public sealed class Coroutine : YieldInstruction
 	{
 		internal MonoBehaviour m_Owner;
-		internal IEnumerator m_Routine;
-		internal string m_MethodName;
 		internal readonly Stack<IEnumerator> m_Stack = new Stack<IEnumerator>();
 		internal object m_Waiting;
 		internal int m_WaitFrame;
@@ -71,12 +69,6 @@ namespace UnityEngine
 
 		public bool isDone { get { Settle(); return m_IsDone; } }
 
-		public float progress { get { return isDone ? 1f : 0f; } }
-
-		public bool allowSceneActivation { get; set; } = true;
-
-		public event Action<AsyncOperation> completed;
-
 		/// <summary>Lets work that runs outside the frame loop (a web request) finish before it is looked at, so runs repeat.</summary>
 		internal virtual void Settle() { }
 
@@ -84,7 +76,6 @@ namespace UnityEngine
 		{
 			if (m_IsDone) { return; }
 			m_IsDone = true;
-			completed?.Invoke(this);
 		}
 	}
 
@@ -92,12 +83,8 @@ namespace UnityEngine
 	{
 		public static float deltaTime { get { return Engine.FrameStep; } }
 
-		public static float unscaledDeltaTime { get { return Engine.FrameStep; } }
-
 		public static float time { get { return Engine.Frame * Engine.FrameStep; } }
 
 		public static float realtimeSinceStartup { get { return time; } }
-
-		public static int frameCount { get { return Engine.Frame; } }
 	}
 }

@@ -20,7 +20,5 @@ namespace UnityEngine
 		public static void LogWarning(object message) { Engine.Log(LogType.Warning, message?.ToString() ?? "Null", Environment.StackTrace); }
 
 		public static void LogError(object message) { Engine.Log(LogType.Error, message?.ToString() ?? "Null", Environment.StackTrace); }
-
-		public static void LogException(Exception exception) { Engine.LogException(exception); }
 	}
 }

@@ -76,11 +76,7 @@ namespace UnityEngine
 
 		public Component GetComponent(Type type) { return m_Components.FirstOrDefault(c => type.IsInstanceOfType(c) && c); }
 
-		public Component GetComponent(string type) { return m_Components.FirstOrDefault(c => c.GetType().Name == type && c); }
-
 		public T[] GetComponents<T>() { return m_Components.Where(c => c is T && c).Cast<T>().ToArray(); }
-
-		public Component[] GetComponents(Type type) { return m_Components.Where(c => type.IsInstanceOfType(c) && c).ToArray(); }
 
 		public void GetComponents<T>(List<T> results)
 		{
@@ -92,8 +88,6 @@ namespace UnityEngine
 
 		public T GetComponentInChildren<T>(bool includeInactive) { return (T)(object)GetComponentInChildren(typeof(T), includeInactive); }
 
-		public Component GetComponentInChildren(Type type) { return GetComponentInChildren(type, false); }
-
 		public Component GetComponentInChildren(Type type, bool includeInactive)
 		{
 			return SelfAndChildren(includeInactive).Select(g => g.GetComponent(type)).FirstOrDefault(c => c != null);
@@ -104,11 +98,6 @@ namespace UnityEngine
 		public T[] GetComponentsInChildren<T>(bool includeInactive)
 		{
 			return SelfAndChildren(includeInactive).SelectMany(g => g.GetComponents<T>()).ToArray();
-		}
-
-		public Component[] GetComponentsInChildren(Type type, bool includeInactive = false)
-		{
-			return SelfAndChildren(includeInactive).SelectMany(g => g.GetComponents(type)).ToArray();
 		}
 
 		public T GetComponentInParent<T>()

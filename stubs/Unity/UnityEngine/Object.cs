@@ -86,8 +86,6 @@ namespace UnityEngine
 
 		public static Object Instantiate(Object original) { return Engine.Instantiate(original, null, false); }
 
-		public static Object Instantiate(Object original, Transform parent) { return Engine.Instantiate(original, parent, false); }
-
 		public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
 
 		public static Object FindObjectOfType(Type type) { return Engine.FindObjects(type, false).FirstOrDefault(); }

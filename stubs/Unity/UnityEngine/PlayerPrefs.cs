@@ -19,8 +19,8 @@ namespace UnityEngine
 			var saved = JsonConvert.DeserializeObject<Dictionary<string, object>>(File.ReadAllText(FilePath));
 			foreach (var pair in saved)
 			{
-				// whole numbers were ints, others floats, as they were set
-				s_Values[pair.Key] = pair.Value is long ? (object)(int)(long)pair.Value : pair.Value is double ? (object)(float)(double)pair.Value : pair.Value;
+				// whole numbers were ints, as they were set
+				s_Values[pair.Key] = pair.Value is long ? (object)(int)(long)pair.Value : pair.Value;
 			}
 		}
 
@@ -30,18 +30,8 @@ namespace UnityEngine
 
 		public static void SetInt(string key, int value) { s_Values[key] = value; Save(); }
 
-		public static float GetFloat(string key, float defaultValue = 0f) { object v; return s_Values.TryGetValue(key, out v) && v is float ? (float)v : defaultValue; }
-
-		public static void SetFloat(string key, float value) { s_Values[key] = value; Save(); }
-
 		public static string GetString(string key, string defaultValue = "") { object v; return s_Values.TryGetValue(key, out v) && v is string ? (string)v : defaultValue; }
 
 		public static void SetString(string key, string value) { s_Values[key] = value; Save(); }
-
-		public static bool HasKey(string key) { return s_Values.ContainsKey(key); }
-
-		public static void DeleteKey(string key) { s_Values.Remove(key); Save(); }
-
-		public static void DeleteAll() { s_Values.Clear(); Save(); }
 	}
 }

@@ -20,8 +20,6 @@ namespace UnityEngine
 			set { SetParent(value, true); }
 		}
 
-		public Transform root { get { return m_Parent == null ? this : m_Parent.root; } }
-
 		public int childCount { get { return m_Children.Count; } }
 
 		public Transform GetChild(int index) { return m_Children[index]; }
@@ -60,8 +58,6 @@ namespace UnityEngine
 			return current;
 		}
 
-		public int GetSiblingIndex() { return m_Parent == null ? gameObject.m_Scene?.roots.IndexOf(gameObject) ?? 0 : m_Parent.m_Children.IndexOf(this); }
-
 		public void SetSiblingIndex(int index)
 		{
 			if (m_Parent == null) { return; }
@@ -70,14 +66,6 @@ namespace UnityEngine
 		}
 
 		public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
-
-		public void SetAsFirstSibling() { SetSiblingIndex(0); }
-
-		public bool IsChildOf(Transform parent)
-		{
-			for (var t = this; t != null; t = t.m_Parent) { if (t == parent) { return true; } }
-			return false;
-		}
 
 		public Vector3 lossyScale
 		{

@@ -11,7 +11,6 @@ namespace UnityEngine.Events
 	public delegate void UnityAction();
 	public delegate void UnityAction<T0>(T0 arg0);
 	public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
-	public delegate void UnityAction<T0, T1, T2>(T0 arg0, T1 arg1, T2 arg2);
 
 	[Serializable]
 	public abstract class UnityEventBase
@@ -71,8 +70,6 @@ namespace UnityEngine.Events
 
 		protected void RemoveCall(Delegate call) { m_Calls.Remove(call); }
 
-		public void RemoveAllListeners() { m_Calls.Clear(); }
-
 		protected void InvokeCalls(params object[] args)
 		{
 			foreach (var call in m_PersistentCalls.ToArray()) { call.Invoke(args); }
@@ -108,15 +105,5 @@ namespace UnityEngine.Events
 		public void RemoveListener(UnityAction<T0> call) { RemoveCall(call); }
 
 		public void Invoke(T0 arg0) { InvokeCalls(arg0); }
-	}
-
-	[Serializable]
-	public class UnityEvent<T0, T1> : UnityEventBase
-	{
-		public void AddListener(UnityAction<T0, T1> call) { AddCall(call); }
-
-		public void RemoveListener(UnityAction<T0, T1> call) { RemoveCall(call); }
-
-		public void Invoke(T0 arg0, T1 arg1) { InvokeCalls(arg0, arg1); }
 	}
 }

@@ -66,12 +66,7 @@ namespace UnityEngine.Networking
 
 		public string method { get; set; }
 
-		/// <summary>Seconds before the request fails as a network error; 0 is no limit of its own.</summary>
-		public int timeout { get; set; }
-
 		public DownloadHandler downloadHandler { get { return m_DownloadHandler; } }
-
-		public bool isDone { get { Settle(); return m_IsDone; } }
 
 		public bool isNetworkError { get { Settle(); return m_IsNetworkError; } }
 
@@ -79,15 +74,12 @@ namespace UnityEngine.Networking
 
 		public string error { get { Settle(); return m_Error; } }
 
-		public long responseCode { get { Settle(); return m_ResponseCode; } }
-
 		public UnityWebRequestAsyncOperation SendWebRequest()
 		{
 			if (m_Operation != null) { throw new InvalidOperationException("UnityWebRequest has already been sent; cannot begin request"); }
 			m_Operation = new UnityWebRequestAsyncOperation(this);
 			m_SentFrame = Engine.Frame;
 			m_Cancel = new CancellationTokenSource();
-			if (timeout > 0) { m_Cancel.CancelAfter(TimeSpan.FromSeconds(timeout)); }
 			var address = Route(url);
 			var token = m_Cancel.Token;
 			m_Task = address == null ? Task.FromResult(new Result { networkError = "Cannot resolve destination host" }) : Task.Run(() => Run(address, token));

@@ -19,13 +19,9 @@ namespace UnityEngine.SceneManagement
 
 		public string name { get { return m_Data?.name; } }
 
-		public int buildIndex { get { return m_Data?.buildIndex ?? -1; } }
-
 		public bool isLoaded { get { return m_Data != null && m_Data.isLoaded; } }
 
 		public int handle { get { return m_Data?.handle ?? 0; } }
-
-		public bool IsValid() { return m_Data != null; }
 
 		public GameObject[] GetRootGameObjects() { return m_Data == null ? new GameObject[0] : m_Data.roots.ToArray(); }
 
@@ -47,8 +43,6 @@ namespace UnityEngine.SceneManagement
 		internal static void Reset() { sceneLoaded = null; }
 
 		internal static void RaiseSceneLoaded(Scene scene, LoadSceneMode mode) { sceneLoaded?.Invoke(scene, mode); }
-
-		public static Scene GetActiveScene() { return new Scene(Engine.ActiveSceneData); }
 
 		public static void LoadScene(string sceneName) { LoadScene(sceneName, LoadSceneMode.Single); }
 
