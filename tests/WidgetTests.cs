@@ -23,10 +23,14 @@ namespace Tests
 {
 	/// <summary>
 	/// The widgets and utilities that no page of the build hosts yet (#11): each test does the host's part on the Unity
-	/// stand-in, in this process (so the tests of this class run one after another).
+	/// stand-in, in this process (so the tests of this class, and of the others in its collection, run one after another).
 	/// </summary>
+	[Collection(InThisProcess)]
 	public class WidgetTests
 	{
+		/// <summary>The tests that run the Unity stand-in in the test's own process: one at a time.</summary>
+		public const string InThisProcess = "In the test's process";
+
 		readonly string m_Storage = Path.Combine(Path.GetTempPath(), "gametest-widgets-" + Guid.NewGuid().ToString("N"));
 
 		public WidgetTests()
