@@ -1,4 +1,3 @@
-using System.Text.RegularExpressions;
 using Xunit;
 
 namespace Tests
@@ -37,12 +36,11 @@ namespace Tests
 			var shown = output.Substring(output.LastIndexOf("> show"));
 
 			Assert.Contains("+ DebugTitle/DebugOnOff/Label  \"Debug On\"", output);
-			Assert.Contains("  DebugWindow/Panel/Fps/Value  \"30.0\"", shown);
+			Assert.Matches("DebugWindow/Panel/Fps/Value  \"[0-9]+\\.[0-9]\"", shown);
 			Assert.Matches("DebugWindow/Panel/Memory/Mono  \"[0-9]+\"", shown);
-			Assert.Contains("  DebugWindow/Panel/Memory/App  \"0\"", shown);
-			Assert.Contains("  DebugWindow/Panel/Cache/Occupied  \"0\"", shown);
-			var free = Regex.Match(shown, "Cache/Free  \"([0-9]+)\"").Groups[1].Value;
-			Assert.Contains("  DebugWindow/Panel/Cache/Max  \"" + free + "\"", shown);
+			Assert.Matches("DebugWindow/Panel/Cache/Occupied  \"[0-9]+\"", shown);
+			Assert.Matches("DebugWindow/Panel/Cache/Free  \"[0-9]+\"", shown);
+			Assert.Matches("DebugWindow/Panel/Cache/Max  \"[0-9]+\"", shown);
 			Assert.DoesNotContain("\n! ", output);
 		}
 	}

@@ -196,42 +196,38 @@ namespace Tests
 		}
 
 		[Fact]
-		public void FurnitureShopTriesOnTheItemAndBuysTheCartThroughThePurchaseList()
+		public void FurnitureAndAvatarShopsBuyTheCartThroughThePurchaseListIntoTheirInventories()
 		{
-			var output = new PlayerRun().Registered().Answer("room/list.json", HouseAndBedOnly).Run(FromMain(ToFrames, new[] { "tap Row(Clone)/Top", "wait 30",
-				"tap ItemPanel/Buy", "tap ShopPurchaseList/Buy", "wait 30", "tap DialogBox/OK", "wait 30", "tap Shop/Close", "wait 30" }));
+			var output = new PlayerRun().Registered().Answer("room/list.json", HouseAndBedOnly).Answer("avatarbag/list.json", WornOnly).Run(FromMain(ToFrames, new[] {
+				"tap Row(Clone)/Top", "wait 30", "tap ItemPanel/Buy", "tap ShopPurchaseList/Buy", "wait 30", "tap DialogBox/OK", "wait 30", "tap Shop/Close", "wait 30",
+				"tap ShopList/AvatarShop", "wait 60", "tap FamilyTab/Tab(Clone)[2]", "tap Row(Clone)/Top", "wait 30",
+				"tap ItemPanel/Buy", "tap ShopPurchaseList/Buy", "wait 30", "tap DialogBox/OK", "wait 30" }));
+			var furniture = output.Substring(0, output.IndexOf("> tap ShopList/AvatarShop"));
+			var avatar = After(output, "tap ShopList/AvatarShop");
 
-			Assert.Contains("+ Shop/ItemPanel/Items/Content/Row(Clone)/Top/Price  \"250\"", output);
-			Assert.DoesNotContain("Row(Clone)/Top/Possesse", output.Substring(0, output.IndexOf("> tap DialogBox/OK")));
-			var tried = After(output, "tap Row(Clone)/Top");
+			Assert.Contains("+ Shop/ItemPanel/Items/Content/Row(Clone)/Top/Price  \"250\"", furniture);
+			Assert.DoesNotContain("Row(Clone)/Top/Possesse", furniture.Substring(0, furniture.IndexOf("> tap DialogBox/OK")));
+			var tried = After(furniture, "tap Row(Clone)/Top");
 			Assert.Contains("+ Shop/Cart/Count  \"1\"", tried);
 			Assert.Contains("+ ShopView/RoomView/Frames/back_0000001004  [skeleton", tried);
 			Assert.Contains("+ ShopPurchaseList/Content/Item(Clone)/Name  \"ほしぞらのはいけい\"", tried);
 			Assert.Contains("+ ShopPurchaseList/Total/Value  \"250\"", tried);
-			var bought = After(output, "tap ShopPurchaseList/Buy");
+			var bought = After(furniture, "tap ShopPurchaseList/Buy");
 			Assert.Contains("/DialogBox/Message  \"購入しました。\"", bought);
 			Assert.Contains("+ Main/Canvas/INFO0::ShopPurchaseList/Coin/Value  \"950\"", bought);
-			var back = After(output, "tap DialogBox/OK");
+			var back = After(furniture, "tap DialogBox/OK");
 			Assert.Contains("+ Shop/Cart/Count  \"0\"", back);
 			Assert.Contains("- ShopView/RoomView/Frames/back_0000001004", back);
 			Assert.Contains("+ Shop/ItemPanel/Items/Content/Row(Clone)/Top/Possesse  \"もっている\"", back);
-			Assert.Contains("Main/Canvas/INFO0::ShopList/Coin/Value  \"950\"", After(output, "tap Shop/Close"));
-		}
+			Assert.Contains("Main/Canvas/INFO0::ShopList/Coin/Value  \"950\"", After(furniture, "tap Shop/Close"));
 
-		[Fact]
-		public void AvatarShopBuysThroughTheAvatarBuyCallIntoTheAvatarInventory()
-		{
-			var output = new PlayerRun().Registered().Answer("avatarbag/list.json", WornOnly)
-				.Run(FromMain(new[] { "tap BottomMenu/ShopList", "tap ShopList/AvatarShop", "wait 60", "tap FamilyTab/Tab(Clone)[2]", "tap Row(Clone)/Top", "wait 30",
-					"tap ItemPanel/Buy", "tap ShopPurchaseList/Buy", "wait 30", "tap DialogBox/OK", "wait 30" }));
-
-			Assert.Contains("+ Shop/ItemPanel/Items/Content/Row(Clone)/Top/Price  \"200\"", output);
-			Assert.Contains("+ ShopPurchaseList/Content/Item(Clone)/Name  \"エプロン\"", output);
-			Assert.Contains("+ Main/Canvas/INFO0::ShopPurchaseList/Coin/Value  \"1000\"", After(output, "tap ShopPurchaseList/Buy"));
-			Assert.DoesNotContain("Possesse", output.Substring(0, output.IndexOf("> tap DialogBox/OK")));
-			var back = After(output, "tap DialogBox/OK");
-			Assert.Contains("+ Shop/ItemPanel/Items/Content/Row(Clone)/Top/Possesse  \"もっている\"", back);
-			Assert.Contains("+ Shop/Cart/Count  \"0\"", back);
+			Assert.Contains("+ Shop/ItemPanel/Items/Content/Row(Clone)/Top/Price  \"200\"", avatar);
+			Assert.Contains("+ ShopPurchaseList/Content/Item(Clone)/Name  \"エプロン\"", avatar);
+			Assert.Contains("+ Main/Canvas/INFO0::ShopPurchaseList/Coin/Value  \"750\"", After(avatar, "tap ShopPurchaseList/Buy"));
+			Assert.DoesNotContain("Possesse", avatar.Substring(0, avatar.IndexOf("> tap DialogBox/OK")));
+			var avatarBack = After(avatar, "tap DialogBox/OK");
+			Assert.Contains("+ Shop/ItemPanel/Items/Content/Row(Clone)/Top/Possesse  \"もっている\"", avatarBack);
+			Assert.Contains("+ Shop/Cart/Count  \"0\"", avatarBack);
 		}
 
 		[Fact]
