@@ -1,5 +1,5 @@
 /// <summary>
-/// Type of a gacha (gacha/getgachalist.json gacha_type); the client reads no member of it.
+/// ガチャの種類 (gacha_type). クライアントでは値を見ない.
 /// </summary>
 public enum GachaType
 {

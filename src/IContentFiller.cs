@@ -1,21 +1,21 @@
 using UnityEngine;
 
 /// <summary>
-/// Gives a ListScrollRect its items: how many, of which type, and each item's object.
+/// ListScrollRectにアイテムを渡す.
 /// </summary>
 public interface IContentFiller
 {
 	/// <summary>
-	/// The object of the item at index: obj is the item shown there before (of the same type) to be filled again, or null to make a new one.
+	/// indexのアイテムのオブジェクト (objは再利用するもの、なければnull).
 	/// </summary>
-	/// <param name="index">Item index</param>
-	/// <param name="itemType">Item type from GetItemType</param>
-	/// <param name="obj">Reused object, or null</param>
+	/// <param name="index">番号</param>
+	/// <param name="itemType">種類</param>
+	/// <param name="obj">再利用するオブジェクト、またはnull</param>
 	GameObject GetListItem(int index, int itemType, GameObject obj);
 
-	/// <summary>Number of items</summary>
+	/// <summary>アイテム数</summary>
 	int GetItemCount();
 
-	/// <summary>Type of the item at index</summary>
+	/// <summary>アイテムの種類</summary>
 	int GetItemType(int index);
 }

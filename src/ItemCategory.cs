@@ -1,5 +1,5 @@
 /// <summary>
-/// Category of a consumable item in the item master (item/getmast.json category).
+/// 消費アイテムのカテゴリ (item/getmast.json の category).
 /// </summary>
 public enum ItemCategory
 {

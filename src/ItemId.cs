@@ -1,5 +1,5 @@
 /// <summary>
-/// Id of a consumable item in the item master (item/getmast.json item_id).
+/// 消費アイテムのID (item/getmast.json の item_id).
 /// </summary>
 public enum ItemId
 {

@@ -1,5 +1,5 @@
 /// <summary>
-/// Kind of a thing the server hands out (item_type): its value is sent as the form field "item_type".
+/// 配布物の種類 (フォームの item_type).
 /// </summary>
 public enum ItemType
 {

@@ -4,19 +4,19 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 /// <summary>
-/// ScrollRect whose items come from the IContentFiller on its object or above it, laid out in order under its content.
+/// IContentFillerからアイテムを受け取って並べるScrollRect.
 /// </summary>
 public class ListScrollRect : ScrollRect
 {
 	#region Fields
 
-	/// <summary>The filler that gives the items</summary>
+	/// <summary>アイテムを渡すもの</summary>
 	private IContentFiller m_ContentFiller;
 
-	/// <summary>Shown items, in order</summary>
+	/// <summary>表示中のアイテム</summary>
 	private List<GameObject> m_Items = new List<GameObject>();
 
-	/// <summary>Type of each shown item</summary>
+	/// <summary>表示中のアイテムの種類</summary>
 	private List<int> m_ItemTypes = new List<int>();
 
 	#endregion
@@ -24,7 +24,7 @@ public class ListScrollRect : ScrollRect
 	#region Properties
 
 	/// <summary>
-	/// The IContentFiller on this object or its parents
+	/// このオブジェクトか親のIContentFiller
 	/// </summary>
 	private IContentFiller contentFiller
 	{
@@ -43,7 +43,7 @@ public class ListScrollRect : ScrollRect
 	}
 
 	/// <summary>
-	/// Where the items are placed: the content, or this object when no content is set
+	/// アイテムの親 (contentがなければこのオブジェクト)
 	/// </summary>
 	private Transform itemParent
 	{
@@ -62,7 +62,7 @@ public class ListScrollRect : ScrollRect
 	#region MonoBehaviour
 
 	/// <summary>
-	/// Fills the items when the list is first shown, if the filler has not filled it yet
+	/// 最初の表示で、まだ並べていなければ並べる
 	/// </summary>
 	private void Start()
 	{
@@ -77,7 +77,7 @@ public class ListScrollRect : ScrollRect
 	#region Public methods
 
 	/// <summary>
-	/// Fills the shown items again; items are added or removed to match the filler's count
+	/// アイテムを更新する (数に合わせて増減)
 	/// </summary>
 	public void RefreshContent()
 	{
@@ -85,7 +85,7 @@ public class ListScrollRect : ScrollRect
 	}
 
 	/// <summary>
-	/// Removes all items and makes them again from the filler
+	/// 全部消して作り直す
 	/// </summary>
 	public void RebuildContent()
 	{
@@ -100,7 +100,7 @@ public class ListScrollRect : ScrollRect
 	}
 
 	/// <summary>
-	/// The content has been dragged: the rows that scrolled into view are asked for again (the filler loads its next page at the last one)
+	/// ドラッグの終わりに表示範囲のアイテムを取り直す (最後で次のページを読む)
 	/// </summary>
 	public override void OnEndDrag(PointerEventData eventData)
 	{
@@ -113,7 +113,7 @@ public class ListScrollRect : ScrollRect
 	#region Private methods
 
 	/// <summary>
-	/// Asks the filler for each item, reusing the shown object of the same index and type
+	/// アイテムを取得して並べる (同じ番号・種類は再利用)
 	/// </summary>
 	private void FillContent()
 	{
@@ -161,7 +161,7 @@ public class ListScrollRect : ScrollRect
 	}
 
 	/// <summary>
-	/// Hides and destroys an item no longer shown
+	/// 表示しなくなったアイテムを消す
 	/// </summary>
 	private static void RemoveItem(GameObject item)
 	{

@@ -1,5 +1,5 @@
 /// <summary>
-/// Kind of a mailbox message (mailbox/list.json type); Information asks for the list of every kind.
+/// メールの種類 (mailbox/list.json の type). Information は全種類.
 /// </summary>
 public enum MailType
 {

@@ -1,4 +1,4 @@
-// Namespaces that `using` lines of the game name but that hold nothing the code uses.
+// using で名前だけ使われている名前空間.
 namespace BLPathFinder { }
 namespace Common.Define { }
 namespace Communication { }

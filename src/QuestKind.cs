@@ -1,5 +1,5 @@
 /// <summary>
-/// Tab a quest belongs to (quest/list.json kind); toggles are named after the members.
+/// クエストのタブ (quest/list.json の kind). トグル名はメンバー名.
 /// </summary>
 public enum QuestKind
 {

@@ -1,5 +1,5 @@
 /// <summary>
-/// What a quest asks the player to do (quest/list.json type).
+/// クエストの内容 (quest/list.json の type).
 /// </summary>
 public enum QuestType
 {

@@ -1,5 +1,5 @@
 /// <summary>
-/// Rarity of an avatar part or a furniture (rare); the server sends 1 = N, 2 = R, 3 = SR.
+/// レア度 (rare). サーバーは 1 = N, 2 = R, 3 = SR.
 /// </summary>
 public enum Rarity
 {

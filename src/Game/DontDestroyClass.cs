@@ -4,14 +4,13 @@ namespace Game
 {
 	/// <summary>
 	/// シーン間で受け渡すパラメータ表.
-	/// The parameters a page hands on to the next scene: the next scene takes each one it reads.
 	/// </summary>
 	public static class DontDestroyClass
 	{
 		static readonly Dictionary<string, object> s_ParamTable = new Dictionary<string, object>();
 
 		/// <summary>
-		/// The whole table (the scene state copies it, to hand it on again on the way back).
+		/// パラメータ表全体 (戻るときのためにステートが写す).
 		/// </summary>
 		public static Dictionary<string, object> ParamTable(this object owner)
 		{
@@ -19,7 +18,7 @@ namespace Game
 		}
 
 		/// <summary>
-		/// Takes a parameter: its value, or the default when no page handed it on.
+		/// パラメータを取得 (なければ既定値).
 		/// </summary>
 		public static T ParamTable<T>(this object owner, string key)
 		{
@@ -33,7 +32,7 @@ namespace Game
 		}
 
 		/// <summary>
-		/// Hands a parameter on to the next scene.
+		/// 次のシーンへパラメータを渡す.
 		/// </summary>
 		public static void ParamTable(this object owner, string key, object value)
 		{

@@ -1,7 +1,7 @@
 namespace Game
 {
 	/// <summary>
-	/// Field of a fortune result (talk/getfortune.json category_id).
+	/// 占い結果の項目 (talk/getfortune.json の category_id).
 	/// </summary>
 	public enum FortuneCategory
 	{

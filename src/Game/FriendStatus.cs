@@ -1,7 +1,7 @@
 namespace Game
 {
 	/// <summary>
-	/// Friendship between the player and another user (user/getotherdata.json friend).
+	/// 他のユーザーとのフレンド状態 (user/getotherdata.json の friend).
 	/// </summary>
 	public enum FriendStatus
 	{

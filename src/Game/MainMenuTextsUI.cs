@@ -1,7 +1,7 @@
 namespace Game
 {
 	/// <summary>
-	/// Text ids of the main menu UI texts (Texts.Category.MainMenu, Texts.Family.UI).
+	/// メインメニューのテキストID (Texts.Category.MainMenu, Texts.Family.UI).
 	/// </summary>
 	public enum MainMenuTextsUI
 	{

@@ -13,8 +13,7 @@ namespace Game
 {
 	/// <summary>
 	/// クエスト達成のポップアップ ("Prefab/QuestClear").
-	/// Reports the cleared quest to the server (quest/clear.json), takes its rewards into the user's coins, items and
-	/// inventory, and lists them; closing it calls back. A refused report shows a dialog and closes without the callback.
+	/// 達成をサーバーに送り、報酬を受け取って一覧にする.
 	/// </summary>
 	public class QuestClear : MonoBehaviour
 	{

@@ -5,7 +5,6 @@ namespace Game
 {
 	/// <summary>
 	/// シーンの基底クラス.
-	/// The base of every page: binds itself to the scene state (Game.State.Scene) that loaded it, and goes on through it.
 	/// </summary>
 	public class SceneBehaviour : MonoBehaviour
 	{
@@ -15,7 +14,7 @@ namespace Game
 		public Game.State.Scene scene { get; private set; }
 
 		/// <summary>
-		/// 表示を切り替えるオブジェクト (the scene's roots, and what the page adds).
+		/// 表示を切り替えるオブジェクト (シーンのルートとページが加えたもの).
 		/// </summary>
 		public List<GameObject> activeList { get; private set; } = new List<GameObject>();
 

@@ -1,7 +1,7 @@
 namespace Game
 {
 	/// <summary>
-	/// Link index the outfit choice step of the tutorial goes on or back by.
+	/// チュートリアルの着せ替えの遷移先.
 	/// </summary>
 	public enum TutorialCoordeTransitionType
 	{

@@ -1,7 +1,7 @@
 namespace Game
 {
 	/// <summary>
-	/// Link index the e-mail registration step of the tutorial goes on by.
+	/// チュートリアルのメール登録の遷移先.
 	/// </summary>
 	public enum TutorialEntryMailTransitionType
 	{

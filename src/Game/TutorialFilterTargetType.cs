@@ -1,7 +1,7 @@
 namespace Game
 {
 	/// <summary>
-	/// Capture area of ScreenCaputureCamera2 in the tutorial (0 = the whole body).
+	/// チュートリアルの撮影範囲 (0: 全身).
 	/// </summary>
 	public enum TutorialFilterTargetType
 	{

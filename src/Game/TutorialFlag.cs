@@ -1,7 +1,7 @@
 namespace Game
 {
 	/// <summary>
-	/// Progress of the main tutorial, kept on the server as user flag 100; steps are compared in order.
+	/// チュートリアルの進行 (ユーザーフラグ100).
 	/// </summary>
 	public enum TutorialFlag
 	{

@@ -6,8 +6,7 @@ namespace Game
 {
 	/// <summary>
 	/// 他のページが加算ロードするチュートリアルナビのシーン.
-	/// What TutorialNavi3 is for its state, for a navigator scene that a page loads over itself: it shows the navigator
-	/// prefab "Prefab/Tutorial/(its name)", and at the navigator's end (TutorialNaviParam.m_EndEvents) unloads its scene.
+	/// ナビのプレハブを表示し、ナビが終わったらシーンを閉じる.
 	/// </summary>
 	public class TutorialNaviScene<T> : SingletonMonoBehaviour<T> where T : MonoBehaviour
 	{

@@ -1,7 +1,7 @@
 namespace Game
 {
 	/// <summary>
-	/// Tutorial quests done, as bits; kept on the server as user flag 101.
+	/// 終えたチュートリアルクエスト (ビット、ユーザーフラグ101).
 	/// </summary>
 	[System.Flags]
 	public enum TutorialQuestFlag

@@ -3,7 +3,7 @@ using System;
 namespace GameSystem
 {
 	/// <summary>
-	/// スクリプトの実行順 (named by the tutorial's pages; nothing reads it).
+	/// スクリプトの実行順 (チュートリアルで指定されているだけ).
 	/// </summary>
 	[AttributeUsage(AttributeTargets.Class)]
 	public sealed class DefaultExecutionOrder : Attribute

@@ -1,12 +1,12 @@
 namespace GameSystem
 {
 	/// <summary>
-	/// Values shared with the server.
+	/// サーバーと共通の値.
 	/// </summary>
 	public static class Define
 	{
 		/// <summary>
-		/// Result status of an API call.
+		/// APIの結果.
 		/// </summary>
 		public enum ReturnValue
 		{

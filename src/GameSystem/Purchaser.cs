@@ -8,9 +8,7 @@ namespace GameSystem
 {
 	/// <summary>
 	/// 課金ストアの管理.
-	/// The store (Unity IAP): sets up the products the server sells and buys one. A purchase comes back Pending: the
-	/// page has the server check it, then confirms it here. A purchase the store still holds unconfirmed is handed to
-	/// the page's callbacks for those at the next initialization.
+	/// 購入はPendingで返し、サーバーで確認してから完了する.
 	/// </summary>
 	public class Purchaser : Singleton<Purchaser>, IStoreListener
 	{

@@ -1,7 +1,7 @@
 namespace GameSystem
 {
 	/// <summary>
-	/// Build the app is made for; picks the server hosts. Other values are the development build.
+	/// アプリのビルド (サーバーの切り替え). それ以外は開発版.
 	/// </summary>
 	public enum eReleaseMode
 	{

@@ -1,7 +1,7 @@
 namespace GameSystem
 {
 	/// <summary>
-	/// Build value of GameSystemStatic.m_EditVersion that keeps the debug window's button: the development build, neither release nor beta.
+	/// デバッグボタンを残す m_EditVersion の値 (開発版).
 	/// </summary>
 	public enum eSettingEditVersion
 	{

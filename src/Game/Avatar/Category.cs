@@ -1,7 +1,7 @@
 namespace Game.Avatar
 {
 	/// <summary>
-	/// Category of an avatar part: the value is the server category_id; the name without its first character is the asset folder.
+	/// アバターパーツのカテゴリ (値はサーバーの category_id, 名前の2文字目からがアセットのフォルダ).
 	/// </summary>
 	public enum Category
 	{

@@ -1,7 +1,7 @@
 namespace Game.FurnitureShop
 {
 	/// <summary>
-	/// Category of a furniture: the value is the server category_id of its sub category.
+	/// 家具のカテゴリ (値はサブカテゴリの category_id).
 	/// </summary>
 	public enum Category
 	{

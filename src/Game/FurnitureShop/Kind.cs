@@ -1,7 +1,7 @@
 namespace Game.FurnitureShop
 {
 	/// <summary>
-	/// Kind of a furniture (unity_category_id of its sub category); the value is the number of its asset folder (1_room, 3_house ...).
+	/// 家具の種類 (サブカテゴリの unity_category_id). 値はアセットのフォルダの番号 (1_room, 3_house ...).
 	/// </summary>
 	public enum Kind
 	{

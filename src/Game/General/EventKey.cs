@@ -1,7 +1,7 @@
 namespace Game.General
 {
 	/// <summary>
-	/// Key of a user flag (userflag/get.json, userflag/set.json key).
+	/// ユーザーフラグのキー (userflag/get.json, userflag/set.json の key).
 	/// </summary>
 	public enum EventKey
 	{

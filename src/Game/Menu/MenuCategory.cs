@@ -1,7 +1,7 @@
 namespace Game.Menu
 {
 	/// <summary>
-	/// Page opened from a profile's menu; the name is the scene name.
+	/// プロフィールのメニューから開くページ (名前はシーン名).
 	/// </summary>
 	public enum MenuCategory
 	{

@@ -4,13 +4,11 @@ namespace Game.Page
 
 	/// <summary>
 	/// 「ショップ」の先頭ページ.
-	/// The shop's top, a page of the bottom menu: it opens the gacha, the avatar and furniture shops and the coin and gacha
-	/// ticket purchase.
 	/// </summary>
 	public class ShopList : PageBehaviour
 	{
 		/// <summary>
-		/// きせかえ・おへやから呼ばれた (the avatar and furniture shop reads it).
+		/// きせかえ・おへやから呼ばれた (ショップが見る).
 		/// </summary>
 		public static string KEY_COORDEROOMCALL = "CoordeRoomCall";
 

@@ -15,10 +15,7 @@ namespace Game.Page
 {
 	/// <summary>
 	/// ショップの購入確認.
-	/// The cart of the avatar and furniture shop (ShopItemSelectionViewModel): the items chosen there with their prices, each
-	/// with a toggle that keeps it in the cart, and their total. Buying sends each item kept to the server
-	/// (avatarshop/buy.json or furnitureshop/buy.json) one after another, takes it into the inventory and its price from the
-	/// coins, and takes it out of the cart; a total over the coins held asks to go to ShopCoin instead.
+	/// 残したアイテムを一つずつ購入して所持品に入れる. コインが足りなければコイン購入へ.
 	/// </summary>
 	public class ShopPurchaseList : PageBehaviour
 	{
@@ -130,7 +127,7 @@ namespace Game.Page
 		}
 
 		/// <summary>
-		/// Buys items[index], then the next; a refusal stops with a dialog, the items bought before it stay bought.
+		/// items[index] から順に購入する. 断られたらダイアログを出して止める.
 		/// </summary>
 		void Buy(List<Item> items, int index)
 		{

@@ -7,7 +7,6 @@ namespace Game.Room
 {
 	/// <summary>
 	/// 家(壁と床)の表示.
-	/// Shows the house: one skeleton a category (the house, the diary ...), behind the furniture by the category's order.
 	/// </summary>
 	public class HouseItemView : MonoBehaviour
 	{
@@ -53,7 +52,7 @@ namespace Game.Room
 		}
 
 		/// <summary>
-		/// カテゴリの家を取得 (null when none).
+		/// カテゴリの家を取得 (なければnull).
 		/// </summary>
 		public SkeletonRenderer GetItem(Category category)
 		{

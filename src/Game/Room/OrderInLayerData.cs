@@ -7,7 +7,6 @@ namespace Game.Room
 {
 	/// <summary>
 	/// 部屋のアイテムの表示順.
-	/// The sorting orders of the room's items: those of each category, and the base the floor furniture counts down from.
 	/// </summary>
 	[CreateAssetMenu(menuName = "ルームアイテムデータ作成/OrderInLayerData", fileName = "OrderInLayerData")]
 	public class OrderInLayerData : ScriptableObject
@@ -19,7 +18,7 @@ namespace Game.Room
 			public int[] orders;
 		}
 
-		/// <summary>家具の基準の表示順 (Utility.CalcRoomItemOrder takes the item's far corner from it)</summary>
+		/// <summary>家具の基準の表示順 (Utility.CalcRoomItemOrder が使う)</summary>
 		public int roomItemBaseOrder;
 
 		public List<RoomOrder> roomOrders = new List<RoomOrder>();

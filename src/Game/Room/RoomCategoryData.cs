@@ -8,8 +8,7 @@ namespace Game.Room
 {
 	/// <summary>
 	/// 家具のカテゴリデータ.
-	/// The tabs of the room editor, the shop and the item list: each category tab (a kind of furniture) with its family tabs
-	/// (the furniture categories each shows); the categories that stay in the room, and the order of the categories in lists.
+	/// 部屋の編集・ショップ・一覧のタブと、カテゴリの並び.
 	/// </summary>
 	[CreateAssetMenu(menuName = "ルームアイテムデータ作成/RoomCategoryData", fileName = "RoomCategoryData")]
 	public class RoomCategoryData : ScriptableObject

@@ -4,8 +4,6 @@ namespace Game.Room
 {
 	/// <summary>
 	/// 部屋の床のマス.
-	/// A cell of the floor's grid: its place (x, y), whether an item stands on it, and its colour (plain, selected or
-	/// in error). While an item moves over it the snapper stocks both and restores them when the item moves on.
 	/// </summary>
 	[RequireComponent(typeof(SpriteRenderer))]
 	public class RoomGridCell : MonoBehaviour

@@ -4,8 +4,7 @@ namespace Game.Room
 {
 	/// <summary>
 	/// 部屋の床のマス目.
-	/// Makes the floor's grid when a cell is first asked for: m_Width by m_Depth cells, the cell (x, y) at this object's place moved x times
-	/// m_AxisX and y times m_AxisY (the floor is seen from above at a slant), each a diamond that Physics2D finds.
+	/// 最初に取得されたときに m_Width × m_Depth のマスを作る.
 	/// </summary>
 	public class RoomGridCreator : MonoBehaviour
 	{
@@ -49,7 +48,7 @@ namespace Game.Room
 		}
 
 		/// <summary>
-		/// マスを取得 (null outside the grid).
+		/// マスを取得 (範囲外はnull).
 		/// </summary>
 		public RoomGridCell GetGridCell(int x, int y)
 		{

@@ -8,8 +8,6 @@ namespace Game.Room
 {
 	/// <summary>
 	/// 家具の表示.
-	/// Shows the floor furniture: each item's skeleton stands on its grid cell, turned by inverse and sorted by its far
-	/// corner; the cells it covers (width by depth, the two swapped when inverse, as GridSnapper takes them) are in use.
 	/// </summary>
 	public class RoomItemView : MonoBehaviour
 	{
@@ -32,7 +30,7 @@ namespace Game.Room
 		private List<ViewItem> m_Items = new List<ViewItem>();
 
 		/// <summary>
-		/// 家具を置く. position holds the grid cell (x, y).
+		/// 家具を置く (position はマスの x, y).
 		/// </summary>
 		public void AddItem(IItem item, SkeletonRenderer skeletonRenderer, Vector3 position, int width, int depth, bool inverse)
 		{
@@ -65,7 +63,7 @@ namespace Game.Room
 		}
 
 		/// <summary>
-		/// 家具を外す (its object is the caller's to destroy).
+		/// 家具を外す (オブジェクトは呼び出し側が削除).
 		/// </summary>
 		public void RemoveItem(IItem item)
 		{
@@ -73,7 +71,7 @@ namespace Game.Room
 		}
 
 		/// <summary>
-		/// 全家具を外す (their objects are the caller's to destroy).
+		/// 全家具を外す (オブジェクトは呼び出し側が削除).
 		/// </summary>
 		public void RemoveAllItems()
 		{

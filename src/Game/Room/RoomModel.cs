@@ -11,10 +11,6 @@ namespace Game.Room
 {
 	/// <summary>
 	/// 部屋のモデル.
-	/// The items of a room by kind (the house by category, the floor furniture, the decorations, the frames by category and
-	/// the pet), built from a layout (furniture codes) by loading each item's data; the views follow its events. In the
-	/// room editor it also holds the item being edited, keeps the inventory's use flags to the room, and saves the room
-	/// and its favourite layouts (the slots after the first) through RoomServerDataModel.
 	/// </summary>
 	public class RoomModel : MonoBehaviour
 	{
@@ -26,9 +22,9 @@ namespace Game.Room
 		public event Action<Kind, IItem> OnAddItem;
 		/// <summary>アイテムを外した</summary>
 		public event Action<Kind, IItem> OnRemoveItem;
-		/// <summary>アイテムの編集を始めた (its object, when it has one already, is editObject)</summary>
+		/// <summary>アイテムの編集を始めた (オブジェクトがあれば editObject)</summary>
 		public event Action<Kind, IItem> OnAddEdittingItem;
-		/// <summary>全アイテムを外した (before the room is made again, or when the editor is left)</summary>
+		/// <summary>全アイテムを外した (作り直す前と編集の終わり)</summary>
 		public event Action RemoveAllItem;
 		/// <summary>部屋を作り直した (ChangeData, TakenOffData)</summary>
 		public event Action RecreateItem;
@@ -43,7 +39,7 @@ namespace Game.Room
 		private Dictionary<Category, IItem> m_HouseItemDict = new Dictionary<Category, IItem>();
 		private IItem m_Pet;
 		private bool m_Initialized;
-		/// <summary>作った回数 (a load of an older build is dropped)</summary>
+		/// <summary>作った回数 (古い読み込みは捨てる)</summary>
 		private int m_BuildCount;
 
 		#endregion
@@ -93,7 +89,7 @@ namespace Game.Room
 		#region Build
 
 		/// <summary>
-		/// 部屋を作る: raises OnInit when its items are loaded.
+		/// 部屋を作る. 読み込んだらOnInit.
 		/// </summary>
 		public void Initialize(FurnitureCodeItem[] furnitureCodeList)
 		{
@@ -101,7 +97,7 @@ namespace Game.Room
 		}
 
 		/// <summary>
-		/// 部屋を作る: raises OnInit when its items are loaded, then calls onEnd.
+		/// 部屋を作る. 読み込んだらOnInitとonEnd.
 		/// </summary>
 		public void OpeningRecreate(FurnitureCodeItem[] furnitureCodeList, Action onEnd)
 		{
@@ -113,7 +109,7 @@ namespace Game.Room
 		}
 
 		/// <summary>
-		/// 部屋を作り直す: the layout given, or the room's of RoomServerDataModel; calls onInit when its items are loaded.
+		/// 部屋を作り直す (指定の配置、なければサーバーの部屋). 読み込んだらonInit.
 		/// </summary>
 		public void RecreateData(Action onInit, FurnitureCodeItem[] furnitureCodeList = null)
 		{
@@ -122,7 +118,7 @@ namespace Game.Room
 		}
 
 		/// <summary>
-		/// 部屋のスロットの配置に戻す (0: the saved room, 1 on: the favourites); raises RecreateItem when loaded.
+		/// 部屋のスロットの配置に戻す (0: 保存した部屋, 1以降: お気に入り). 読み込んだらRecreateItem.
 		/// </summary>
 		public void ChangeData(int index)
 		{
@@ -130,7 +126,7 @@ namespace Game.Room
 		}
 
 		/// <summary>
-		/// 全部外す: the slot's layout with only its house and pet; raises RecreateItem when loaded.
+		/// 全部外す (家とペットだけ残す). 読み込んだらRecreateItem.
 		/// </summary>
 		public void TakenOffData(int index)
 		{
@@ -149,8 +145,7 @@ namespace Game.Room
 		}
 
 		/// <summary>
-		/// Loads the items of the codes (copies, so that editing leaves the server's data as it is), then holds them in
-		/// the codes' order and calls onBuilt. Codes of unknown furniture or of walls (which have no data) are left out.
+		/// コードのアイテムを読み込む (コピーを編集する). 不明な家具と壁は除く.
 		/// </summary>
 		void Build(FurnitureCodeItem[] furnitureCodeList, Action onBuilt)
 		{
@@ -233,7 +228,7 @@ namespace Game.Room
 		#region Items
 
 		/// <summary>
-		/// 置いてある全アイテム: the house, the furniture, the decorations, the frames and the pet.
+		/// 置いてある全アイテム (家、家具、デコ、フレーム、ペット).
 		/// </summary>
 		public List<IItem> GetLatestFurnitureIItems()
 		{
@@ -262,7 +257,7 @@ namespace Game.Room
 		}
 
 		/// <summary>
-		/// 保存する家具コード (the room as a FurnitureCode JSON).
+		/// 保存する家具コード (FurnitureCodeのJSON).
 		/// </summary>
 		public string GetSaveCode()
 		{
@@ -270,10 +265,7 @@ namespace Game.Room
 		}
 
 		/// <summary>
-		/// アイテムを追加する: loads the furniture's item (at oldcode's place, else a new code of the inventory id), then
-		/// starts editing a piece of floor furniture or a decoration when edit is set, else puts the item in the room
-		/// (a house, a frame or the pet takes the place of the one of its category). allclear drops an object an earlier
-		/// edit left, so that the edit makes its own. callback gets the item's code.
+		/// アイテムを追加する. editなら家具・デコの編集を始め、それ以外は部屋に置く.
 		/// </summary>
 		public void AddItem(int id, FurnitureShopIndexData.Furniture furniture, Action<FurnitureCodeItem> callback, bool allclear, bool edit, FurnitureCodeItem oldcode, int decoId)
 		{
@@ -282,7 +274,7 @@ namespace Game.Room
 				editObject = null;
 			}
 
-			// a new decoration takes the middle of its three sizes (Utility.GetDecoScale)
+			// 新しいデコは3段階の真ん中の大きさ (Utility.GetDecoScale)
 			var code = oldcode ?? new FurnitureCodeItem { id = id, furniture_id = furniture.id, scale = 2 };
 			CreateItem(code, decoId, (item) =>
 			{
@@ -300,7 +292,7 @@ namespace Game.Room
 		}
 
 		/// <summary>
-		/// アイテムを外す: the item of that id and furniture.
+		/// アイテムを外す.
 		/// </summary>
 		public void RemoveItem(int id, FurnitureShopIndexData.Furniture furniture)
 		{
@@ -313,7 +305,7 @@ namespace Game.Room
 		}
 
 		/// <summary>
-		/// 置いてあるアイテムを外して編集する: floor furniture and decorations go to the editor, the others are just taken off.
+		/// 置いてあるアイテムを外して編集する (家具・デコ以外は外すだけ).
 		/// </summary>
 		public void RemoveAndAddItem(FurnitureCodeItem code)
 		{
@@ -341,7 +333,7 @@ namespace Game.Room
 		#region Edit
 
 		/// <summary>
-		/// 編集を始める: obj is the item's object when it has one already.
+		/// 編集を始める (objは既にあるアイテムのオブジェクト).
 		/// </summary>
 		public void AddEdittingItem(Kind kind, IItem item, GameObject obj)
 		{
@@ -350,7 +342,7 @@ namespace Game.Room
 		}
 
 		/// <summary>
-		/// 編集した家具を置く (its object, editObject, stays as the item's).
+		/// 編集した家具を置く (editObjectをそのまま使う).
 		/// </summary>
 		public void AddRoomItem(RoomItem item)
 		{
@@ -360,7 +352,7 @@ namespace Game.Room
 		}
 
 		/// <summary>
-		/// 編集したデコを置く (the view makes its object; the editor's goes).
+		/// 編集したデコを置く (オブジェクトは表示側が作る).
 		/// </summary>
 		public void AddDecoItem(DecoItem item)
 		{
@@ -370,7 +362,7 @@ namespace Game.Room
 		}
 
 		/// <summary>
-		/// 編集中のアイテムが消された (the editors' DeleteJob): the item stays out of the room, its object is gone.
+		/// 編集中のアイテムが消された (DeleteJob). 部屋には戻さない.
 		/// </summary>
 		public void DeleteJob(IItem item, bool decided)
 		{
@@ -382,7 +374,7 @@ namespace Game.Room
 		#region Save
 
 		/// <summary>
-		/// 部屋を保存する: slot 0 is the room, a slot past the last makes a new favourite (with its picture, png).
+		/// 部屋を保存する (0: 部屋, 最後の次: 新しいお気に入り).
 		/// </summary>
 		public void SaveFurnitureCode(int slot, string name, byte[] png, Action<bool> callback)
 		{
@@ -439,7 +431,7 @@ namespace Game.Room
 		}
 
 		/// <summary>
-		/// The item of the same place: the house or the frame of its category, the pet; null for the others.
+		/// 同じ場所のアイテム (同じカテゴリの家・フレーム、ペット).
 		/// </summary>
 		IItem SamePlaceItem(IItem item)
 		{
@@ -481,7 +473,7 @@ namespace Game.Room
 		}
 
 		/// <summary>
-		/// Puts the item in the room, taking out the one of its place first.
+		/// アイテムを置く (同じ場所のものは外す).
 		/// </summary>
 		void Place(IItem item)
 		{
@@ -518,8 +510,7 @@ namespace Game.Room
 		}
 
 		/// <summary>
-		/// 所持家具の使用フラグを部屋に合わせる: an inventory is in use while its item is in the room (a decoration's, each
-		/// of its designs).
+		/// 所持家具の使用フラグを部屋に合わせる.
 		/// </summary>
 		void UpdateUseFlag()
 		{

@@ -7,7 +7,6 @@ namespace Game.UI
 {
 	/// <summary>
 	/// 画面上部の情報バー.
-	/// The bar a page opens at the top of Main: its title, the back, background and shop parts, and the status of the player.
 	/// </summary>
 	public class NavigationBar : MonoBehaviour
 	{
@@ -28,7 +27,7 @@ namespace Game.UI
 		private string m_TitleText;
 
 		/// <summary>
-		/// 戻るボタンで実行する処理 (the top one runs).
+		/// 戻るボタンで実行する処理 (一番上を実行).
 		/// </summary>
 		public Stack<Action> onBackButtonClicked { get; } = new Stack<Action>();
 

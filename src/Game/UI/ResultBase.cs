@@ -6,7 +6,6 @@ namespace Game.UI
 {
 	/// <summary>
 	/// 獲得結果のポップアップ.
-	/// The popup that lists what the player got (a level-up bonus, a pet bonus); closing it calls back.
 	/// </summary>
 	public class ResultBase : MonoBehaviour
 	{

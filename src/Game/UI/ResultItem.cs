@@ -5,7 +5,7 @@ using UnityEngine.UI;
 namespace Game.UI
 {
 	/// <summary>
-	/// 獲得結果の一行 (its icon, name and count).
+	/// 獲得結果の一行 (アイコン、名前、個数).
 	/// </summary>
 	public class ResultItem : MonoBehaviour
 	{

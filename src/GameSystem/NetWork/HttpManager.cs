@@ -10,9 +10,7 @@ namespace GameSystem.NetWork
 {
 	/// <summary>
 	/// 通信管理.
-	/// Sends the game's requests (a POST of the form) and hands the answer on; busy while any is under way.
-	/// A request that cannot reach the server opens the retry dialog; the requests wait until it is answered, then go again.
-	/// Each answer is logged with its request, for the debug window.
+	/// 通信できなければリトライダイアログを出して再送する.
 	/// </summary>
 	public class HttpManager : SingletonMonoBehaviour<HttpManager>
 	{
@@ -53,7 +51,7 @@ namespace GameSystem.NetWork
 					}
 
 					s_RequestCount--;
-					// 通信ログ (the debug window's log list shows it)
+					// 通信ログ (デバッグウィンドウに表示)
 					UnityEngine.Debug.Log(url + " " + System.Text.Encoding.UTF8.GetString(form.data) + "\n" + (request.isHttpError ? request.error : request.downloadHandler.text));
 					callback(request.isHttpError ? null : request.downloadHandler);
 					yield break;
@@ -77,7 +75,7 @@ namespace GameSystem.NetWork
 		}
 
 		/// <summary>
-		/// 通信エラーの再試行待ち (the requests wait here while the retry dialog is open).
+		/// 通信エラーの再試行待ち (リトライダイアログの間).
 		/// </summary>
 		public static IEnumerator NetWorkRetry()
 		{

@@ -10,7 +10,6 @@ namespace GameSystem.NetWork
 {
 	/// <summary>
 	/// アイコン画像のダウンロードとキャッシュ.
-	/// Downloads an icon once per address and keeps it; an icon that can't be had stays blank.
 	/// </summary>
 	public class IconDownloader : SingletonMonoBehaviour<IconDownloader>
 	{

@@ -4,7 +4,6 @@ namespace GameSystem.Pattern
 {
 	/// <summary>
 	/// シングルトン.
-	/// One instance of a plain class, made at first use; Initialize() (re)loads it.
 	/// </summary>
 	public class Singleton<T> where T : Singleton<T>
 	{

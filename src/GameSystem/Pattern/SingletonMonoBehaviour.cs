@@ -4,7 +4,6 @@ namespace GameSystem.Pattern
 {
 	/// <summary>
 	/// シングルトンのMonoBehaviour.
-	/// The one live component of its type: the first that wakes, or the one found in the scenes.
 	/// </summary>
 	public class SingletonMonoBehaviour<T> : MonoBehaviour where T : MonoBehaviour
 	{

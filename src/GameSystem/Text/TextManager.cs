@@ -8,7 +8,7 @@ namespace GameSystem.Text
 {
 	/// <summary>
 	/// テキストデータの管理.
-	/// The game's texts by category, family and id (Game.Texts), read from the text data "Text/TextData" (Resources).
+	/// "Text/TextData" (Resources) から読む.
 	/// </summary>
 	public class TextManager : SingletonMonoBehaviour<TextManager>
 	{

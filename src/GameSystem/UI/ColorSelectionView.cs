@@ -6,19 +6,19 @@ using UnityEngine.UI;
 namespace GameSystem.UI
 {
 	/// <summary>
-	/// Colour picker: one button per colour entry; a click raises onClickItem with the entry's index.
+	/// 色の選択.
 	/// </summary>
 	public class ColorSelectionView : MonoBehaviour
 	{
 		#region Types
 
 		/// <summary>
-		/// A colour entry
+		/// 色の項目
 		/// </summary>
 		[Serializable]
 		public class Item
 		{
-			/// <summary>Colour shown on the button</summary>
+			/// <summary>ボタンの色</summary>
 			public Color color = Color.white;
 		}
 
@@ -26,11 +26,11 @@ namespace GameSystem.UI
 
 		#region SerializeField
 
-		/// <summary>Button prefab of one colour</summary>
+		/// <summary>色のボタンのプレハブ</summary>
 		[SerializeField]
 		private Button m_ItemPrefab = null;
 
-		/// <summary>Where the buttons are placed (this object when not set)</summary>
+		/// <summary>ボタンの親 (未設定ならこのオブジェクト)</summary>
 		[SerializeField]
 		private RectTransform m_Content = null;
 
@@ -45,7 +45,7 @@ namespace GameSystem.UI
 
 		#region Events
 
-		/// <summary>A colour was clicked: its index and button object</summary>
+		/// <summary>色が押された (番号とボタン)</summary>
 		public event Action<int, GameObject> onClickItem;
 
 		#endregion
@@ -53,7 +53,7 @@ namespace GameSystem.UI
 		#region Properties
 
 		/// <summary>
-		/// The colours shown; setting it makes the buttons again
+		/// 表示する色 (設定するとボタンを作り直す)
 		/// </summary>
 		public List<Item> DataSource
 		{

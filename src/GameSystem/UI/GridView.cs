@@ -4,22 +4,22 @@ using UnityEngine;
 namespace GameSystem.UI
 {
 	/// <summary>
-	/// Grid that makes one GridViewItem per data entry from a prefab, lets its IGridView fill each one and tells it of clicks.
+	/// グリッド表示 (データごとにGridViewItemを作る).
 	/// </summary>
 	public class GridView : MonoBehaviour
 	{
 		#region Types
 
 		/// <summary>
-		/// Gives the grid its data and takes its clicks
+		/// データとクリックの受け取り
 		/// </summary>
 		public interface IGridView
 		{
-			/// <summary>Number of data entries</summary>
+			/// <summary>データ数</summary>
 			int GetItemCount();
-			/// <summary>Fills the cell of the data entry at index</summary>
+			/// <summary>セルの更新</summary>
 			void OnUpdateItem(int index, GridViewItem item);
-			/// <summary>The cell of the data entry at index was clicked (isLong: long click)</summary>
+			/// <summary>セルが押された (isLong: 長押し)</summary>
 			void OnItemClicked(int index, GridViewItem item, bool isLong);
 		}
 
@@ -27,11 +27,11 @@ namespace GameSystem.UI
 
 		#region SerializeField
 
-		/// <summary>Cell prefab</summary>
+		/// <summary>セルのプレハブ</summary>
 		[SerializeField]
 		private GridViewItem m_ItemPrefab = null;
 
-		/// <summary>Where the cells are placed (this object when not set)</summary>
+		/// <summary>セルの親 (未設定ならこのオブジェクト)</summary>
 		[SerializeField]
 		private RectTransform m_Content = null;
 
@@ -45,7 +45,7 @@ namespace GameSystem.UI
 
 		#region Properties
 
-		/// <summary>Gives the data and takes the clicks</summary>
+		/// <summary>データとクリックの受け取り</summary>
 		public IGridView gridView
 		{
 			get;
@@ -57,7 +57,7 @@ namespace GameSystem.UI
 		#region Public methods
 
 		/// <summary>
-		/// Fills the cells again; cells are added or removed to match the data count
+		/// セルを更新する (データ数に合わせて増減)
 		/// </summary>
 		public void Refresh()
 		{

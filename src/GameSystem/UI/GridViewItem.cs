@@ -5,25 +5,25 @@ using UnityEngine.UI;
 namespace GameSystem.UI
 {
 	/// <summary>
-	/// A cell of a GridView: icon, rarity frames and selected frame; reports its click and long click to the GridView.
+	/// GridViewのセル.
 	/// </summary>
 	public class GridViewItem : MonoBehaviour
 	{
 		#region SerializeField
 
-		/// <summary>Icon</summary>
+		/// <summary>アイコン</summary>
 		[SerializeField]
 		private RawImage m_Image = null;
 
-		/// <summary>Rarity frames, one per rarity</summary>
+		/// <summary>レア度の枠</summary>
 		[SerializeField]
 		private Image[] m_Rare = new Image[0];
 
-		/// <summary>Selected frame</summary>
+		/// <summary>選択中の枠</summary>
 		[SerializeField]
 		private Image m_Selected = null;
 
-		/// <summary>Takes the click and the long click</summary>
+		/// <summary>クリックと長押し</summary>
 		[SerializeField]
 		private LongTapItem m_LongTapItem = null;
 
@@ -38,19 +38,19 @@ namespace GameSystem.UI
 
 		#region Properties
 
-		/// <summary>Icon</summary>
+		/// <summary>アイコン</summary>
 		public RawImage image
 		{
 			get { return m_Image; }
 		}
 
-		/// <summary>Rarity frames, one per rarity</summary>
+		/// <summary>レア度の枠</summary>
 		public Image[] rare
 		{
 			get { return m_Rare; }
 		}
 
-		/// <summary>Selected frame</summary>
+		/// <summary>選択中の枠</summary>
 		public Image selected
 		{
 			get { return m_Selected; }
@@ -74,7 +74,7 @@ namespace GameSystem.UI
 		#region Public methods
 
 		/// <summary>
-		/// Sets the data index of this cell and what to call when it is clicked
+		/// データの番号とクリック時の処理を設定
 		/// </summary>
 		internal void Setup(int index, Action<int, GridViewItem, bool> callback)
 		{
@@ -82,7 +82,7 @@ namespace GameSystem.UI
 			m_Callback = callback;
 		}
 
-		/// <summary>Click</summary>
+		/// <summary>クリック</summary>
 		public void OnClick()
 		{
 			if (m_Callback != null)
@@ -91,7 +91,7 @@ namespace GameSystem.UI
 			}
 		}
 
-		/// <summary>Long click</summary>
+		/// <summary>長押し</summary>
 		public void OnLongClick()
 		{
 			if (m_Callback != null)

@@ -6,21 +6,21 @@ using UnityEngine.UI;
 namespace GameSystem.UI
 {
 	/// <summary>
-	/// Row of tabs (categories or families) of an ItemSelectionView: one ItemSelectionTabItem per entry, one selected at a time.
+	/// ItemSelectionViewのタブ (一つだけ選択).
 	/// </summary>
 	public class ItemSelectionTab : MonoBehaviour
 	{
 		#region SerializeField
 
-		/// <summary>Tab prefab</summary>
+		/// <summary>タブのプレハブ</summary>
 		[SerializeField]
 		private ItemSelectionTabItem m_TabPrefab = null;
 
-		/// <summary>Where the tabs are placed (this object when not set)</summary>
+		/// <summary>タブの親 (未設定ならこのオブジェクト)</summary>
 		[SerializeField]
 		private RectTransform m_Content = null;
 
-		/// <summary>Keeps one tab on</summary>
+		/// <summary>一つだけオンにする</summary>
 		[SerializeField]
 		private ToggleGroup m_ToggleGroup = null;
 
@@ -36,7 +36,7 @@ namespace GameSystem.UI
 
 		#region Events
 
-		/// <summary>A tab was selected: its index and object</summary>
+		/// <summary>タブが選ばれた (番号とオブジェクト)</summary>
 		public event Action<int, GameObject> onClickTab;
 
 		#endregion
@@ -44,7 +44,7 @@ namespace GameSystem.UI
 		#region Properties
 
 		/// <summary>
-		/// The entries shown as tabs; setting it makes the tabs again and selects the first
+		/// タブの項目 (設定すると作り直して先頭を選ぶ)
 		/// </summary>
 		public IEnumerable<ItemSelectionTabItem.IItem> DataSource
 		{
@@ -65,7 +65,7 @@ namespace GameSystem.UI
 		#region Private methods
 
 		/// <summary>
-		/// Turns the tab at index on (the others off) and raises onClickTab for it
+		/// タブを選んでonClickTabを出す
 		/// </summary>
 		private void Select(int index)
 		{

@@ -5,22 +5,22 @@ using UnityEngine.UI;
 namespace GameSystem.UI
 {
 	/// <summary>
-	/// One tab of an ItemSelectionTab: a toggle showing its entry's image and background.
+	/// ItemSelectionTabのタブ.
 	/// </summary>
 	public class ItemSelectionTabItem : MonoBehaviour
 	{
 		#region Types
 
 		/// <summary>
-		/// An entry shown as a tab
+		/// タブの項目
 		/// </summary>
 		public interface IItem
 		{
-			/// <summary>Tab image</summary>
+			/// <summary>タブの画像</summary>
 			Sprite GetImage();
-			/// <summary>Tab background image</summary>
+			/// <summary>タブの背景</summary>
 			Sprite GetBackGroundImage();
-			/// <summary>Prefab for the tab's look, or null</summary>
+			/// <summary>タブの見た目のプレハブ (なければnull)</summary>
 			GameObject GetTabPrefab();
 		}
 
@@ -46,13 +46,13 @@ namespace GameSystem.UI
 
 		#region Properties
 
-		/// <summary>Index of this tab</summary>
+		/// <summary>タブの番号</summary>
 		public int index
 		{
 			get { return m_Index; }
 		}
 
-		/// <summary>Whether this tab is the selected one</summary>
+		/// <summary>選択中か</summary>
 		public bool isOn
 		{
 			get { return m_Toggle != null && m_Toggle.isOn; }
@@ -82,12 +82,12 @@ namespace GameSystem.UI
 		#region Public methods
 
 		/// <summary>
-		/// Shows the entry in this tab
+		/// 項目を表示する
 		/// </summary>
-		/// <param name="item">Entry</param>
-		/// <param name="index">Index of the tab</param>
-		/// <param name="group">Group of the tabs, one on at a time</param>
-		/// <param name="onSelected">Called when the tab is turned on by a tap</param>
+		/// <param name="item">項目</param>
+		/// <param name="index">番号</param>
+		/// <param name="group">タブのグループ</param>
+		/// <param name="onSelected">タップで選ばれたとき</param>
 		public void Setup(IItem item, int index, ToggleGroup group, Action<ItemSelectionTabItem> onSelected)
 		{
 			m_Index = index;

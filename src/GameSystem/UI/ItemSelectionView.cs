@@ -9,34 +9,32 @@ namespace GameSystem.UI
 	using Text = UnityEngine.UI.Text;
 
 	/// <summary>
-	/// Item picker: category tabs, family tabs, and the items of the selected family shown two to a row
-	/// (ItemSelectionViewItem top and bottom), the rows left to right in a scroll view;
-	/// a center button and the favourite add/close buttons.
+	/// アイテムの選択 (カテゴリ・ファミリーのタブと、上下2段のアイテム).
 	/// </summary>
 	public class ItemSelectionView : MonoBehaviour
 	{
 		#region Constants
 
-		/// <summary>Items in one row (top and bottom)</summary>
+		/// <summary>一列のアイテム数 (上と下)</summary>
 		private const int ITEMS_PER_ROW = 2;
 
 		#endregion
 
 		#region SerializeField
 
-		/// <summary>Category tabs</summary>
+		/// <summary>カテゴリのタブ</summary>
 		[SerializeField]
 		private ItemSelectionTab m_CategoryTab = null;
 
-		/// <summary>Family tabs</summary>
+		/// <summary>ファミリーのタブ</summary>
 		[SerializeField]
 		private ItemSelectionTab m_FamilyTab = null;
 
-		/// <summary>Scroll view of the item rows; the rows are placed under its content</summary>
+		/// <summary>アイテムの列のスクロール</summary>
 		[SerializeField]
 		private ScrollRect m_ItemScrollRect = null;
 
-		/// <summary>Row prefab</summary>
+		/// <summary>列のプレハブ</summary>
 		[SerializeField]
 		private ItemSelectionViewItem m_ItemPrefab = null;
 
@@ -46,11 +44,11 @@ namespace GameSystem.UI
 		[SerializeField]
 		private Text m_CenterButtonText = null;
 
-		/// <summary>Favourite: add button</summary>
+		/// <summary>お気に入りの追加ボタン</summary>
 		[SerializeField]
 		private Button m_AddButton = null;
 
-		/// <summary>Favourite: close (remove) button</summary>
+		/// <summary>お気に入りの閉じるボタン</summary>
 		[SerializeField]
 		private Button m_CloseButton = null;
 
@@ -69,25 +67,25 @@ namespace GameSystem.UI
 
 		#region Events
 
-		/// <summary>An item was shown in a row: its index, data and row</summary>
+		/// <summary>アイテムを表示した (番号、データ、列)</summary>
 		public event Action<int, ItemSelectionViewItem.IItem, ItemSelectionViewItem> onUpdateItem;
 
-		/// <summary>An item was clicked: its index, object, view item and whether it was a long click</summary>
+		/// <summary>アイテムが押された (番号、オブジェクト、アイテム、長押しか)</summary>
 		public event Action<int, GameObject, ItemSelectionViewItem.Item, bool> onClickItem;
 
-		/// <summary>The center button was clicked</summary>
+		/// <summary>中央ボタンが押された</summary>
 		public event Action<GameObject> onClickCenterButton;
 
-		/// <summary>A category tab was selected: its index and object</summary>
+		/// <summary>カテゴリのタブが選ばれた</summary>
 		public event Action<int, GameObject> onClickCategoryTab;
 
-		/// <summary>A family tab was selected: its index and object</summary>
+		/// <summary>ファミリーのタブが選ばれた</summary>
 		public event Action<int, GameObject> onClickFamilyTab;
 
-		/// <summary>The favourite add button was clicked</summary>
+		/// <summary>お気に入りの追加ボタンが押された</summary>
 		public event Action onAddButton;
 
-		/// <summary>The favourite close button was clicked</summary>
+		/// <summary>お気に入りの閉じるボタンが押された</summary>
 		public event Action onCloseButton;
 
 		#endregion
@@ -95,7 +93,7 @@ namespace GameSystem.UI
 		#region Properties
 
 		/// <summary>
-		/// Categories shown as the category tabs; setting it selects the first category
+		/// カテゴリのタブの項目 (設定すると先頭を選ぶ)
 		/// </summary>
 		public IEnumerable<ItemSelectionTabItem.IItem> CategoryDataSource
 		{
@@ -112,7 +110,7 @@ namespace GameSystem.UI
 		}
 
 		/// <summary>
-		/// Families shown as the family tabs; setting it selects the first family
+		/// ファミリーのタブの項目 (設定すると先頭を選ぶ)
 		/// </summary>
 		public IEnumerable<ItemSelectionTabItem.IItem> FamilyDataSource
 		{
@@ -129,7 +127,7 @@ namespace GameSystem.UI
 		}
 
 		/// <summary>
-		/// Items shown in the rows (null: none)
+		/// 列に並べるアイテム (null: なし)
 		/// </summary>
 		public IEnumerable<ItemSelectionViewItem.IItem> ItemDataSource
 		{
@@ -142,7 +140,7 @@ namespace GameSystem.UI
 			}
 		}
 
-		/// <summary>Text of the center button</summary>
+		/// <summary>中央ボタンのテキスト</summary>
 		public string centerButtonTextString
 		{
 			get { return m_CenterButtonText != null ? m_CenterButtonText.text : null; }
@@ -169,7 +167,7 @@ namespace GameSystem.UI
 		#region Public methods
 
 		/// <summary>
-		/// Fills the rows again from the item data source (after the items' state changed)
+		/// アイテムの表示を更新する
 		/// </summary>
 		public void ItemRefreshContent()
 		{
@@ -177,7 +175,7 @@ namespace GameSystem.UI
 		}
 
 		/// <summary>
-		/// Scrolls the rows so that the row at rowIndex is at the start
+		/// rowIndexの列を先頭にスクロール
 		/// </summary>
 		public void ItemPosition(int rowIndex)
 		{
@@ -191,7 +189,7 @@ namespace GameSystem.UI
 		}
 
 		/// <summary>
-		/// Scrolls the rows back to the start
+		/// スクロールを先頭に戻す
 		/// </summary>
 		public void ItemResetScrollPosition()
 		{
@@ -202,7 +200,7 @@ namespace GameSystem.UI
 		}
 
 		/// <summary>
-		/// Shows the favourite add/close buttons
+		/// お気に入りのボタンを表示
 		/// </summary>
 		public void OnFavoBotton()
 		{
@@ -210,7 +208,7 @@ namespace GameSystem.UI
 		}
 
 		/// <summary>
-		/// Hides the favourite add/close buttons
+		/// お気に入りのボタンを隠す
 		/// </summary>
 		public void OffFavoBotton()
 		{
@@ -222,7 +220,7 @@ namespace GameSystem.UI
 		#region Private methods
 
 		/// <summary>
-		/// Listens to the tabs and buttons (once)
+		/// タブとボタンのイベントを登録 (一度だけ)
 		/// </summary>
 		private void Initialize()
 		{
@@ -271,8 +269,7 @@ namespace GameSystem.UI
 		}
 
 		/// <summary>
-		/// Makes one row per two items (adding or removing rows), sets each row's top and bottom item
-		/// and raises onUpdateItem for each item shown
+		/// 2つごとに列を作り、表示したアイテムごとにonUpdateItemを出す
 		/// </summary>
 		private void FillItems()
 		{

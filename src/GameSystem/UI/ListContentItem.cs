@@ -3,15 +3,15 @@ using UnityEngine;
 namespace GameSystem.UI
 {
 	/// <summary>
-	/// A row of a ListScrollRect made by ListContentFiller: shows one data entry.
+	/// ListScrollRectの一行.
 	/// </summary>
-	/// <typeparam name="TData">Data of one row</typeparam>
+	/// <typeparam name="TData">一行のデータ</typeparam>
 	public abstract class ListContentItem<TData> : MonoBehaviour
 	{
 		/// <summary>
-		/// Shows the data in this row
+		/// データを表示する
 		/// </summary>
-		/// <param name="data">Data of this row</param>
+		/// <param name="data">この行のデータ</param>
 		public abstract void Setup(TData data);
 	}
 }

@@ -4,27 +4,27 @@ using UnityEngine;
 namespace GameSystem.UI
 {
 	/// <summary>
-	/// List that makes one item per data entry from a prefab and lets its IItemListView fill each item.
+	/// リスト表示 (データごとにプレハブから作る).
 	/// </summary>
 	public class ListView : MonoBehaviour
 	{
 		#region Types
 
 		/// <summary>
-		/// Gives the list its data
+		/// データの受け渡し
 		/// </summary>
 		public interface IItemListView
 		{
-			/// <summary>Fills the item object of the data entry at index</summary>
+			/// <summary>アイテムの更新</summary>
 			void OnUpdateItem(int index, int itemType, GameObject obj);
-			/// <summary>Number of data entries</summary>
+			/// <summary>データ数</summary>
 			int GetItemCount();
-			/// <summary>Type of the data entry at index</summary>
+			/// <summary>データの種類</summary>
 			int GetItemType(int index);
 		}
 
 		/// <summary>
-		/// Item types
+		/// アイテムの種類
 		/// </summary>
 		public enum ListViewType
 		{
@@ -35,7 +35,7 @@ namespace GameSystem.UI
 
 		#region SerializeField
 
-		/// <summary>Where the items are placed (this object when not set)</summary>
+		/// <summary>アイテムの親 (未設定ならこのオブジェクト)</summary>
 		[SerializeField]
 		private RectTransform m_Content = null;
 
@@ -52,10 +52,10 @@ namespace GameSystem.UI
 		#region Public methods
 
 		/// <summary>
-		/// Sets the data and the item prefab, and fills the list
+		/// データとプレハブを設定して表示する
 		/// </summary>
-		/// <param name="itemListView">Gives the data</param>
-		/// <param name="prefab">Item prefab</param>
+		/// <param name="itemListView">データ</param>
+		/// <param name="prefab">アイテムのプレハブ</param>
 		public void Init(IItemListView itemListView, GameObject prefab)
 		{
 			if (m_Prefab != prefab)
@@ -69,7 +69,7 @@ namespace GameSystem.UI
 		}
 
 		/// <summary>
-		/// Fills the items again; items are added or removed to match the data count
+		/// アイテムを更新する (データ数に合わせて増減)
 		/// </summary>
 		public void RefreshContent()
 		{

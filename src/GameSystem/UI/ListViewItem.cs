@@ -6,7 +6,7 @@ namespace GameSystem.UI
 	using Text = UnityEngine.UI.Text;
 
 	/// <summary>
-	/// A row of a ListView: icon, body text and info text.
+	/// ListViewの一行.
 	/// </summary>
 	public class ListViewItem : MonoBehaviour
 	{
@@ -23,27 +23,27 @@ namespace GameSystem.UI
 
 		#region Properties
 
-		/// <summary>Icon</summary>
+		/// <summary>アイコン</summary>
 		public RawImage image
 		{
 			get { return this.m_IconImage; }
 		}
 
-		/// <summary>Body text</summary>
+		/// <summary>本文</summary>
 		public string body
 		{
 			get { return this.m_BodyText.text; }
 			set { this.m_BodyText.text = value; }
 		}
 
-		/// <summary>Info text</summary>
+		/// <summary>情報</summary>
 		public string info
 		{
 			get { return this.m_InfoText.text; }
 			set { this.m_InfoText.text = value; }
 		}
 
-		/// <summary>Index of the data entry shown in this row</summary>
+		/// <summary>表示しているデータの番号</summary>
 		public int index
 		{
 			get;

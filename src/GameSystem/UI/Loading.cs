@@ -4,7 +4,6 @@ namespace GameSystem.UI
 {
 	/// <summary>
 	/// 通信中・読み込み中の表示.
-	/// The loading overlay: shown while any StartLoading has no EndLoading yet.
 	/// </summary>
 	public static class Loading
 	{
@@ -27,7 +26,7 @@ namespace GameSystem.UI
 		}
 
 		/// <summary>
-		/// 表示を消す (whatever is still counted).
+		/// 表示を消す (カウントが残っていても).
 		/// </summary>
 		public static void DestroyLoading()
 		{

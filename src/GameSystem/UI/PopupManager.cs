@@ -9,7 +9,6 @@ namespace GameSystem.UI
 
 	/// <summary>
 	/// ダイアログの表示.
-	/// Opens the OK, Yes/No and titled dialogs: a box with its texts and buttons; a button closes it and calls back.
 	/// </summary>
 	public class PopupManager : SingletonMonoBehaviour<PopupManager>
 	{

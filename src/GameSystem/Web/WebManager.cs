@@ -9,7 +9,6 @@ namespace GameSystem.Web
 
 	/// <summary>
 	/// Webページの表示.
-	/// Shows a page of the game's site over the game (its address, and a close button that calls back).
 	/// </summary>
 	public class WebManager : SingletonMonoBehaviour<WebManager>
 	{

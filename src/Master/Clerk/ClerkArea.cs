@@ -1,7 +1,7 @@
 namespace Master.Clerk
 {
 	/// <summary>
-	/// Place a clerk stands in (clerk/list.json clerk_area_id).
+	/// 店員のいる場所 (clerk/list.json の clerk_area_id).
 	/// </summary>
 	public enum ClerkArea
 	{

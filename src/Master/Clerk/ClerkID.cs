@@ -1,7 +1,7 @@
 namespace Master.Clerk
 {
 	/// <summary>
-	/// Id of a clerk (clerk/list.json clerk_id); GM and 宇宙人 are the tutorial's speakers.
+	/// 店員のID (clerk/list.json の clerk_id). GMと宇宙人はチュートリアルの話し手.
 	/// </summary>
 	public enum ClerkID
 	{

@@ -1,7 +1,7 @@
 namespace Master.Talk
 {
 	/// <summary>
-	/// Use of a talk main category (talk/getmaincategory.json talk_type).
+	/// トークのメインカテゴリの用途 (talk/getmaincategory.json の talk_type).
 	/// </summary>
 	public enum Type
 	{

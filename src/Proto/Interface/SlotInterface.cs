@@ -1,7 +1,7 @@
 namespace Proto.Interface
 {
 	/// <summary>
-	/// お気に入りスロット (a saved outfit or room layout): its name and the address of its picture.
+	/// お気に入りスロット (着せ替えか部屋の配置): 名前と画像のアドレス.
 	/// </summary>
 	public interface SlotInterface
 	{

@@ -3,7 +3,7 @@ using System;
 namespace Galtelor.Unity3d.ObservableCollection
 {
     /// <summary>
-    /// A collection that tells when items are added, removed or replaced, so that a bound control can rebind.
+    /// 要素の追加・削除・置き換えを通知するコレクション.
     /// </summary>
     public interface INotifyCollectionChanged
     {

@@ -3,7 +3,7 @@ using System;
 namespace Galtelor.Unity3d.ObservableCollection
 {
     /// <summary>
-    /// Sent with INotifyCollectionChanged.CollectionChanged: the collection changed and its items are to be read again.
+    /// CollectionChanged の引数 (要素を読み直す).
     /// </summary>
     public class NotifyCollectionChangedEventArgs : EventArgs
     {

@@ -4,7 +4,7 @@ using System.Collections.ObjectModel;
 namespace Galtelor.Unity3d.ObservableCollection
 {
     /// <summary>
-    /// A list that raises CollectionChanged on each add, insert, remove, replace and clear (a data source for InfiniteScroll).
+    /// 変更のたびに CollectionChanged を出すリスト (InfiniteScroll のデータ).
     /// </summary>
     public class ObservableCollection<T> : Collection<T>, INotifyCollectionChanged
     {
