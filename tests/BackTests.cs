@@ -12,15 +12,27 @@ namespace Tests
 
 		static string After(string output, string command) { return output.Substring(output.IndexOf("> " + command)); }
 
-		/// <summary>The page that opened ItemList was left (MyProfile over ItemTop, destroyed with it); its back still shows it again.</summary>
+		/// <summary>ItemList opened over MyProfile goes back to it, and MyProfile's close to ItemTop under it.</summary>
 		[Fact]
-		public void ItemListOpenedFromAPageThatWasDestroyedGoesBackToIt()
+		public void ItemListGoesBackToTheProfileThatOpenedIt()
 		{
 			var output = Run(new PlayerRun().Registered(), "tap BottomMenu/ItemTop", "tap INFO0::ItemTop/Level", "tap MyProfile/ItemList", "wait 30",
-				"tap INFO0::ItemList/Back");
+				"tap INFO0::ItemList/Back", "tap MyProfile/Close");
 
 			var back = After(output, "tap INFO0::ItemList/Back");
 			Assert.Contains("+ MyProfile/ItemList  [button]", back);
+			Assert.Contains("- ItemList/Types/Avatar  [toggle on]", back);
+			Assert.Contains("+ ItemTop/ItemList  [button]", After(output, "tap MyProfile/Close"));
+			Assert.DoesNotContain("\n! ", output);
+		}
+
+		/// <summary>The shop's back reloads the relay page RelayShop over MyPage, which ShopList had unloaded: its show reads that page, as Unity keeps it.</summary>
+		[Fact]
+		public void TheRelayPageReloadedOverAPageGoneSinceShowsWithoutAnError()
+		{
+			var output = Run(new PlayerRun().Registered(), "tap INFO0::MyPage/Ticket", "tap INFO0::ShopList/Back", "wait 30");
+
+			Assert.Contains("+ Main/Canvas/INFO0::RelayShop/Title", After(output, "tap INFO0::ShopList/Back"));
 			Assert.DoesNotContain("\n! ", output);
 		}
 
