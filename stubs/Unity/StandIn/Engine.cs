@@ -720,7 +720,7 @@ namespace UnityStandIn
 			{
 				foreach (var loaded in Scenes.Where(s => s.isLoaded).ToArray()) { UnloadSceneNow(loaded); }
 			}
-			var scene = new SceneData { name = name, handle = ++s_NextHandle,  };
+			var scene = new SceneData { name = name, handle = ++s_NextHandle };
 			Scenes.Add(scene);
 			if (mode == LoadSceneMode.Single) { ActiveSceneData = scene; }
 			Building++;
