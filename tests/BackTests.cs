@@ -77,6 +77,39 @@ namespace Tests
 			Assert.DoesNotContain("\n! ", output);
 		}
 
+		/// <summary>The bar's Back calls the page's Hide at each press: the room editor asks again after a No, and its Yes goes back one page.</summary>
+		[Fact]
+		public void TheRoomEditorAsksAgainAfterALeaveDeclined()
+		{
+			var output = Run(new PlayerRun().Registered(), "tap BottomMenu/ItemTop", "tap ItemTop/Room", "wait 60", "tap INFO0::Room/Back", "tap DialogBox/No", "wait 10",
+				"tap INFO0::Room/Back", "tap DialogBox/Yes", "wait 30");
+
+			Assert.Contains("+ GameManager(Clone)/DialogBox/Yes  [button]", output.Substring(output.LastIndexOf("> tap INFO0::Room/Back")));
+			Assert.Contains("+ ItemTop/Room  [button]", After(output, "tap DialogBox/Yes"));
+			Assert.DoesNotContain("\n! ", output);
+		}
+
+		/// <summary>A page that is no screen gives the bar no back to call: Timeline's bar shows no Back.</summary>
+		[Fact]
+		public void APageWithNoBackShowsNone()
+		{
+			var output = Run(new PlayerRun().Registered(), "tap BottomMenu/Timeline", "wait 30");
+
+			Assert.Contains("+ Main/Canvas/INFO0::Timeline/Title", output);
+			Assert.DoesNotContain("INFO0::Timeline/Back", output);
+		}
+
+		/// <summary>ItemTop's bar has the shop button: it opens ShopList, whose back returns to ItemTop.</summary>
+		[Fact]
+		public void ItemTopsShopButtonOpensShopListAndComesBack()
+		{
+			var output = Run(new PlayerRun().Registered(), "tap BottomMenu/ItemTop", "tap INFO0::ItemTop/Shop", "wait 30", "tap INFO0::ShopList/Back", "wait 30");
+
+			Assert.Contains("+ ShopList/FurnitureShop  [button]", After(output, "tap INFO0::ItemTop/Shop"));
+			Assert.Contains("+ ItemTop/Room  [button]", After(output, "tap INFO0::ShopList/Back"));
+			Assert.DoesNotContain("\n! ", output);
+		}
+
 		/// <summary>PetBuff shows the icon of each bonus id (1 to 3).</summary>
 		[Fact]
 		public void PetBuffShowsTheIconsOfBonusesTwoAndThree()

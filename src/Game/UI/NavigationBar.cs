@@ -27,7 +27,7 @@ namespace Game.UI
 		private string m_TitleText;
 
 		/// <summary>
-		/// 戻るボタンで実行する処理 (一番上を実行).
+		/// 戻るボタンで実行する処理 (一番上を押すたびに実行).
 		/// </summary>
 		public Stack<Action> onBackButtonClicked { get; } = new Stack<Action>();
 
@@ -67,7 +67,7 @@ namespace Game.UI
 		{
 			if (onBackButtonClicked.Count > 0)
 			{
-				onBackButtonClicked.Pop()();
+				onBackButtonClicked.Peek()();
 			}
 		}
 	}
