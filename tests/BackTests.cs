@@ -26,13 +26,16 @@ namespace Tests
 			Assert.DoesNotContain("\n! ", output);
 		}
 
-		/// <summary>The shop's back reloads the relay page RelayShop over MyPage, which ShopList had unloaded: its show reads that page, as Unity keeps it.</summary>
+		/// <summary>ShopList opened through the relay page (MyPage's Ticket) goes back past it, once, to the live MyPage: no relay bar, no error.</summary>
 		[Fact]
-		public void TheRelayPageReloadedOverAPageGoneSinceShowsWithoutAnError()
+		public void TheShopOpenedThroughTheRelayPageGoesBackToThePageThatOpenedIt()
 		{
-			var output = Run(new PlayerRun().Registered(), "tap INFO0::MyPage/Ticket", "tap INFO0::ShopList/Back", "wait 30");
+			var output = Run(new PlayerRun().Registered(), "tap INFO0::MyPage/Ticket", "wait 30", "tap INFO0::ShopList/Back", "wait 60", "tap BottomMenu/Town", "wait 60");
 
-			Assert.Contains("+ Main/Canvas/INFO0::RelayShop/Title", After(output, "tap INFO0::ShopList/Back"));
+			var back = After(output, "tap INFO0::ShopList/Back");
+			Assert.Contains("+ MyPage/AlienName  \"ピコ のへや\"", back);
+			Assert.DoesNotContain("INFO0::RelayShop", back);
+			Assert.Contains("- Main/Canvas/INFO0::MyPage/Title", After(output, "tap BottomMenu/Town"));
 			Assert.DoesNotContain("\n! ", output);
 		}
 
@@ -89,14 +92,15 @@ namespace Tests
 			Assert.DoesNotContain("\n! ", output);
 		}
 
-		/// <summary>A page that is no screen gives the bar no back to call: Timeline's bar shows no Back.</summary>
+		/// <summary>The Town, a tab, shows no Back: not on its first show (not a screen), nor after the page over it goes back (its row's m_EnableBackButton).</summary>
 		[Fact]
-		public void APageWithNoBackShowsNone()
+		public void ATabShowsNoBack()
 		{
-			var output = Run(new PlayerRun().Registered(), "tap BottomMenu/Timeline", "wait 30");
+			var output = Run(new PlayerRun().Registered(), "tap BottomMenu/Town", "wait 60", "tap INFO0::Town/Ticket", "wait 30", "tap INFO0::ShopList/Back", "wait 60");
 
-			Assert.Contains("+ Main/Canvas/INFO0::Timeline/Title", output);
-			Assert.DoesNotContain("INFO0::Timeline/Back", output);
+			Assert.Contains("+ Main/Canvas/INFO0::Town/Title", output);
+			Assert.Contains("- Main/Canvas/INFO0::ShopList/Title", After(output, "tap INFO0::ShopList/Back"));
+			Assert.DoesNotContain("INFO0::Town/Back", output);
 		}
 
 		/// <summary>ItemTop's bar has the shop button: it opens ShopList, whose back returns to ItemTop.</summary>

@@ -133,5 +133,17 @@ namespace Tests
 			Assert.Contains("+ GameManager(Clone)/DialogBox/Message  \"おけるアイテムがのこっていません。\"", After(output, "tap Row(Clone)/Top", 3));
 			Assert.Contains("+ GameManager(Clone)/DialogBox/Message  \"ほぞんできませんでした。\"", After(output, "tap DialogBox/Yes"));
 		}
+
+		/// <summary>The room editor loaded over another page (GachaInfo) takes its hit area with it when it goes.</summary>
+		[Fact]
+		public void TheRoomEditorLoadedOverAPageLeavesNoHitAreaBehind()
+		{
+			var output = new PlayerRun().Registered().Run("tap Agree", "wait 150", "tap TapToStart", "wait 400", "tap BottomMenu/ShopList", "tap ShopList/Gacha", "wait 30",
+				"tap Content/1", "wait 30", "tap Tabs/Interior", "tap GachaInfo/RoomButton", "wait 60", "tap INFO0::Room/Back", "tap DialogBox/Yes", "wait 30",
+				"tap GachaInfo/RoomButton", "wait 60");
+
+			Assert.Contains("+ HitBase(Clone)  [object]", After(output, "tap GachaInfo/RoomButton", 2));
+			Assert.DoesNotContain("HitBase(Clone)[2]", output);
+		}
 	}
 }

@@ -367,5 +367,29 @@ namespace Tests
 			Assert.Contains("+ GachaConfirm", After(output, "tap GachaInfo/Single"));
 			Assert.DoesNotContain("! ", output);
 		}
+
+		/// <summary>An editor opened from a shop is loaded over it: its back returns to the live shop, and the shop's back to ShopList, with no editor left.</summary>
+		[Fact]
+		public void AShopsRoomEditorGoesBackToTheShopAndTheShopToShopList()
+		{
+			var output = new PlayerRun().Registered().Run(FromMain(new[] { "tap BottomMenu/ShopList", "tap ShopList/FurnitureShop", "wait 60", "tap Shop/RoomButtons/Room",
+				"wait 60", "tap INFO0::Room/Back", "tap DialogBox/Yes", "wait 30", "tap INFO0::Shop/Back", "wait 60" }));
+
+			Assert.Contains("- Room/ItemPanel/Save  [button]", After(output, "tap DialogBox/Yes"));
+			Assert.Contains("+ ShopList/FurnitureShop  [button]", After(output, "tap INFO0::Shop/Back"));
+			Assert.DoesNotContain("! ", output);
+		}
+
+		/// <summary>The room editor opened from GachaInfo opens ItemList (いちらん), whose back returns to the editor.</summary>
+		[Fact]
+		public void GachaInfosRoomEditorOpensItemListAndComesBack()
+		{
+			var output = new PlayerRun().Registered().Run(FromMain(ToGachaInfo, new[] { "tap Tabs/Interior", "tap GachaInfo/RoomButton", "wait 60",
+				"tap Room/ListButton", "wait 30", "tap INFO0::ItemList/Back", "wait 30" }));
+
+			Assert.Contains("+ ItemList/RoomTitle  \"かぐ\"", After(output, "tap Room/ListButton"));
+			Assert.Contains("+ Room/ItemPanel/Save  [button]", After(output, "tap INFO0::ItemList/Back"));
+			Assert.DoesNotContain("! ", output);
+		}
 	}
 }

@@ -18,6 +18,18 @@ namespace Game.Page
 			GameManager.Instance.TouchMask(false);
 		}
 
+		/// <summary>
+		/// 中継ページ (RelayShop) から開いたときは、中継ページを開いたページまで戻る.
+		/// </summary>
+		protected override void HideComplete()
+		{
+			base.HideComplete();
+			if (scene.oldScene.sceneBehaviour is RelayShop)
+			{
+				scene.oldScene.sceneBehaviour.GotoBack();
+			}
+		}
+
 		// ガチャボタン
 		public void OnClickGachaButton()
 		{

@@ -200,6 +200,7 @@ namespace Game.Room
         void OnDestroy()
         {
             RemoveEvent();
+            Destroy( m_HitBaseClone );
         }
 
         void AddEvent()
