@@ -92,7 +92,8 @@ namespace Tests
 			Assert.DoesNotContain("\n! ", output);
 		}
 
-		/// <summary>The Town, a tab, shows no Back: not on its first show (not a screen), nor after the page over it goes back (its row's m_EnableBackButton).</summary>
+		/// <summary>The Town, a tab, shows no Back: not on its first show (not a screen), nor after the page over it goes back (its row's m_EnableBackButton);
+		/// the Shop it showed stays (m_EnableShopButton).</summary>
 		[Fact]
 		public void ATabShowsNoBack()
 		{
@@ -101,6 +102,7 @@ namespace Tests
 			Assert.Contains("+ Main/Canvas/INFO0::Town/Title", output);
 			Assert.Contains("- Main/Canvas/INFO0::ShopList/Title", After(output, "tap INFO0::ShopList/Back"));
 			Assert.DoesNotContain("INFO0::Town/Back", output);
+			Assert.DoesNotContain("- Main/Canvas/INFO0::Town/Shop", output);
 		}
 
 		/// <summary>ItemTop's bar has the shop button: it opens ShopList, whose back returns to ItemTop.</summary>
