@@ -368,6 +368,18 @@ namespace Tests
 			Assert.DoesNotContain("! ", output);
 		}
 
+		/// <summary>ShopCoinAge takes its bar away before ShopCoinBuy's comes: ShopCoinBuy's close leaves the page under it with its own bar on top.</summary>
+		[Fact]
+		public void TheCoinShopsCloseLeavesNoBarOfTheAgePage()
+		{
+			var output = new PlayerRun().Registered().Run(FromMain(new[] { "tap INFO0::MyPage/Coin", "wait 30", "tap Age(Clone)[2]/2", "wait 60",
+				"tap ShopCoinBuy/Close", "wait 60", "show" }));
+
+			var shown = After(output, "show");
+			Assert.Contains("Main/Canvas/INFO0::MyPage/Title  \"マイページ\"", shown);
+			Assert.DoesNotContain("INFO0::ShopCoinAge", shown);
+		}
+
 		/// <summary>An editor opened from a shop is loaded over it: its back returns to the live shop, and the shop's back to ShopList, with no editor left.</summary>
 		[Fact]
 		public void AShopsRoomEditorGoesBackToTheShopAndTheShopToShopList()

@@ -86,6 +86,7 @@ namespace Game.Page
                 DontDestroyClass.ParamTable(this, ShopCoin.SHOP_COIN, m_Shop);
                 DontDestroyClass.ParamTable(this, "SELECTED_AGE", m_SelectedAge);
                 DontDestroyClass.ParamTable(this, ShopCoin.SHOP_COIN_TYPE, m_StockType);
+                Main.Instance.DeleteInfoBar(navigationBar);
                 GotoNext("ShopCoinBuy", false);
                 SceneManager.UnloadSceneAsync(scene.sceneName);
             }
