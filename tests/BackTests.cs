@@ -116,6 +116,22 @@ namespace Tests
 			Assert.DoesNotContain("\n! ", output);
 		}
 
+		/// <summary>The bar's Shop opens ShopList over the page, opened over another, that shows it: its back returns to that page as it was, with the
+		/// pages under it and the bar it had (ItemDetail's row).</summary>
+		[Fact]
+		public void TheBarsShopOnAPageOpenedOverAnotherComesBackToIt()
+		{
+			var output = Run(new PlayerRun().Registered(), "tap BottomMenu/ItemTop", "tap ItemTop/ItemList", "wait 30", "tap ItemList/Grid/Item(Clone)", "wait 30",
+				"tap INFO0::ItemDetail/Shop", "wait 30", "tap INFO0::ShopList/Back", "wait 60");
+
+			var back = After(output, "tap INFO0::ShopList/Back");
+			Assert.Contains("- ShopList/Gacha  [button]", back);
+			Assert.Contains("+ ItemList/Types/Avatar  [toggle on]", back);
+			Assert.Contains("+ ItemDetail/Close  [button]", back);
+			Assert.DoesNotContain("INFO0::ItemDetail/Back", output);
+			Assert.DoesNotContain("\n! ", output);
+		}
+
 		/// <summary>PetBuff shows the icon of each bonus id (1 to 3).</summary>
 		[Fact]
 		public void PetBuffShowsTheIconsOfBonusesTwoAndThree()

@@ -964,7 +964,7 @@ namespace Game
 		#region ショップ
 		public void OnClickShopButton()
 		{
-			GotoNext("ShopList", false);
+			GotoNext("ShopItem", false);
 		}
 		#endregion
 
