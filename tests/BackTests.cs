@@ -132,6 +132,15 @@ namespace Tests
 			Assert.DoesNotContain("\n! ", output);
 		}
 
+		/// <summary>A tab whose page went back opens it again (its name is no longer taken as the page shown).</summary>
+		[Fact]
+		public void ATabOpensItsPageAgainAfterItsBack()
+		{
+			var output = Run(new PlayerRun().Registered(), "tap BottomMenu/ShopList", "tap INFO0::ShopList/Back", "wait 60", "tap BottomMenu/ShopList", "wait 30");
+
+			Assert.Contains("+ ShopList/Gacha  [button]", After(After(output, "tap INFO0::ShopList/Back"), "tap BottomMenu/ShopList"));
+		}
+
 		/// <summary>PetBuff shows the icon of each bonus id (1 to 3).</summary>
 		[Fact]
 		public void PetBuffShowsTheIconsOfBonusesTwoAndThree()

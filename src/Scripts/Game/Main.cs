@@ -931,6 +931,10 @@ namespace Game
 			if (sceneName == "MyPage" && !m_MyPage.activeSelf)
 				nextFlag = true;
 
+			// 戻るで閉じたページのタブは、もう一度開く
+			if (!SceneManager.GetSceneByName(sceneName).isLoaded)
+				nextFlag = true;
+
 			if (nextFlag && !GameManager.Instance.TouchMask(true))
 			{
 				m_OldSceneName = sceneName;

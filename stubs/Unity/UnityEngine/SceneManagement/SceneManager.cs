@@ -59,6 +59,8 @@ namespace UnityEngine.SceneManagement
 			return operation;
 		}
 
+		public static Scene GetSceneByName(string name) { return new Scene(Engine.Scenes.FirstOrDefault(s => s.isLoaded && s.name == name)); }
+
 		public static AsyncOperation UnloadSceneAsync(Scene scene)
 		{
 			var operation = new AsyncOperation();
