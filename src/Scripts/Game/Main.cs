@@ -968,7 +968,9 @@ namespace Game
 		#region ショップ
 		public void OnClickShopButton()
 		{
-			GotoNext("ShopItem", false);
+			// ほかのページの上に開いたページからは、中継ページを通して上に開く (戻るでそのページに戻る)
+			bool over = scene.stateMachine.currentState.GetBehaviour<Game.State.Scene>().mode == LoadSceneMode.Additive;
+			GotoNext(over ? "ShopItem" : "ShopList", false);
 		}
 		#endregion
 
