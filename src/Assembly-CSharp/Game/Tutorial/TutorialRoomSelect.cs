@@ -154,7 +154,7 @@ namespace Game
 				wwwform.AddField( "user_id", id );
 				Apis.WebRequest<OtherUserData>( "user/getotherdata.json" , wwwform ,
 									(data) => {
-										if( data.status == 0 )
+										if( data != null && data.status == 0 )
 										{
 											var newData = new tOtherDataParam
 											{
@@ -179,6 +179,11 @@ namespace Game
 												m_OtherDatas.Add( newData );
 												endflag = true;
 											});
+										}
+										else
+										{
+											m_SelectIndex.RemoveAt( m_SelectIndex.Count - 1 );
+											endflag = true;
 										}
 									} , true , true );
 
