@@ -92,6 +92,10 @@ namespace Game
 						m_JobFunc = DummyLogin;
 					}
 				}
+				else
+				{
+					m_JobFunc = StartUpFunc;
+				}
 			} );
 			m_JobFunc = Wait;
 		}
@@ -138,6 +142,10 @@ namespace Game
 				if( success )
 				{
 					m_JobFunc = SceneMainStage;
+				}
+				else
+				{
+					m_JobFunc = GetItemList;
 				}
 			} );
 		}
