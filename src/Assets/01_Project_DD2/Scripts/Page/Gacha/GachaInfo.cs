@@ -156,8 +156,12 @@ namespace Game.Page
                     if(result != null && result.status == 0)
                     {
                         m_ItemList[info.Key] = result.data.gachaiteminfo;
-                        isend = true;
                     }
+                    else
+                    {
+                        m_ItemList[info.Key] = new GachaItemListData.Item[0];
+                    }
+                    isend = true;
                 });
                 yield return new WaitWhile(()=>
                 {
