@@ -534,7 +534,7 @@ namespace Game.Room
             info.sameActive = true;
             info.m_lock = true;
             info.mItemData = item.mIItem;
-            var ivenInven = item.mIItem as FurnitureListData.Inventory;
+            var ivenInven = (item.mIItem as FurnitureListData.Inventory) ?? ((DecoViewItem)item.mIItem).inventory;
             info.dist_flag = ivenInven.dist_flag;
             info.gacha_name = ivenInven.gacha_name;
             DontDestroyClass.ParamTable(this, "ITEM_INFO", info);
