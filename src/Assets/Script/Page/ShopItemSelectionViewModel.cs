@@ -404,6 +404,7 @@ namespace Game.Page
 		public void Init()
 		{
 			selectDict.Clear();
+			m_SelectItem.Clear();
 
 			if(type == Type.Avatar)
 			{
@@ -588,7 +589,7 @@ namespace Game.Page
 				OnLongClickItem(index, obj, uiitem);
 				return;
 			}
-			if(this.selectDict.Count >= 21)
+			if(this.selectDict.Count >= 21 && this.selectDict.ContainsKey(displayItemList[index].id) == false)
 			{
 				SingletonMonoBehaviour<GameSystem.UI.PopupManager>.Instance.OpenOKDialogBox(Texts.get(Texts.Category.Shop, Texts.Family.Dialog, 8), null);
 				return;
@@ -626,6 +627,7 @@ namespace Game.Page
 			else
 			{
 				this.RemoveSelectItem(item);
+				this.m_RemoveItem = null;
 				if(type == Type.Avatar)
 				{
 					UpdateAvatar(item.avatarData, false);
