@@ -217,7 +217,10 @@ namespace GameSystem.UI
 					}
 					status.item.icon.color = status.item.color.color;
 
-					status.item.m_NewIcon.SetActive(status.m_New);
+					if (status.item.m_NewIcon != null)
+					{
+						status.item.m_NewIcon.SetActive(status.m_New);
+					}
 					if (status.m_Rare >= 0 && status.m_Rare < status.item.m_RareIcons.Count)
 					{
 						GameObject obj = status.item.m_RareIcons[status.m_Rare];
