@@ -83,6 +83,7 @@ namespace Game
         {
             if (!m_Init)
             {
+                StopAllCoroutines();
                 StartCoroutine("Start");
             }
             else
@@ -237,7 +238,7 @@ namespace Game
                         if (m_TimeLineStrings.Count > 0)
                         {
                             // 吹き出しだして、メッセージ出して、戻す
-                            int playnum = Mathf.FloorToInt(UnityEngine.Random.value * (m_TimeLineStrings.Count - 1));
+                            int playnum = UnityEngine.Random.Range(0, m_TimeLineStrings.Count);
 
                             m_TextScr.SetText2(m_TimeLineStrings[playnum], true, MaxMoji, RetCount);
 
