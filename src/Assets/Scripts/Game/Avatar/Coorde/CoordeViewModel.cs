@@ -665,7 +665,7 @@ public class CoordeViewModel : Game.Page.PageBehaviour
             }
             else
             {
-			    var avatarItemData = checkfreeAvatar(itemData.avatar_id);
+			    var avatarItemData = model.avatarList.FirstOrDefault(a => a.avatar_id == itemData.avatar_id && coordeData.IsAttached(a.id)) ?? checkfreeAvatar(itemData.avatar_id);
                 itemData = avatarItemData;
 
                 coordeData.GetDetouchAvatarList(avatar.category_id, avatar.prefab_name, (list) =>
@@ -1562,7 +1562,8 @@ void ChangeFavo(int index, ItemSelectionViewItem.Item uiitem)
         AvatarCode[] defaultCode = model.GetNowSlot.avatar_code_data;
         DefaultCoorde(defaultCode, () =>
         {
-            OnClickFamilyTab(m_latestCategoryIndex, null);
+            if (m_latestCategoryIndex >= 0)
+                OnClickFamilyTab(m_latestCategoryIndex, null);
             RecreateEnd();
         });
     }
@@ -1602,7 +1603,8 @@ void ChangeFavo(int index, ItemSelectionViewItem.Item uiitem)
 
         DefaultCoorde(bodatoc, () =>
         {
-            OnClickFamilyTab(m_latestCategoryIndex, null);
+            if (m_latestCategoryIndex >= 0)
+                OnClickFamilyTab(m_latestCategoryIndex, null);
             RecreateEnd();
         });
         
