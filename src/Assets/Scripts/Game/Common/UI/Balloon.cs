@@ -131,6 +131,12 @@ namespace Game.Common.UI
 
         public void Execute(string[] sentences, float waitTime = 0.1f, System.Action End = null)
         {
+            if (null != m_Coroutine)
+            {
+                StopCoroutine(m_Coroutine);
+                m_Coroutine = null;
+            }
+
             m_SentenceCnt = 0;
             m_Sentences = sentences;
             m_WaitTime = waitTime;
