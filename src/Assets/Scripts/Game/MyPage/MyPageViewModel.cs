@@ -1141,7 +1141,7 @@ namespace Game
 					m_StateFlag = true;
 					GotoNext( "Favorite", false );
 					}
-					m_StateFlag = true;
+					m_StateFlag = ( m_TalkOnOff == false );
 				}
 				TouchMaskOnOff( false );
 
