@@ -720,7 +720,7 @@ namespace Game.Page
 			{
                 WWWForm form = new WWWForm();
                 form.AddField("item_type", (int)info.type);
-                form.AddField("item_id", info.item_id);
+                form.AddField("item_id", info.item_id != -1 ? info.item_id : (info.type == ItemType.Avatar ? aItem.id : fItem.id));
                 form.AddField("dist_flag",info.dist_flag);   // 宣伝フラグ 0:その他 1:新着 2:人気(いいね数) 3:ガチャ商品
 
                 Game.Network.Apis.WebRequest<ErrorCode>("wantlist/add.json", form, (ErrorCode data) =>
@@ -748,7 +748,7 @@ namespace Game.Page
 			{
                 WWWForm form = new WWWForm();
                 form.AddField("item_type", (int)info.type);
-                form.AddField("item_id", info.item_id);
+                form.AddField("item_id", info.item_id != -1 ? info.item_id : (info.type == ItemType.Avatar ? aItem.id : fItem.id));
 
                 Game.Network.Apis.WebRequest<ErrorCode>("wantlist/delete.json", form, (ErrorCode data) =>
 				{
