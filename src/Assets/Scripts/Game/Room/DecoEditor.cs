@@ -114,6 +114,7 @@ namespace Game.Room
         Sprite[]                            m_ScaleImages         = null;
 
         Coroutine                           m_GridMoveJob;
+        bool                                m_Started           = false;
 
         /// <summary>
         /// わに
@@ -172,6 +173,7 @@ namespace Game.Room
             m_OtherStartOffset      = m_OtherPanel.transform.position - parent.position;
 
             m_GridMoveJob           = StartCoroutine( "EditorPanelJob" );
+            m_Started               = true;
 
             if( m_HitBasePlane != null ) m_HitBasePlane.SetActive( false );
         }
@@ -184,6 +186,11 @@ namespace Game.Room
         void OnEnable()
         {
             AddEvent();
+
+            if( m_Started && m_GridMoveJob == null )
+            {
+                m_GridMoveJob = StartCoroutine( "EditorPanelJob" );
+            }
         }
 
         void OnDisable()
