@@ -77,6 +77,15 @@ namespace GameSystem.Audio
 
         public void PlaySe(string seName)
         {
+			StartCoroutine(this._PlaySe(seName));
+		}
+
+		private IEnumerator _PlaySe(string seName)
+		{
+			while (!this.initialized)
+			{
+				yield return null;
+			}
 			var ite = seClipDict.FirstOrDefault(pair => pair.Value.name.Equals(seName));
 			this.PlaySe(ite.Key);
 		}
