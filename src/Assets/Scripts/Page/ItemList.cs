@@ -142,6 +142,10 @@ namespace Game.Page
 
 							});
 					}
+					else
+					{
+						m_StartLock = false;
+					}
 
 								
 				}
@@ -157,6 +161,12 @@ namespace Game.Page
 			GameSystem.UI.Loading.StartLoading();
 
 			yield return new WaitUntil(() => m_StartLock == false);
+
+			if (otherUserId != 0 && m_OtherUserData == null)
+			{
+				GameSystem.UI.Loading.EndLoading();
+				yield break;
+			}
 
 			yield return GetListUp();
 
