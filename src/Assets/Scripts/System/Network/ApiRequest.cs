@@ -90,7 +90,8 @@ namespace Game.Network {
 
 					if (downloadHandler == null)
 					{
-						inEndFunc (null);
+						if (inEndFunc != null)
+							inEndFunc (null);
                         return;
 					}
 
@@ -98,7 +99,7 @@ namespace Game.Network {
 
                     bool checkErr = CheckErrorCode(loginStatus, api);
 
-                    if (checkErr == false)
+                    if (checkErr == false && inEndFunc != null)
                     {
                         inEndFunc(loginStatus);
                     }
