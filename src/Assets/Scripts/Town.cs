@@ -345,6 +345,8 @@ public class Town : Page.PageBehaviour {
 		var isError = false;
 		var slot = Int32.Parse(present.name);
 		if (m_PresentOpens[slot-1]) {
+			yield return null;
+			m_Coroutine = null;
 			yield break;
 		}
 		m_PresentOpens[slot-1] = true;
@@ -393,6 +395,7 @@ public class Town : Page.PageBehaviour {
 
 		m_Coroutine = null;
 		if (isError) {
+			m_PresentOpens[slot-1] = false;
 			SingletonMonoBehaviour<GameSystem.UI.PopupManager>.Instance.OpenOKDialogBox(
 				Texts.@get(Texts.Category.Town, Texts.Family.Dialog, 2),
 				null);
