@@ -175,10 +175,9 @@ namespace Game.Room
 				if (getData.data.list != null)
 				{
 					roomListData = getData.data.list.ToList();
-					
-					action?.Invoke(getData.status == 0);
-					initedSecond = true;
 				}
+				action?.Invoke(getData.status == 0 && getData.data.list != null);
+				initedSecond = true;
 			});
 		}
 
