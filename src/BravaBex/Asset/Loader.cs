@@ -112,7 +112,7 @@ namespace GameSystem.Asset
                     }
                     else
                     {
-                        retry = true;
+                        retry = false;
                     }
                 }
                 while (retry);
