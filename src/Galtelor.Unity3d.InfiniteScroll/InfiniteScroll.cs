@@ -483,7 +483,12 @@ namespace Galtelor.Unity3d.InfiniteScroll
 	    {
 	        var newIndex = SelectedIndex + moves;
 
-	        var length = DataSource.Cast<object>().Count();
+	        var length = DataSource == null ? 0 : DataSource.Cast<object>().Count();
+
+	        if (length == 0)
+	        {
+	            return;
+	        }
 
 	        while (newIndex < 0)
             {
