@@ -205,8 +205,6 @@ namespace Game.Avatar.Coorde
                 {
                     Loading.EndLoading();
                 }
-
-                Loading.EndLoading();
             });
         }
 
