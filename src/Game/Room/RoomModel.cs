@@ -130,7 +130,7 @@ namespace Game.Room
 		/// </summary>
 		public void TakenOffData(int index)
 		{
-			Rebuild(roomServerData.ChangeData(index).Where(code => KindOf(code.furniture_id) == Kind.House || KindOf(code.furniture_id) == Kind.Pet).ToArray());
+			Rebuild(roomServerData.ChangeData(index).Where(code => FurnitureShopIndexMasterData.Instance[code.furniture_id] != null && (KindOf(code.furniture_id) == Kind.House || KindOf(code.furniture_id) == Kind.Pet)).ToArray());
 		}
 
 		void Rebuild(FurnitureCodeItem[] furnitureCodeList)
