@@ -674,7 +674,7 @@ namespace GameSystem
 			Apis.WebRequest<GetBonusData>(
 				"/user/getbonusdata.json", wwwForm, indata =>
 				{
-					if (indata.status == 0)
+					if (indata != null && indata.status == 0)
 					{
 						getBonusData = indata;
 						if (callback != null)
