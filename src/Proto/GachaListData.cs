@@ -35,7 +35,7 @@ public class GachaThemeData : ErrorCode
         /// </summary>
         public void OnAfterDeserialize()
         {
-            end_datetime = DateTime.ParseExact(end_date, "yyyy-MM-dd HH:mm:ss", null);
+            end_datetime = DateTime.ParseExact(end_date, "yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
         }
 
         /// <summary>
