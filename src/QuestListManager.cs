@@ -59,7 +59,7 @@ public class QuestListManager : GameSystem.Pattern.Singleton<QuestListManager>
 
     public QuestListData.Quest Find(int id)
     {
-        return list.FirstOrDefault(q => q.id == id);
+        return list == null ? null : list.FirstOrDefault(q => q.id == id);
     }
 
     public void Remove(QuestListData.Quest quest)
