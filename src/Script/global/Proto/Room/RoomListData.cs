@@ -57,6 +57,10 @@ namespace Proto.Room
 						return null;
 					}
 					var s = slot[0];
+					if (s.furniture_code_data == null)
+					{
+						return null;
+					}
 					return s.furniture_code_data.petData;
 				}
 			}
