@@ -559,7 +559,7 @@ namespace Game
 				ParamsUpdate(param, Color.red, -1); //レベルだけ色を変更しています
 
 				LevelInfo lvninfo = userData.level_info;
-				if (lvninfo.level_mast != null)
+				if (lvninfo.level_mast != null && lvninfo.level_mast.Any(l => l.lv == lvninfo.lv + 1))
 				{
 					var currnet = lvninfo.level_mast.First(l => l.lv == lvninfo.lv);
 					var next = lvninfo.level_mast.First(l => l.lv == lvninfo.lv + 1);
@@ -1063,6 +1063,10 @@ namespace Game
 			else
 			{
 				m_NewsList.Clear();
+				if (callback != null)
+				{
+					callback();
+				}
 			}
 		}
 
@@ -1101,6 +1105,7 @@ namespace Game
 				GameManager gamemgr = GameManager.Instance;
 				UserData user = gamemgr.userData;
 				MailboxData m_Data = null;
+				bool received = false;
 
 				yield return new WaitWhile(() => { return SingletonMonoBehaviour<HttpManager>.Instance.isBusy; });
 
@@ -1111,11 +1116,12 @@ namespace Game
 				Game.Network.Apis.WebRequest<MailboxData>("mailbox/list.json", wwwform, (result) =>
 				{
 					m_Data = result;
+					received = true;
 				}, true, false);
-				yield return new WaitWhile(() => { return m_Data == null; });
+				yield return new WaitWhile(() => { return !received; });
 
-				if (m_Data.status != 0)
-					continue;
+				if (m_Data == null || m_Data.status != 0)
+					break;
 
 				foreach (var message in m_Data.data.list)
 				{
