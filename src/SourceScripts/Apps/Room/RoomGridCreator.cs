@@ -70,7 +70,7 @@ namespace Game.Room
 							}
 							else
 							{
-								return;
+								m_ErrorSelect = true;
 							}
 						}
 					}
