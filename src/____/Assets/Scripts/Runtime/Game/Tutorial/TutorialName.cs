@@ -79,6 +79,8 @@ namespace Game {
                         this.GotoNext(0, isAddHistory:false);
                         
                     });
+                } else {
+                    this.m_NameField.gameObject.SetActive(true);
                 }
             });
 
