@@ -57,8 +57,8 @@ public class QuestListData : ErrorCode
         /// </summary>
         public void OnAfterDeserialize()
         {
-            DateTime.TryParseExact(start_date, "yyyy-MM-dd HH:mm:ss", null, DateTimeStyles.None, out start_datetime);
-            DateTime.TryParseExact(end_date, "yyyy-MM-dd HH:mm:ss", null, DateTimeStyles.None, out end_datetime);
+            DateTime.TryParseExact(start_date, "yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture, DateTimeStyles.None, out start_datetime);
+            DateTime.TryParseExact(end_date, "yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture, DateTimeStyles.None, out end_datetime);
             if (bonus_info != null)
             {
                 bonus_info = bonus_info.OrderByDescending(b => b.item_type).ToArray();

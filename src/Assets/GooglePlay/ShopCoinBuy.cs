@@ -161,7 +161,7 @@ namespace Game.Page
 								name = Texts.getGacheTicketString();
 								if (!string.IsNullOrEmpty(c.date_id))
 								{
-									TimeSpan ts = DateTime.Parse(c.date_id).Subtract(System.DateTime.Now);
+									TimeSpan ts = DateTime.Parse(c.date_id, System.Globalization.CultureInfo.InvariantCulture).Subtract(System.DateTime.Now);
 									if (ts.Hours == 0)
 									{
 										message = Texts.get(Texts.Category.Shop, Texts.Family.Etc, 0);

@@ -135,7 +135,7 @@ namespace Game.Page
 							else 
 							{
 								popupMgr.OpenOKDialogBox(Texts.format(Texts.Category.ItemList, Texts.Family.Dialog, 2, gameMgr.userData.userbase.stamina, data.data.stamina));
-								gameMgr.SetStamina(data.data.stamina, DateTime.Parse(data.data.max_stamina_date));
+								gameMgr.SetStamina(data.data.stamina, DateTime.Parse(data.data.max_stamina_date, System.Globalization.CultureInfo.InvariantCulture));
 								gameMgr.AddItem(item.item_id, -1);
 								itemListView.RefreshContent();
 								Audios.PlaySe("se_003");
@@ -207,7 +207,7 @@ namespace Game.Page
 									() =>
 									{
 										gameMgr.AddItem(item.item_id, -1);
-										gameMgr.SetStamina(data.data.stamina, DateTime.Parse(data.data.max_stamina_date));
+										gameMgr.SetStamina(data.data.stamina, DateTime.Parse(data.data.max_stamina_date, System.Globalization.CultureInfo.InvariantCulture));
 
 										itemListView.RefreshContent();
 

@@ -79,7 +79,7 @@ namespace Game
 
 							if (getData.data.next_talk_time != null && !string.IsNullOrEmpty(getData.data.next_talk_time.date))
 							{
-								var		timeString_server = System.DateTime.Parse(getData.data.next_talk_time.date);
+								var		timeString_server = System.DateTime.Parse(getData.data.next_talk_time.date, System.Globalization.CultureInfo.InvariantCulture);
 								Main.SetTalkTime(timeString_server);
 							}
 

@@ -1100,7 +1100,7 @@ namespace Game
 					{
 						//新規読み
 						Audios.PlaySe( Audios.Se.Diary_First );
-						GameSystem.GameManager.Instance.SetStamina( result.data.stamina, System.DateTime.Parse( result.data.max_stamina_date ) );
+						GameSystem.GameManager.Instance.SetStamina( result.data.stamina, System.DateTime.Parse( result.data.max_stamina_date, System.Globalization.CultureInfo.InvariantCulture ) );
 						GameSystem.Pattern.SingletonMonoBehaviour<GameSystem.UI.PopupManager>.Instance.OpenOKDialogBox( Texts.get( Texts.Category.MyPage, Texts.Family.Dialog, 4 ), () =>
 						{
 						var skeleton = houseItemView.GetItem( FurnitureShop.Category.HouseDiary ) as SkeletonAnimation;
@@ -1329,7 +1329,7 @@ namespace Game
 			Pet pet = petUserId == GameSystem.GameManager.Instance.userData.userbase.user_id ? myPet : otherPet;
 			GameSystem.GameManager.Instance.AddLevel( result.data.level_info );
 			GameSystem.GameManager.Instance.AddCoin( result.data.add_coin, true );
-			GameSystem.GameManager.Instance.SetStamina( result.data.stamina, System.DateTime.Parse( result.data.max_stamina_date ) );
+			GameSystem.GameManager.Instance.SetStamina( result.data.stamina, System.DateTime.Parse( result.data.max_stamina_date, System.Globalization.CultureInfo.InvariantCulture ) );
 			int max = NowPetBonusMax();
 			pet.SetMeter( result.data.pet_bonus_count, max );
 		}

@@ -50,8 +50,8 @@ namespace Master.Avatar
         {
             for (int i = 0, max = data.avatar.Length; i < max; i++)
             {
-                data.avatar[i].publish_end = System.DateTime.ParseExact(data.avatar[i].publish_end_date, "yyyy-MM-dd HH:mm:ss", null);
-                data.avatar[i].publish_start = System.DateTime.ParseExact(data.avatar[i].publish_start_date, "yyyy-MM-dd HH:mm:ss", null);
+                data.avatar[i].publish_end = System.DateTime.ParseExact(data.avatar[i].publish_end_date, "yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
+                data.avatar[i].publish_start = System.DateTime.ParseExact(data.avatar[i].publish_start_date, "yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
             }
         }
 

@@ -66,8 +66,8 @@ namespace Master.Room
             public void OnAfterDeserialize()
             {
                 string _formatTime = "yyyy-MM-dd HH:mm:ss";
-                publish_end = System.DateTime.ParseExact(publish_end_date, _formatTime, null);
-                publish_start = System.DateTime.ParseExact(publish_start_date, _formatTime, null);
+                publish_end = System.DateTime.ParseExact(publish_end_date, _formatTime, System.Globalization.CultureInfo.InvariantCulture);
+                publish_start = System.DateTime.ParseExact(publish_start_date, _formatTime, System.Globalization.CultureInfo.InvariantCulture);
             }
 
             public void OnBeforeSerialize()

@@ -291,7 +291,7 @@ namespace GameSystem
 			TimeSpan elapsedaydata = new TimeSpan(1, 0, 0, 0);
 			foreach (var setitem in m_ItemGachaTicketList)
 			{
-				DateTime tlimilittime = DateTime.Parse(setitem.use_limit_datetime);
+				DateTime tlimilittime = DateTime.Parse(setitem.use_limit_datetime, System.Globalization.CultureInfo.InvariantCulture);
 				var ttimenow = DateTime.Now;
 				ttimenow = new DateTime(ttimenow.Year, ttimenow.Month, ttimenow.Day, 4, 0, 0);
 				tlimilittime = tlimilittime - elapsedaydata;
@@ -321,7 +321,7 @@ namespace GameSystem
 					//一応もらってきたデータが日付だったら
 					if (!string.IsNullOrEmpty(limitdata.use_limit_datetime))
 					{
-						DateTime tnowTime = DateTime.Parse(limitdata.use_limit_datetime);
+						DateTime tnowTime = DateTime.Parse(limitdata.use_limit_datetime, System.Globalization.CultureInfo.InvariantCulture);
 						if (tnowTime.Ticks < nowDate.Ticks)
 						{
 							nowDate = tnowTime;
@@ -657,7 +657,7 @@ namespace GameSystem
 					if (indata != null)
 					{
 						userData = indata;
-						var tlateststamina = DateTime.Parse(indata.userbase.max_stamina_date);
+						var tlateststamina = DateTime.Parse(indata.userbase.max_stamina_date, System.Globalization.CultureInfo.InvariantCulture);
 						SetStamina(indata.userbase.stamina, tlateststamina);
 						if (callback != null) { callback(indata); }
 					}

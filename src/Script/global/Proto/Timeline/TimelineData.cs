@@ -34,7 +34,7 @@ public class TimelineData : ErrorCode
 
 		public void OnAfterDeserialize()
 		{
-			DateTime.TryParse(talk_date, out talk_datetime);
+			DateTime.TryParse(talk_date, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out talk_datetime);
 		}
 
 		public void OnBeforeSerialize() { }

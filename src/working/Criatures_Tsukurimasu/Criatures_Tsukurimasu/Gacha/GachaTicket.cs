@@ -33,7 +33,7 @@ namespace Game.Page
 			TimeSpan OneDay = new TimeSpan(1, 0, 0, 0, 0);
 			foreach (Proto.ItemList.Inventory ticket in tempList)
 			{
-				DateTime date = System.DateTime.Parse(ticket.use_limit_datetime);
+				DateTime date = System.DateTime.Parse(ticket.use_limit_datetime, System.Globalization.CultureInfo.InvariantCulture);
 				DateTime currentusetime = DateTime.Now;
 				currentusetime = new DateTime(currentusetime.Year, currentusetime.Month, currentusetime.Day, 4, 0, 0);
 				date = date - OneDay;
@@ -47,8 +47,8 @@ namespace Game.Page
 				}
 			}
 			m_NowLists.Sort((a, b) => {
-				DateTime atime = System.DateTime.Parse(a.use_limit_datetime);
-				DateTime btime = System.DateTime.Parse(b.use_limit_datetime);
+				DateTime atime = System.DateTime.Parse(a.use_limit_datetime, System.Globalization.CultureInfo.InvariantCulture);
+				DateTime btime = System.DateTime.Parse(b.use_limit_datetime, System.Globalization.CultureInfo.InvariantCulture);
 				return atime.CompareTo(btime);
 			});
 			m_NowLists.AddRange(deadList.ToArray());
@@ -93,7 +93,7 @@ namespace Game.Page
 			{
 				var data = m_NowLists[index];
 				viewItem.bodyText.text = data.count.ToString() + "枚";
-				DateTime date = System.DateTime.Parse(data.use_limit_datetime);
+				DateTime date = System.DateTime.Parse(data.use_limit_datetime, System.Globalization.CultureInfo.InvariantCulture);
 				TimeSpan OneDay = new TimeSpan(1, 0, 0, 0, 0);
 				DateTime currentusetime = DateTime.Now;
 				currentusetime = new DateTime(currentusetime.Year, currentusetime.Month, currentusetime.Day, 4, 0, 0);

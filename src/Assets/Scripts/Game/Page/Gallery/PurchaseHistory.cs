@@ -47,7 +47,7 @@ namespace Game.Page
 
 				public void OnAfterDeserialize()
 				{
-					this.date = DateTime.ParseExact(regist_date, "yyyy-MM-dd HH:mm:ss", null);
+					this.date = DateTime.ParseExact(regist_date, "yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
 				}
 
 				public void OnBeforeSerialize()

@@ -117,7 +117,7 @@ namespace Game.Page
 			string format = Texts.get(Texts.Category.PresentBox, Texts.Family.Etc, 0);
 			if (string.IsNullOrEmpty(item.limit_date) == false)
 			{
-				DateTime limitTime = DateTime.Parse(item.limit_date);
+				DateTime limitTime = DateTime.Parse(item.limit_date, System.Globalization.CultureInfo.InvariantCulture);
 
 				if (limitTime.Year == 9999)
 				{
@@ -138,7 +138,7 @@ namespace Game.Page
 					}
 					else if (diff.Days >= 0)
 					{
-						limitTime = DateTime.Parse(item.limit_date);
+						limitTime = DateTime.Parse(item.limit_date, System.Globalization.CultureInfo.InvariantCulture);
 						format = Texts.get(Texts.Category.PresentBox, Texts.Family.Etc, 1);
 						ret = string.Format(format, limitTime.ToString("yyyy/MM/dd"));
 					}
