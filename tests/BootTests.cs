@@ -66,6 +66,9 @@ namespace Tests
 			run.Answer("gacha/checktowngacha.json", File.ReadAllText(Path.Combine(run.ServerData, "gacha", "checktowngacha.json")).Replace("\"i\": 5, \"s\": 0", "\"i\": 0, \"s\": 1"));
 			var output = run.Run(ToMain[0], ToMain[1], ToMain[2], "wait 140", "tap BottomMenu/ItemTop", "wait 3s");
 			var first = output.Substring(0, output.IndexOf("> tap BottomMenu/ItemTop"));
+			var top = new PlayerRun().Registered();
+			var topLevel = top.Answer("user/data.json", File.ReadAllText(Path.Combine(top.ServerData, "user", "data.json")).Replace("\"lv\": 6", "\"lv\": 4"))
+				.Run(ToMain[0], ToMain[1], ToMain[2], "wait 140");
 
 			Assert.Contains("+ Main/Canvas/INFO0::MyPage/Coin/Value  \"1200\"", first);
 			Assert.Contains("+ Main/Canvas/INFO0::MyPage/Ticket/Value  \"3\"", first);
@@ -74,6 +77,8 @@ namespace Tests
 			Assert.Contains("+ Main/Canvas/INFO0::ItemTop/Title  \"アイテム\"", output);
 			Assert.Contains("- Main/Canvas/INFO0::MyPage/Title", output.Substring(output.IndexOf("> tap BottomMenu/ItemTop")));
 			Assert.Contains("+ Main/Canvas/BottomMenu/Town/New  \"NEW\"", output.Substring(output.IndexOf("> wait 3s")));
+			Assert.Contains("+ Main/Canvas/INFO0::MyPage/Level/Value  \"5\"", topLevel);
+			Assert.DoesNotContain("\n! ", topLevel);
 		}
 
 		[Fact]

@@ -66,6 +66,7 @@ namespace Tests
 			var bonus = Server("loginbonus/status.json").Replace("\"dist_status\": {\"status\": 1}", "\"dist_status\": {\"status\": 0}");
 			var output = Run(new PlayerRun().Registered().Answer("loginbonus/status.json", bonus).Answer("info/list.category_id=1.json", news),
 				"wait 100", "tap DialogBox/OK", "tap LoginBonus/Panel/Close", "wait 60", "tap WebView/Close");
+			var noMail = Run(new PlayerRun().Registered().Answer("loginbonus/status.json", bonus).Answer("mailbox/list.json", "{\"status\":-1}"), "wait 100");
 
 			var stamped = After(output, "wait 140");
 			Assert.Contains("+ LoginBonus/Panel/Days/Day(Clone)/Stamp  [image loginbonus_stamp]", stamped);
@@ -78,6 +79,7 @@ namespace Tests
 			Assert.DoesNotContain("news/32.html", output);
 			Assert.Contains("+ PostRoot/StartNotice/Label  \"あたらしいおしらせ\"", After(output, "tap WebView/Close"));
 			Assert.DoesNotContain("Exception", output);
+			Assert.Contains("+ GameManager(Clone)/DialogBox/Message  \"2日目のログインボーナスをうけとったよ！\"", noMail);
 		}
 
 		[Fact]
@@ -144,6 +146,8 @@ namespace Tests
 			var output = Run(new PlayerRun().Registered(), "tap Kouryu/Open", "tap Kouryu/Buttons/Random", "wait 90", "tap RoomView/Diary", "tap DialogBox/OK",
 				"tap MyPage/Return", "wait 60");
 			var post = Run(new PlayerRun().Registered(), "tap Kouryu/Open", "tap Kouryu/Buttons/Random", "wait 90", "tap RoomView/Post");
+			var read = Run(new PlayerRun().Registered().Answer("userfine/getfine.json", Server("userfine/getfine.json").Replace("\"visit_fine_stamp\": 0", "\"visit_fine_stamp\": 1")),
+				"tap Kouryu/Open", "tap Kouryu/Buttons/Random", "wait 90", "tap RoomView/Diary", "tap RoomView/Swipe/OtherAlien/Avatar", "wait 30");
 
 			var visit = After(output, "tap Kouryu/Buttons/Random");
 			Assert.Contains("+ MyPage/AlienName  \"モモ のへや\"", visit);
@@ -159,6 +163,7 @@ namespace Tests
 			Assert.Contains("- MyPage/Return  [button]", home);
 			Assert.Contains("+ MyPage/Kouryu/Open  [button]", home);
 			Assert.Contains("+ PostRoot/OtherTabs/PostTrade  [toggle on]", After(post, "tap RoomView/Post"));
+			Assert.Contains("+ OtherProfile/Name  \"ハナコ\"", After(read, "tap RoomView/Swipe/OtherAlien/Avatar"));
 			Assert.DoesNotContain("Exception", output);
 		}
 

@@ -330,10 +330,12 @@ namespace Tests
 		[Fact]
 		public void TownPresentRefusedShowsTheDialogAndKeepsTheCoins()
 		{
-			var output = new PlayerRun().Registered().Answer("gacha/towngachaexecute.json", "{\"status\":-1}").Run(FromMain(ToTown, new[] { "tap Square/3", "wait 30" }));
+			var output = new PlayerRun().Registered().Answer("gacha/towngachaexecute.json", "{\"status\":-1}")
+				.Run(FromMain(ToTown, new[] { "tap Square/3", "wait 30", "tap DialogBox/OK", "tap Square/3", "wait 30" }));
 
 			var opened = After(output, "tap Square/3");
 			Assert.Contains("/DialogBox/Message  \"プレゼントをあけられませんでした。\\nしばらくしてからもう一度おためしください。\"", opened);
+			Assert.Contains("/DialogBox/Message  \"プレゼントをあけられませんでした。", After(After(output, "tap DialogBox/OK"), "tap Square/3"));
 			Assert.DoesNotContain("Coin/Value", opened);
 			Assert.DoesNotContain("NumPlate", opened);
 		}

@@ -93,10 +93,16 @@ namespace Tests
 				+ "{\"decoId\":-1,\"id\":2,\"furniture_id\":1003,\"inverse\":false,\"layer\":0,\"x\":1,\"y\":2,\"scale\":1,\"rotate\":0}]}";
 			var run = new PlayerRun().Answer("user/approval.json", "{\"status\":-1}").Answer("user/approval.init_furniture_code=" + room + ".json", "{\"status\":0}");
 			var output = run.Run(Steps(ToRoom, new[] { "tap Buttons/Right", "wait 30", "swipe left", "wait 30", "swipe left", "wait 30", "tap Buttons/Decide", "wait 30" }, SkipMail));
+			var twoRooms = new PlayerRun().Answer("user/getotherdata.user_id=10338.json", "{\"status\":-1}").Run(Steps(ToRoom, new[] { "tap Buttons/Right", "wait 30", "tap Buttons/Right", "wait 30", "tap Buttons/Decide", "wait 30" }));
 
 			Assert.Contains("+ TutorialRoomSelect/10336/Items/bed_0000001002(Clone)  [skeleton bed_0000001002 at -40, -100]", output);
 			Assert.Contains("+ TutorialRoomSelect/10339/Items/light_0000001003(Clone)  [skeleton light_0000001003 at 80, -80]", After(output, "tap Buttons/Right"));
 			Assert.Contains("+ TutorialRoomSelect/10338/Items/light_0000001003(Clone)  [skeleton light_0000001003 at -40, -60]", After(output, "swipe left"));
+			Assert.Contains("+ TutorialRoomSelect/10336/Items/bed_0000001002(Clone)  [skeleton bed_0000001002 at -40, -100]", twoRooms);
+			Assert.Contains("+ TutorialRoomSelect/10339/Items/light_0000001003(Clone)  [skeleton light_0000001003 at 80, -80]", After(twoRooms, "tap Buttons/Right"));
+			Assert.DoesNotContain("TutorialRoomSelect/10338", twoRooms);
+			Assert.DoesNotContain("\n! ", twoRooms);
+			Assert.Contains("+ TutorialEntryMail/Comment", After(twoRooms, "tap Buttons/Decide"));
 			Assert.Contains("\"Regular_uuid\":\"6f9619ff-8b86-d011-b42d-00c04fc964ff\"", Save(run));
 		}
 
