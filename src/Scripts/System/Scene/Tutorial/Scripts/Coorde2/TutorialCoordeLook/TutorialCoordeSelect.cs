@@ -151,14 +151,18 @@ namespace Game
 
 				Network.Apis.WebRequest<OtherUserData>("user/getotherdata.json", wwwform, (OtherUserData data) =>
 				{
-					if (data.status == 0)
+					if (data != null && data.status == 0)
 					{
 						tOtherDataParam param = new tOtherDataParam();
 						param.m_UserId = id;
 						param.m_UserData = data;
 						m_OtherDatas.Add(param);
-						endflag = true;
 					}
+					else
+					{
+						m_UserIdLists = System.Array.FindAll(m_UserIdLists, u => u != id);
+					}
+					endflag = true;
 				}, true);
 
 				yield return new WaitUntil(() => { return endflag; });
