@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Tests
 {
-	/// <summary>Dress-up, items and the alien (#4), each job run from the player's start.</summary>
+	/// <summary>Dress-up, items and the alien, each job run from the player's start.</summary>
 	public class AvatarTests
 	{
 		static readonly string[] ToMain = { "tap Agree", "wait 150", "tap TapToStart", "wait 400" };

@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Tests
 {
-	/// <summary>The ways back (#14), each run from the player's start on a registered phone: each ends on the page the user came from.</summary>
+	/// <summary>The ways back, each run from the player's start on a registered phone: each ends on the page the user came from.</summary>
 	public class BackTests
 	{
 		static readonly string[] ToMain = { "tap Agree", "wait 150", "tap TapToStart", "wait 400" };

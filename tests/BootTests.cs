@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Tests
 {
-	/// <summary>The way from the title to the main screen (#3), each job run from the player's start.</summary>
+	/// <summary>The way from the title to the main screen, each job run from the player's start.</summary>
 	public class BootTests
 	{
 		static readonly string[] ToTitle = { "tap Agree", "wait 150" };

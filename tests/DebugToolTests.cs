@@ -2,7 +2,7 @@ using Xunit;
 
 namespace Tests
 {
-	/// <summary>The debug tools (#11): the debug window over the debug boot, as a developer opens it from the player.</summary>
+	/// <summary>The debug tools: the debug window over the debug boot, as a developer opens it from the player.</summary>
 	public class DebugToolTests
 	{
 		const string DebugBoot = "DebugTitle,DebugWindow";

@@ -5,7 +5,7 @@ using Xunit;
 namespace Tests
 {
 	/// <summary>
-	/// MyPage (#6), the page Main opens first, each job run from the player's start on the server stand-in's home: the room
+	/// MyPage, the page Main opens first, each job run from the player's start on the server stand-in's home: the room
 	/// 101 (house, diary, bed, pet at 3/10), the alien ピコ and one unread news mail; a visit goes to ハナコ's alien モモ.
 	/// </summary>
 	public class MyPageTests

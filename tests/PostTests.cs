@@ -6,7 +6,7 @@ using Xunit;
 namespace Tests
 {
 	/// <summary>
-	/// The post (#10): notices, presents and trades, each job run from the player's start through MyPage's post box, on the
+	/// The post: notices, presents and trades, each job run from the player's start through MyPage's post box, on the
 	/// server stand-in's post: two notices, five presents, two trades on page 1 (ハナコ's to answer, タロウ's answer to approve)
 	/// and one on page 2 (ours to ハナコ, waiting).
 	/// </summary>

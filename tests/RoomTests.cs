@@ -5,7 +5,7 @@ using Xunit;
 namespace Tests
 {
 	/// <summary>
-	/// The room editor (#5), each job run from the player's start, on the server stand-in's room: the house, its diary, a bed
+	/// The room editor, each job run from the player's start, on the server stand-in's room: the house, its diary, a bed
 	/// at the grid cell (2, 3) and the pet placed; a second bed, a light, a star decoration (two designs) and a background owned.
 	/// </summary>
 	public class RoomTests

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Tests
 {
-	/// <summary>Gacha, shops, coin purchase, quests and the town (#8), each job run from the player's start.</summary>
+	/// <summary>Gacha, shops, coin purchase, quests and the town, each job run from the player's start.</summary>
 	public class ShopTests
 	{
 		static readonly string[] ToMain = { "tap Agree", "wait 150", "tap TapToStart", "wait 400" };

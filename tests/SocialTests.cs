@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Tests
 {
-	/// <summary>Friends, profiles, settings and the board (#9), each job run from the player's start through the profile page.</summary>
+	/// <summary>Friends, profiles, settings and the board, each job run from the player's start through the profile page.</summary>
 	public class SocialTests
 	{
 		static readonly string[] ToMain = { "tap Agree", "wait 150", "tap TapToStart", "wait 400" };

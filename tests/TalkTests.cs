@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Tests
 {
-	/// <summary>Talk, its cheer page and the timeline (#10), each job run from the player's start.</summary>
+	/// <summary>Talk, its cheer page and the timeline, each job run from the player's start.</summary>
 	public class TalkTests
 	{
 		static readonly string[] ToTalk = { "tap Agree", "wait 150", "tap TapToStart", "wait 400", "tap BottomMenu/talk", "wait 100" };

@@ -5,7 +5,7 @@ using Xunit;
 namespace Tests
 {
 	/// <summary>
-	/// The first-run tutorial (#7), each job run from the player's start on a phone without the game's save: the intro, the
+	/// The first-run tutorial, each job run from the player's start on a phone without the game's save: the intro, the
 	/// user's name, the starter outfit (sample users 100-105), the alien's name, the starter room (sample users 10336, 10338,
 	/// 10339), the e-mail, the registration; and the navigator of a new alien and of MyPage.
 	/// </summary>

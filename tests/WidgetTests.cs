@@ -22,7 +22,7 @@ using Xunit;
 namespace Tests
 {
 	/// <summary>
-	/// The widgets and utilities that no page of the build hosts yet (#11): each test does the host's part on the Unity
+	/// The widgets and utilities that no page of the build hosts yet: each test does the host's part on the Unity
 	/// stand-in, in this process (so the tests of this class, and of the others in its collection, run one after another).
 	/// </summary>
 	[Collection(InThisProcess)]
