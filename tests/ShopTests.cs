@@ -169,9 +169,12 @@ namespace Tests
 		}
 
 		[Fact]
-		public void CoinPurchaseShowsTheServersRefusalsAndTheStoresUnreachability()
+		public void CoinPurchaseShowsTheServersRefusalsTheStoresUnreachabilityAndATicketPastItsSale()
 		{
 			var buy = FromMain(ToCoinShop, new[] { "tap Content/apollo_coin_100", "wait 60" });
+			var products = System.IO.File.ReadAllText(System.IO.Path.Combine(PlayerRun.Root, "stubs", "GameServer", "data", "coinshop", "index.json"));
+			var ended = new PlayerRun().Registered().Answer("coinshop/index.json", products.Replace("\"type\": 2, \"date_id\": \"\"", "\"type\": 2, \"date_id\": \"" + Date(DateTime.Now.AddHours(-3)) + "\""))
+				.Run(FromMain(new[] { "tap BottomMenu/ShopList", "tap ShopList/GachaTicket", "wait 30", "tap Age(Clone)[3]/3", "wait 60", "tap Content/gacha_ticket_1", "wait 60" }));
 			var limit = new PlayerRun().Registered().Answer("coinshop/buystart.json", "{\"status\":-301,\"data\":{\"month_buycoin\":5000,\"message\":\"\"}}").Run(buy);
 			var message = new PlayerRun().Registered().Answer("coinshop/buystart.json", "{\"status\":-302,\"data\":{\"month_buycoin\":0,\"message\":\"ただいま購入できません。\"}}").Run(buy);
 			var closed = new PlayerRun().Registered().Answer("coinshop/index.json", "{\"status\":-1}").Run(FromMain(ToCoinShop, new[] { "tap DialogBox/OK", "wait 30" }));
@@ -180,6 +183,9 @@ namespace Tests
 			Assert.Contains("/DialogBox/Message  \"ただいま購入できません。\"", message);
 			Assert.Contains("/DialogBox/Message  \"ストアに接続できませんでした。\"", closed);
 			Assert.Contains("- ShopCoinBuy/Close  [button]", After(closed, "tap DialogBox/OK"));
+			Assert.Contains("+ ShopCoinBuy/Content/gacha_ticket_1/Message  \"販売期間外です\"", ended);
+			Assert.Contains("/DialogBox/Message  \"販売期間外です\"", After(ended, "tap Content/gacha_ticket_1"));
+			Assert.DoesNotContain("購入できませんでした", ended);
 		}
 
 		/// <summary>The furniture master with these frames (id, price, shop flag, publish window) before the stand-in's items.</summary>

@@ -162,7 +162,11 @@ namespace Game.Page
 								if (!string.IsNullOrEmpty(c.date_id))
 								{
 									TimeSpan ts = DateTime.Parse(c.date_id, System.Globalization.CultureInfo.InvariantCulture).Subtract(System.DateTime.Now);
-									if (ts.Hours == 0)
+									if (ts.Ticks < 0)
+									{
+										message = Texts.get(Texts.Category.Shop, Texts.Family.Etc, 1);
+									}
+									else if (ts.Hours == 0)
 									{
 										message = Texts.get(Texts.Category.Shop, Texts.Family.Etc, 0);
 									}
