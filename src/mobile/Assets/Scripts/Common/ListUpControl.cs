@@ -112,11 +112,11 @@ namespace Game.Common
 							}
 
 							isBusy = false;
+
+							if (callback != null)
+								callback ();
 						});
 				});
-
-				if (callback != null)
-					callback ();
 			});
 		}
 
@@ -263,11 +263,11 @@ namespace Game.Common
 									SortCategory (ref m_InteriorPluralList);
 
 									isBusy = false;
+
+									if (callback != null)
+										callback ();
 								});
 						});
-
-					if (callback != null)
-						callback ();
 				});
 		}
 	}
