@@ -47,9 +47,9 @@ namespace GameSystem.NetWork
 				if (!request.isNetworkError && !request.isHttpError)
 				{
 					texture.LoadImage(request.downloadHandler.data);
+					m_Cache[url] = texture;
 				}
 			}
-			m_Cache[url] = texture;
 			callback(texture);
 		}
 	}
