@@ -71,9 +71,12 @@ namespace Tests
 			var run = new PlayerRun().Answer("user/approval.json", "{\"status\":-1}").Answer("user/approval.init_avatar_code=1-101,2-102,6-105,4-104.json", "{\"status\":0}");
 			var output = run.Run(Steps(Intro, NameUser, new[] { "tap Right", "wait 40", "tap Return", "wait 150" }, NameUser,
 				new[] { "swipe left", "wait 40", "tap Decide" }, NameAlien, new[] { "tap Buttons/Decide", "wait 30" }, SkipMail));
+			var oneRefused = new PlayerRun().Answer("user/getotherdata.user_id=101.json", "{\"status\":-1}").Run(Steps(Intro, NameUser, new[] { "tap Right", "wait 40", "tap Decide", "wait 90" }));
 
 			Assert.Contains("+ TutorialName/Balloon/Text  \"はじめまして！", After(output, "tap Return"));
 			Assert.Contains("+ TutorialUtyujinName/Balloon/Text", After(output, "tap Decide"));
+			Assert.Contains("+ TutorialUtyujinName/Balloon/Text", After(oneRefused, "tap Decide"));
+			Assert.DoesNotContain("\n! ", oneRefused);
 			Assert.Contains("\"Regular_uuid\":\"6f9619ff-8b86-d011-b42d-00c04fc964ff\"", Save(run));
 		}
 
